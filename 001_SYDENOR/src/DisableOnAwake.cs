@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace SYDENOR
+{
+    public class DisableOnAwake : MonoBehaviour
+    {
+        public void Awake()
+        {
+            Destroy(gameObject);
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Events;
+
+namespace SYDENOR {
+	[RequireComponent(typeof(CanvasRenderer))]
+	public class NonDrawingGraphic : Graphic {
+		public override void SetMaterialDirty() { }
+		public override void SetVerticesDirty() { }
+
+		protected override void OnPopulateMesh(VertexHelper vh) {
+			vh.Clear();
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace SYDENOR
+{
+    public class ObservableString : ObservableValue<string>
+    {
+        // Constructors
+        //---------------------------------------------------------------------
+        public ObservableString() : this(string.Empty) { }
+        public ObservableString(string value) : base(value) { }
+    }
+}

@@ -1,0 +1,4 @@
+namespace SYDENOR.VTS
+{
+    public enum EDisplaySize { Small, Medium, Large }
+}

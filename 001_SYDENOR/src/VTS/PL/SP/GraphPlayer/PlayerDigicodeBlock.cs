@@ -1,0 +1,20 @@
+namespace SYDENOR.VTS.PL.SP.GraphPlayer
+{
+    /// <summary>
+    /// Freezes 360 look-around while the keypad is shown and restores it on exit.
+    /// </summary>
+    public class PlayerDigicodeBlock : PlayerBlockDisplayable<PlayerDigicodeBlock, SYDENOR.VTS.Graphs.DigicodeBlock>
+    {
+		public override void OnExecute()
+		{
+			_sim.Hide360Display();
+			_sim.Allow360LookAround(dragEnabled: false, zoomEnabled: false);
+			base.OnExecute();
+		}
+		public override void Exit()
+		{
+			_sim.Allow360LookAround();
+			base.Exit();
+		}
+	}
+}

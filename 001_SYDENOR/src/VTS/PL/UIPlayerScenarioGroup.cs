@@ -1,0 +1,9 @@
+namespace SYDENOR.VTS.PL
+{
+	/// <summary>
+	/// Group header row shown in the scenario list.
+	/// </summary>
+	public class UIPlayerScenarioGroup : UINamedItem<ScenarioGroup>
+	{
+	}
+}
