@@ -1,4 +1,3 @@
-using SYDENOR.XR;
 using UnityEngine;
 
 namespace SYDENOR
@@ -62,7 +61,7 @@ namespace SYDENOR
 					else if(Application.platform == RuntimePlatform.IPhonePlayer)
 					{
 						// Note: hopefully apple won't create a foldable iDevice, otherwise this would be broken
-                        if (!SystemInfo.deviceModel.Contains("iPad"))
+                        if (!UnityEngine.SystemInfo.deviceModel.Contains("iPad"))
                         {
                             _device = EDevice.Smartphone;
                         }

@@ -2,7 +2,7 @@ namespace SYDENOR
 {
     public static class BindUtils
     {
-        public static ListDataConverterBind<T> Bind<T>(ListData sourceData, IObservableList<T> dataModel) where T : DataObject, new()
+        public static ListDataConverterBind<T> Bind<T>(this ListData sourceData, IObservableList<T> dataModel) where T : DataObject, new()
         {
             var binding = new ListDataConverterBind<T>(sourceData, dataModel);
             SetDataConverters(binding);

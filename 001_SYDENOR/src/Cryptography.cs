@@ -84,7 +84,7 @@ namespace SYDENOR
             RijndaelManaged rijndaelManaged = new RijndaelManaged
             {
                 Mode = CipherMode.CBC,
-                Padding = PaddingMode.None
+                Padding = PaddingMode.PKCS7
             };
 
             ICryptoTransform transform = rijndaelManaged.CreateDecryptor(keyBytes, ivBytes);
@@ -94,7 +94,7 @@ namespace SYDENOR
                 using (CryptoStream cryptoStream = new CryptoStream(memoryStream, transform, CryptoStreamMode.Read))
                 {
                     byte[] plainTextBytes = new byte[encryptedBytes.Length];
-                    int decryptedByteCount = cryptoStream.Read(plainTextBytes, 0, plainTextBytes.Length);
+                    int decryptedByteCount = cryptoStream.ReadAtLeast(plainTextBytes, plainTextBytes.Length, false);
                     return Encoding.UTF8.GetString(plainTextBytes, 0, decryptedByteCount).TrimEnd("\0".ToCharArray());
                 }
             }

@@ -23,6 +23,15 @@ namespace SYDENOR{
             return Mathf.Round(value * mul) / mul;
         }
 
+        /// <summary>
+        /// Rounds down to the given number of decimals: 0.456 with 2 decimals gives 0.45.
+        /// </summary>
+        public static float Floor(this float value, int nbDecimal)
+        {
+            float mul = Mathf.Pow(10, nbDecimal);
+            return Mathf.Floor(value * mul) / mul;
+        }
+
         public static float RoundToLower(float value)
         {
             if (value >= 0)

@@ -112,6 +112,15 @@ namespace SYDENOR
         }
 
         /// <summary>
+        /// True when key holds a value equal to item.Value.
+        /// </summary>
+        public bool Contains(KeyValuePair<K, T> item)
+        {
+            T v;
+            return _dictionary.TryGetValue(item.Key, out v) && EqualityComparer<T>.Default.Equals(v, item.Value);
+        }
+
+        /// <summary>
         /// The array must have room for Count entries from arrayIndex; otherwise indexing throws
         /// after a partial copy.
         /// </summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SF.Style;
 
 namespace SYDENOR
 {

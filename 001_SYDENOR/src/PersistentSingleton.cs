@@ -36,6 +36,11 @@ namespace SYDENOR
             }
         }
 
+        /// <summary>
+        /// Short name for Instance.
+        /// </summary>
+        public static T I => Instance;
+
         public static bool Exists => _instance != null;
 
         protected override void Awake()

@@ -1,4 +1,3 @@
-using SF.Data;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;

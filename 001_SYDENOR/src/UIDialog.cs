@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SF.UI;
 using System.Reflection;
 using SYDENOR.UIStyle;
 using SYDENOR.VTS;

@@ -100,7 +100,7 @@ namespace SYDENOR
                     xDelta *= _sensibility.x;
                     // The field text must parse as a float, and the result is rounded to 4
                     // decimals.
-                    _targetXValue.text = (float.Parse(_targetXValue.text) + xDelta).RoundDecimal(4).ToString();
+                    _targetXValue.text = MathUtils.RoundDecimal(float.Parse(_targetXValue.text) + xDelta, 4).ToString();
                 }
 
                 if (yDrag)
@@ -112,7 +112,7 @@ namespace SYDENOR
                     }
 
                     yDelta *= _sensibility.y;
-                    _targetYValue.text = (float.Parse(_targetYValue.text) + yDelta).RoundDecimal(4).ToString();
+                    _targetYValue.text = MathUtils.RoundDecimal(float.Parse(_targetYValue.text) + yDelta, 4).ToString();
                 }
 
                 // Fix mode resets the start point every frame, so each frame adds only the

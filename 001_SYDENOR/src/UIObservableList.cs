@@ -570,7 +570,7 @@ namespace SYDENOR {
             if (itemConstructor != null) {
                 ButtonConstructor addButtonConstructor = null;
                 if(addItemPrefabName != null) {
-                    addButtonConstructor = () => GameObject.Instantiate(Resources.Load(addItemPrefabName)).GetComponent<Button>();
+                    addButtonConstructor = () => GameObject.Instantiate(Resources.Load<GameObject>(addItemPrefabName)).GetComponent<Button>();
                 }
 
                 SetItemCreationInfo(addButtonConstructor, itemConstructor);
@@ -734,7 +734,7 @@ namespace SYDENOR {
 
             UIObservableListItem<T> newItem = null;
             if (!string.IsNullOrEmpty(ItemPrefabName)) {
-                newItem = GameObject.Instantiate(Resources.Load(ItemPrefabName)).GetComponent<UIObservableListItem<T>>();
+                newItem = GameObject.Instantiate(Resources.Load<GameObject>(ItemPrefabName)).GetComponent<UIObservableListItem<T>>();
             }
             else {
                 newItem = UIConstructor(item);

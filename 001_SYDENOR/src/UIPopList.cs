@@ -93,7 +93,7 @@ namespace SYDENOR
 				transform.AddChildNormalized(itemUI);
 				// Each new element waits 0.03s longer than the one before, so the list pops in one
 				// by one.
-				itemUI.DoPopAnim(0.08f).SetDelay(_itemsUI.Count * 0.03f);
+				itemUI.DoPopAnim(0.08f, 0f).SetDelay(_itemsUI.Count * 0.03f);
 				_itemsUI.Add(itemUI);
 			}
 

@@ -1,4 +1,3 @@
-using SYDENOR.VR;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

@@ -1,5 +1,4 @@
 using SYDENOR;
-using SYDENOR.DataTypes;
 using System;
 using TMPro;
 using UnityEngine;

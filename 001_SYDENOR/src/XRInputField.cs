@@ -1,5 +1,7 @@
 using TMPro;
 using UnityEngine;
+using SYDENOR;
+using SYDENOR.VTS.PL.SP;
 
 /// <summary>
 /// For XR, creates an overlay UI to get inputfield focus.

@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
-using SYDENOR.ExpressionParsing.TypedParsing;
 
 namespace SYDENOR.ExpressionParsing
 {

@@ -224,7 +224,7 @@ namespace SYDENOR.InAppFileBrowser
                             break;
                         case EFileBrowserType.SaveAs:
                             arguments = $"sa {initDir.Enquote()}";
-                            arguments += !string.IsNullOrEmpty(initialfileName) ? ($" {initialfileName.Enquote()}") : (" ");
+                            arguments += !string.IsNullOrEmpty(initialfileName) ? ($" {initialfileName.Enquote()}") : (" \"\"");
                             break;
                         case EFileBrowserType.SelectFolder:
                             arguments = $"d {initDir.Enquote()}";

@@ -33,6 +33,26 @@ namespace SYDENOR.MediaConversion
             Action<ConversionCompleteEventArgs> onCompleted = null,
             ProcessManagement.ProcessInfo processInfo = null, bool isWebVideo = false)
         {
+            // A failed conversion is logged and reported through onCompleted; it never throws to
+            // the caller.
+            var result = new ConversionCompleteEventArgs(false);
+
+            try
+            {
+                var inputFFMPEG = new MediaFile(input);
+                var outputFFMPEG = new MediaFile(output);
+                using (var engine = new Engine(_ffmpegPath))
+                {
+                    result.Interrupted = engine.Convert(inputFFMPEG, outputFFMPEG, commandOptions, isWebVideo, onProgress, processInfo);
+                }
+            }
+            catch (System.Exception ex)
+            {
+                SYDENOR.Utils.LogError(ex.Message + " on Convert");
+                result = new ConversionCompleteEventArgs(true);
+            }
+
+            onCompleted?.Invoke(result);
         }
 
         /// <summary>
@@ -121,6 +141,10 @@ namespace SYDENOR.MediaConversion
         // Other converters
         public void ConvertAsync(string inputFile, string outputFile, Action<ConversionCompleteEventArgs> onFinish = null, ProcessManagement.ProcessInfo processInfo = null)
         {
+            // Returns at once; onFinish runs on the worker thread once the conversion ends.
+            var thread = new System.Threading.Thread(() => Convert(inputFile, outputFile, null, onFinish, processInfo));
+            thread.IsBackground = true;
+            thread.Start();
         }
 
         public void CropTexture(string inputFile, string outputFile, CropRectangle crop)

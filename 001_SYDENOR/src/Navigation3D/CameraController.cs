@@ -96,12 +96,12 @@ namespace SYDENOR.Navigation3D
         {
             // Releasing the button resets the state, so each new press is validated once when
             // dragging begins.
-            if(!InputManager.Instance.ButtonPressed(InputActionDefinition.ControllerButton.MainSelect))
+            if(!InputManager.Instance.ButtonPressed(0))
             {
                 this._state = (-1);
             }
 
-            if(this._state == (-1) && InputManager.Instance.IsDragging(InputActionDefinition.ControllerButton.MainSelect))
+            if(this._state == (-1) && InputManager.Instance.IsDragging(0))
             {
                 // Validation order: custom function, then the last target's world rect, then the
                 // whole screen.
@@ -160,7 +160,7 @@ namespace SYDENOR.Navigation3D
             Vector2 eulerAnglesSum = this.transform.eulerAngles + v;
             // Pitch is mapped to -180..180 before clamping, so 350 becomes -10 rather than
             // clamping to 85, preventing the camera from flipping over the poles.
-            eulerAnglesSum.x = Mathf.Clamp(eulerAnglesSum.x.ModCentered(360), -85, 85);
+            eulerAnglesSum.x = Mathf.Clamp(Utils.ModCentered(eulerAnglesSum.x, 360), -85, 85);
             this.transform.eulerAngles = eulerAnglesSum;
         }
 

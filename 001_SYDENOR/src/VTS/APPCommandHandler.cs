@@ -136,7 +136,7 @@ namespace SYDENOR.VTS
 			if(TryGetCommand(out TCommand command))
 			{
 				// This removes every key the command lists, not only the key it is stored under.
-				string[] liste = command.GetHeritageCommandKeys();
+				List<string> liste = command.GetHeritageCommandKeys();
 				foreach(string key in liste)
 					_receivedCommand.Remove(key);
 			}

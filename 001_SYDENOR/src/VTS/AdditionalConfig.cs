@@ -1,5 +1,3 @@
-using SYDENOR.Networking;
-using SYDENOR.VTS.Service;
 using UnityEngine;
 namespace SYDENOR.VTS
 {

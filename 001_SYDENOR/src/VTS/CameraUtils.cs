@@ -7,7 +7,7 @@ namespace SYDENOR.VTS
     /// </summary>
     public static class CameraUtils
     {
-        public static Transform GetTransform(Camera camera)
+        public static Transform GetTransform(this Camera camera)
         {
             // A null camera falls back to Camera.main, which throws if there is none.
             return (camera ?? Camera.main).transform;

@@ -1,7 +1,6 @@
 namespace SYDENOR.VTS
 {
     using Catalog;
-    using Localizations;
     using UnityEngine;
 
     public class CharacterSlot : ScenerySlot

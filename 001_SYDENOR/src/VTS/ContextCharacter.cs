@@ -1,5 +1,4 @@
 using SYDENOR.VTS.Catalog;
-using SYDENOR.Voice;
 using System.Collections.Generic;
 
 namespace SYDENOR.VTS

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SYDENOR.VTS.Inventories;
 using SYDENOR.VTS.Graphs;
 
 namespace SYDENOR.VTS
@@ -116,7 +115,7 @@ namespace SYDENOR.VTS
 
         public bool IsMainPageLocation()
         {
-            return Location == EDataLocation.None || Location == EDataLocation.Project_ProjectScenery || Location == EDataLocation.Scenario_MainPage;
+            return Location == EDataLocation.Project_MainPage || Location == EDataLocation.Project_ProjectScenery || Location == EDataLocation.Scenario_MainPage;
         }
 
         public DataRef SetAdditionalData(object data)
@@ -186,7 +185,7 @@ namespace SYDENOR.VTS
                     }
                     else if (BlockID != null)
                     {
-                        var graph = scenario.Graph;
+                        Graph graph = scenario.Graph;
                         // Walks the block path from the top level; each group block changes the
                         // graph used for the next id.
                         foreach (var id in BlockID.list)

@@ -1,4 +1,3 @@
-using SYDENOR.VTS.Data;
 
 namespace SYDENOR.VTS
 {

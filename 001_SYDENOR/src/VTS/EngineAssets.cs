@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SYDENOR.VTS.Editor;
 using TMPro;
 using UnityEngine;
 

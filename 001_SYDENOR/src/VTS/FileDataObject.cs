@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using SYDENOR.VTS.Data;
 using UnityEngine;
 
 namespace SYDENOR.VTS

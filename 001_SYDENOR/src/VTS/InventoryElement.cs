@@ -16,7 +16,7 @@ namespace SYDENOR.VTS
             base.Create(isNew);
             // The ID is random, so two elements never share one just because they were created
             // from the same defaults.
-            ID = Data.GetRandomID("Id");
+            ID = Data.GetRandomID("Id", 8);
             MediaReference = Data.GetOrCreate("Reference", "");
             Text = TextModel.GetOrCreateTextModel(Data, "Text");
             VisibleAtStart = Data.GetOrCreate("IsVisible", true);
@@ -31,7 +31,7 @@ namespace SYDENOR.VTS
         {
             base.OnCopy();
             Text.OnCopy();
-            ID.Value = StringUtils.RandomString();
+            ID.Value = StringUtils.RandomString(8);
         }
 
         /// <summary>
@@ -42,8 +42,8 @@ namespace SYDENOR.VTS
         {
             refs.inventoryElementID = ID.Value;
 
-            refs.AddText("Recap_Title_Inventory", "Recap_Element_Name", Name, null);
-            refs.AddText("Recap_Title_Inventory", "Recap_Element_Value", Text, null); 
+            refs.AddText("Recap_Title_Inventory", "Recap_Element_Name", Name);
+            refs.AddText("Recap_Title_Inventory", "Recap_Element_Value", Text); 
 
             // Inventory media is recorded with a ratio of 1.
             refs.AddMediaRef(MediaReference, 1);

@@ -36,7 +36,7 @@ namespace SYDENOR.VTS
         public void GetRefs(RefsCollector refs)
         {
             // The group's name entry is added before its elements, so the recap lists it first.
-            refs.AddText("Recap_Title_Inventory", "Recap_Element_Group", Name, null);
+            refs.AddText("Recap_Title_Inventory", "Recap_Element_Group", Name);
             foreach(InventoryElement element in Elements)
             {
                 element.GetRefs(refs);

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using SYDENOR.VTS.Data;
 using UnityEngine;
 
 namespace SYDENOR.VTS

@@ -1,4 +1,3 @@
-using SYDENOR.VTS.Data;
 using UnityEngine;
 using UnityEngine.UI;
 

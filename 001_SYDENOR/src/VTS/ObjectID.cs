@@ -9,7 +9,7 @@ namespace SYDENOR.VTS
 
         protected override void Create(bool isNew)
         {
-            ID = Data.GetRandomID("ID");
+            ID = Data.GetRandomID("ID", 8);
         }
     }
 

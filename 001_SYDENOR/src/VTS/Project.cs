@@ -4,12 +4,10 @@ using System.IO;
 using System.Linq;
 using SYDENOR.VTS.Avatars;
 using SYDENOR.VTS.Catalog;
-using SYDENOR.VTS.Localization;
 using SYDENOR.VTS.Graphs;
 using SYDENOR.VTS.Medias;
 using SYDENOR.VTS.PL;
 using SYDENOR.VTS.Retrocompatibility;
-using SYDENOR.IO;
 using UnityEngine;
 
 namespace SYDENOR.VTS
@@ -735,6 +733,25 @@ namespace SYDENOR.VTS
         public bool IsPlayer(string characterID)
         {
             return characterID == PlayerCharacter.ID.Value;
+        }
+
+        /// <summary>
+        /// The pose a character placed on a scenery slot takes when the scene starts: the default
+        /// pose of its catalog avatar for that slot's posture, as VTSAvatar.Load chooses it. Null
+        /// when the character, its avatar or the slot is unknown.
+        /// </summary>
+        public CPose GetPosture(CharacterSlotLink slotLink, ISceneryConfig scenery)
+        {
+            Character character = GetCharacter(slotLink.CharacterID.Value);
+            if (character == null || !character.AvatarID.HasValue)
+                return null;
+
+            CAvatar avatar = CatalogManager.GetAvatar(character.AvatarID.Value);
+            int slotIndex = slotLink.Slot.Value;
+            if (avatar == null || slotIndex < 0 || slotIndex >= scenery.Config.CharacterSlots.Count)
+                return null;
+
+            return CatalogManager.GetDefaultPose(avatar.Gender, scenery.Config.CharacterSlots[slotIndex].Posture.Value, avatar.BaseModel);
         }
 
         /// <summary>

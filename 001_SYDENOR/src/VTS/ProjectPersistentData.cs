@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SYDENOR.VTS.Data;
 
 namespace SYDENOR.VTS
 {

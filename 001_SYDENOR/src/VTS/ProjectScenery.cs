@@ -133,7 +133,7 @@ namespace SYDENOR.VTS
 		{
 			Config.Type.Value = type;
 			// Flat is 30 degrees, every other type 60; this resets any custom value.
-			Config.FieldOfView.Value = type == ESceneryType.Flat ? 30 : 60;
+			Config.FieldOfView.Value = type == ESceneryType.Scenery2D ? 30 : 60;
 		}
 
 		public bool HasCustomMediaSlots()

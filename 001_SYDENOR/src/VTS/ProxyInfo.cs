@@ -31,20 +31,20 @@ namespace SYDENOR.VTS
 		protected override void Create(bool isNew)
 		{
 			EProxyMode mode = EProxyMode.None;
-			ProxyMode = Data.GetOrCreate<int>("ProxyMode", (int)mode);
-			UriProxy = Data.GetOrCreate<string>("UriProxy", string.Empty);
-			LoginProxy = Data.GetOrCreate<string>("LoginProxy", string.Empty);
-			PwdProxy = Data.GetOrCreate<string>("PwdProxy", string.Empty);
-			PortProxy = Data.GetOrCreate<int>("PortProxy", 0);
-			IdentificationMode = Data.GetOrCreate<int>("IdentificationMode", 0);
+			ProxyMode = Data.GetOrCreate("ProxyMode", (int)mode);
+			UriProxy = Data.GetOrCreate("UriProxy", string.Empty);
+			LoginProxy = Data.GetOrCreate("LoginProxy", string.Empty);
+			PwdProxy = Data.GetOrCreate("PwdProxy", string.Empty);
+			PortProxy = Data.GetOrCreate("PortProxy", 0);
+			IdentificationMode = Data.GetOrCreate("IdentificationMode", 0);
 
-			LoginLabel = Data.GetOrCreate<string>("LoginLabel", string.Empty);
-			PasswordLabel = Data.GetOrCreate<string>("PwdLabel", string.Empty);
-			ForceCredentialsAtStart = Data.GetOrCreate<bool>("ForceCredentialsAtStart", false);
-			ForceOnlyIfUnknown = Data.GetOrCreate<bool>("ForceOnlyIfUnknown", false);
+			LoginLabel = Data.GetOrCreate("LoginLabel", string.Empty);
+			PasswordLabel = Data.GetOrCreate("PwdLabel", string.Empty);
+			ForceCredentialsAtStart = Data.GetOrCreate("ForceCredentialsAtStart", false);
+			ForceOnlyIfUnknown = Data.GetOrCreate("ForceOnlyIfUnknown", false);
 
-			PacUri = Data.GetOrCreate<string>("PacUri", string.Empty);
-			PacVariable = Data.GetOrCreate<string>("PacVariable", string.Empty);
+			PacUri = Data.GetOrCreate("PacUri", string.Empty);
+			PacVariable = Data.GetOrCreate("PacVariable", string.Empty);
 
 			// The proxy is applied once from the loaded values before the change handlers are
 			// attached.

@@ -491,7 +491,7 @@ namespace SYDENOR.VTS
 		{
 			if (!searchVariables)
 				return;
-			var formattedText = new FormattedVariableText(textData.Value);
+			var formattedText = new FormattedVariableText(textData.Value, null, null);
 			if (!formattedText.ContainsVariables)
 				return;
 

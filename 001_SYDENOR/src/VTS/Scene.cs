@@ -382,7 +382,7 @@ namespace SYDENOR.VTS
 				// Searching poses
 				if (block is IPoseBlock poseBlock)
 				{
-					IReadOnlyList<string> block_poseIds = poseBlock.GetPosesId();
+					IEnumerable<string> block_poseIds = poseBlock.GetPosesId();
 					foreach (string poseId in block_poseIds)
 					{
 						CPose pose = CatalogManager.GetAssetByID<CPose>(poseId);

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using SYDENOR.VTS.Account;
-using SYDENOR.VTS.Data;
 
 namespace SYDENOR.VTS
 {

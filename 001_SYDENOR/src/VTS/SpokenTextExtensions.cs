@@ -1,4 +1,3 @@
-using SYDENOR.VTS.Match;
 using UnityEngine;
 
 namespace SYDENOR.VTS

@@ -27,7 +27,7 @@ namespace SYDENOR.VTS
 
         public static StringData GetReformulation(this TextModel model, bool createIfNotExists = false)
         {
-            return TextModelAction(app: false, createIfNotExists, (s, b) => model.GetReformulation(s, b, createIfNotSupported: true));
+            return TextModelAction(app: false, createIfNotExists, (s, b) => model.GetReformulation(s, b, createReformulation: true));
         }
 
         public static string GetSpeech(this TextModel model)

@@ -2,7 +2,6 @@ using SYDENOR.Localization;
 using System.IO;
 using System.Xml.Serialization;
 using UnityEngine;
-using SpeechProduction;
 using static SYDENOR.VTS.VTSStyles;
 
 namespace SYDENOR.VTS

@@ -69,7 +69,7 @@ namespace SYDENOR.VTS
             SceneManager.sceneLoaded += SceneManager_sceneLoaded;
         }
 
-        private void SceneManager_sceneLoaded(Scene arg0, LoadSceneMode arg1)
+        private void SceneManager_sceneLoaded(UnityEngine.SceneManagement.Scene arg0, LoadSceneMode arg1)
         {
             SetCanvasRenderMode();
         }
@@ -203,7 +203,7 @@ namespace SYDENOR.VTS
 
             // LoadingFinished tells callers the new scene is loaded but the screen is still
             // filled.
-            Status = transitionData._keepFilled ? ETransitionStatus.LoadingFinished : ETransitionStatus.Clear;
+            Status = transitionData._keepFilled ? ETransitionStatus.Filled : ETransitionStatus.Clear;
         }
 
         public void SetClear()

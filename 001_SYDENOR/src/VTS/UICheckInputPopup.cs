@@ -42,7 +42,7 @@ namespace SYDENOR.VTS
         /// </summary>
         protected override void ClosePopup(EDialogResult result)
         {
-            if (result == EDialogResult.Positive)
+            if (result == EDialogResult.OK)
             {
                 string failed = ValidateInputFunction?.Invoke(_inputField.text);
                 if (failed == null)

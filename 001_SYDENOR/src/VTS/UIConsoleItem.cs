@@ -1,4 +1,3 @@
-using SYDENOR.VTS.Localizations;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,3 @@
-using SYDENOR.VTS.Localizations;
 using System;
 using System.Collections.Generic;
 using System.Linq;

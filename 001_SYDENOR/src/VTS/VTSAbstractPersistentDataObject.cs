@@ -31,7 +31,7 @@ namespace SYDENOR.VTS
 
         protected static void ClearPreviousData(string dir)
         {
-            FileUtils.DeleteFilesFromFolder(Path.Combine(Application.persistentDataPath, dir), "*.data");
+            FileUtils.DeleteFilesFromFolder(Path.Combine(Application.persistentDataPath, dir), "*.data", SearchOption.TopDirectoryOnly);
         }
     }
 }

@@ -104,7 +104,7 @@ namespace SYDENOR.VTS
                 //Specific proxy settings for workspace
 
                 //Load as if User data/Proxyinfo (always try to get mode, but not credentials)
-                ProxyInfo.Init(workspaceProxyFilePath, isUserSettings: false, isEditable: false, loadInfo: true);
+                ProxyInfo.Init(workspaceProxyFilePath, crypted: false, autosave: false, readOnly: true);
 
                 // Workspace settings win, but user credentials are still copied in unless the
                 // workspace forces credentials unconditionally at start.
@@ -116,7 +116,7 @@ namespace SYDENOR.VTS
                     ProxyInfo proxyInfoForLogin = new ProxyInfo();
                     // Read-only second instance, used only as a source for login and password; its
                     // mode and other values are discarded.
-                    proxyInfoForLogin.Init(userProxyFilePath, isUserSettings: true, isEditable: false, loadInfo: true);
+                    proxyInfoForLogin.Init(userProxyFilePath, crypted: true, autosave: false, readOnly: true);
                     //Copy Login and Pwd only
                     ProxyInfo.LoginProxy.Value = proxyInfoForLogin.LoginProxy.Value;
                     ProxyInfo.PwdProxy.Value = proxyInfoForLogin.PwdProxy.Value;
@@ -125,7 +125,7 @@ namespace SYDENOR.VTS
             else
             {
                 //Load User Options Proxy (no check)
-                ProxyInfo.Init(userProxyFilePath, isUserSettings: true, isEditable: true, loadInfo: false);
+                ProxyInfo.Init(userProxyFilePath, crypted: true, autosave: true, readOnly: false);
             }
 
             // The PAC value must be resolved before the first web request, so startup waits for it
@@ -185,18 +185,18 @@ namespace SYDENOR.VTS
                 sysInfos.Add("OsPlatform", Utils.GetPlatformWebKey());
                 sysInfos.Add("OsVersion", Environment.OSVersion.VersionString);
                 sysInfos.Add("OsBits", Environment.Is64BitOperatingSystem ? 64 : 32);
-                sysInfos.Add("SystemInfo.deviceType", SystemInfo.deviceType);
-                sysInfos.Add("SystemInfo.deviceModel", SystemInfo.deviceModel);
-                sysInfos.Add("SystemInfo.processorCount", SystemInfo.processorCount);
-                sysInfos.Add("SystemInfo.processorType", SystemInfo.processorType);
-                sysInfos.Add("SystemInfo.processorFrequency", SystemInfo.processorFrequency);
-                sysInfos.Add("SystemInfo.operatingSystem", SystemInfo.operatingSystem);
-                sysInfos.Add("SystemInfo.systemMemorySize", SystemInfo.systemMemorySize);
-                sysInfos.Add("SystemInfo.graphicsMemorySize", SystemInfo.graphicsMemorySize);
-                sysInfos.Add("SystemInfo.graphicsDeviceType", SystemInfo.graphicsDeviceType);
-                sysInfos.Add("SystemInfo.graphicsDeviceName", SystemInfo.graphicsDeviceName);
-                sysInfos.Add("SystemInfo.graphicsDeviceVendor", SystemInfo.graphicsDeviceVendor);
-                sysInfos.Add("SystemInfo.graphicsDeviceVersion", SystemInfo.graphicsDeviceVersion);
+                sysInfos.Add("SystemInfo.deviceType", UnityEngine.SystemInfo.deviceType);
+                sysInfos.Add("SystemInfo.deviceModel", UnityEngine.SystemInfo.deviceModel);
+                sysInfos.Add("SystemInfo.processorCount", UnityEngine.SystemInfo.processorCount);
+                sysInfos.Add("SystemInfo.processorType", UnityEngine.SystemInfo.processorType);
+                sysInfos.Add("SystemInfo.processorFrequency", UnityEngine.SystemInfo.processorFrequency);
+                sysInfos.Add("SystemInfo.operatingSystem", UnityEngine.SystemInfo.operatingSystem);
+                sysInfos.Add("SystemInfo.systemMemorySize", UnityEngine.SystemInfo.systemMemorySize);
+                sysInfos.Add("SystemInfo.graphicsMemorySize", UnityEngine.SystemInfo.graphicsMemorySize);
+                sysInfos.Add("SystemInfo.graphicsDeviceType", UnityEngine.SystemInfo.graphicsDeviceType);
+                sysInfos.Add("SystemInfo.graphicsDeviceName", UnityEngine.SystemInfo.graphicsDeviceName);
+                sysInfos.Add("SystemInfo.graphicsDeviceVendor", UnityEngine.SystemInfo.graphicsDeviceVendor);
+                sysInfos.Add("SystemInfo.graphicsDeviceVersion", UnityEngine.SystemInfo.graphicsDeviceVersion);
                 sysInfos.Add("Resolution", Screen.width + ":" + Screen.height);
                 // Workspace path and proxy mode are left out on VR and non-standalone builds.
                 if (AppInfos.Standalone && !AppInfos.OpenXR)

@@ -1,4 +1,3 @@
-using SYDENOR.App;
 using SYDENOR.Localization;
 using SYDENOR.ProcessManagement;
 using SYDENOR.UndoRedo;
@@ -10,6 +9,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Text;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 using UnityEngine.EventSystems;
 using UnityEngine.Networking;
 

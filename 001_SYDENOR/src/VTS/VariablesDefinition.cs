@@ -8,13 +8,6 @@ namespace SYDENOR.VTS
     // - a number tallying a block reached for the first time,
     // - etc.
 
-    public enum EVarUpdateFrequency
-    {
-        Never,
-        OnBlockReached,
-        OnInterruptionBlockReached
-    }
-
     /// <summary>
     /// Built-in variables always carry the "_" prefix, which marks them as reserved names.
     /// </summary>

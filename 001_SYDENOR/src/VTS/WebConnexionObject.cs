@@ -1,4 +1,3 @@
-using SYDENOR.Loading;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -11,7 +11,7 @@ namespace SYDENOR.ZIP
         public static void ExtractZipFile(string filePath, string outFolder, string password = null, SYDENOR.ProcessManagement.ProcessInfo processInfo = null, float factorProgress = 1.0f, float startProgress = 0.0f)
         {
             // Code page 0 makes SharpZipLib use the system default encoding for entry names.
-            ZipConstants.DefaultCodePage = 0;
+            ZipStrings.CodePage = 0;
 
             ZipFile zf = null;
             try
@@ -106,7 +106,7 @@ namespace SYDENOR.ZIP
         /// </summary>
         public static string ExtractZipTempFile(string filePath, string tempFile, string password = null, SYDENOR.ProcessManagement.ProcessInfo processInfo = null)
         {
-            ZipConstants.DefaultCodePage = 0;
+            ZipStrings.CodePage = 0;
 
             ZipFile zf = null;
             try
@@ -151,7 +151,7 @@ namespace SYDENOR.ZIP
 
         public static void ZIPFolder(string outPathname, string password, string folderName, SYDENOR.ProcessManagement.ProcessInfo processInfo = null, float progressionScale = 1f, float startProgress = 0.0f)
         {
-            ZipConstants.DefaultCodePage = 0;
+            ZipStrings.CodePage = 0;
 
             outPathname = Path.GetFullPath(outPathname);
 
@@ -235,7 +235,7 @@ namespace SYDENOR.ZIP
         /// </summary>
         public static void ZIPFile(string outputFile, string password, string fileName)
         {
-            ZipConstants.DefaultCodePage = 0;
+            ZipStrings.CodePage = 0;
             ZipOutputStream oZipStream = new ZipOutputStream(File.Create(outputFile)); // create zip stream
             oZipStream.SetLevel(3);
             oZipStream.Password = password;

@@ -123,7 +123,7 @@ namespace SYDENOR.VTS.Avatars
         private string GetEmotionName()
         {
             var name = _mood.ToString();
-            if (_mood != EMood.None && _mood != EMood.Neutral)
+            if (_mood != EMood.NULL && _mood != EMood.Neutral)
             {
                 // Mood names carry the level. For example, Happy at level 2 looks up "Happy#2",
                 // while None and Neutral get no suffix.

@@ -36,7 +36,7 @@ namespace SYDENOR.VTS.Avatars
             if (_loadedLipsyncs.ContainsKey(localPath))
                 textContainer.text = _loadedLipsyncs[localPath];
             else
-                yield return StartCoroutine(AssetManager.Instance.LoadText(lipsyncPath, textContainer));
+                yield return StartCoroutine(AssetManager.Instance.LoadText(lipsyncPath, textContainer, false));
         }
 
         static string GetLocalPath(string path)

@@ -12,7 +12,7 @@ namespace SYDENOR.VTS.Avatars
     /// drives mood, gaze, voice and lip sync. Call Load, wait for it, then Init; InitLookAt after
     /// every avatar has its slot index.
     /// </summary>
-    public class VTSAvatar : MonoBehaviour
+    public partial class VTSAvatar : MonoBehaviour
     {
         public CAvatar AvatarRef
         {

@@ -40,7 +40,7 @@ namespace SYDENOR.VTS.Catalog
             var isNew = data == null;
             Data = isNew ? new DictionaryData() : (DictionaryData)data;
             // The ID is read from the data or generated when absent, so loaded items keep theirs.
-            ID = Data.GetRandomID("ID");
+            ID = Data.GetRandomID("ID", 8);
             ItemVersion = Data.GetOrCreate("ItemVersion", "1.0");
             MinVTSCompatibility = Data.GetOrCreate("MinVTSVersion", "3.0.0");
             Name = TextModel.GetOrCreateTextModel(Data, "Name", false);

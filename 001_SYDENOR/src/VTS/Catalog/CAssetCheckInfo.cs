@@ -23,10 +23,10 @@ namespace SYDENOR.VTS.Catalog
 		/// </summary>
 		protected override void Create(bool isNew)
 		{
-			this.ObjectId = this.Data.GetOrCreate<string>("ObjectId", string.Empty);
-			this.Version = this.Data.GetOrCreate<string>("Version", string.Empty);
-			this.ReleaseKey = this.Data.GetOrCreate<string>("ReleaseKey", string.Empty);
-			this.AssetSize = this.Data.GetOrCreate<float>("AssetSize", 0f);
+			this.ObjectId = this.Data.GetOrCreate("ObjectId", string.Empty);
+			this.Version = this.Data.GetOrCreate("Version", string.Empty);
+			this.ReleaseKey = this.Data.GetOrCreate("ReleaseKey", string.Empty);
+			this.AssetSize = this.Data.GetOrCreate("AssetSize", 0f);
 		}
 	}
 }

@@ -20,7 +20,8 @@ namespace SYDENOR.VTS.Catalog
 			StackGraph,
 			StackImage,
 			StackSound,
-			StackConception
+			StackConception,
+			AssetBundle
 		}
 
 		/// <summary>

@@ -69,19 +69,19 @@ namespace SYDENOR.VTS.Catalog
 
 		protected override void Create(bool isNew)
 		{
-			this.ObjectId = this.Data.GetOrCreate<string>("Id", string.Empty);
-			this.Name = this.Data.GetOrCreate<string>("Name", string.Empty);
-			this.Type = this.Data.GetOrCreate<int>("Type", 0);
-			this.Category = this.Data.GetOrCreate<string>("Category_key", "");
-			this.Price = this.Data.GetOrCreate<int>("Price", 0);
-			this.IsNew = this.Data.GetOrCreate<bool>("IsNew", false);
-			this.Priority = this.Data.GetOrCreate<int>("Priority", 0);
-			this.MediaCount = this.Data.GetOrCreate<int>("media_count", 0);
-			this.AvatarCount = this.Data.GetOrCreate<int>("avatars_count", 0);
-			this.PromoValue = this.Data.GetOrCreate<int>("PromoValue", 0);
-			this._promoEnd = this.Data.GetOrCreate<string>("PromoEnd", "0");
-			this.Private = this.Data.GetOrCreate<bool>("Private", false);
-			this.IsCartoon = this.Data.GetOrCreate<bool>("IsCartoon", false);
+			this.ObjectId = this.Data.GetOrCreate("Id", string.Empty);
+			this.Name = this.Data.GetOrCreate("Name", string.Empty);
+			this.Type = this.Data.GetOrCreate("Type", 0);
+			this.Category = this.Data.GetOrCreate("Category_key", "");
+			this.Price = this.Data.GetOrCreate("Price", 0);
+			this.IsNew = this.Data.GetOrCreate("IsNew", false);
+			this.Priority = this.Data.GetOrCreate("Priority", 0);
+			this.MediaCount = this.Data.GetOrCreate("media_count", 0);
+			this.AvatarCount = this.Data.GetOrCreate("avatars_count", 0);
+			this.PromoValue = this.Data.GetOrCreate("PromoValue", 0);
+			this._promoEnd = this.Data.GetOrCreate("PromoEnd", "0");
+			this.Private = this.Data.GetOrCreate("Private", false);
+			this.IsCartoon = this.Data.GetOrCreate("IsCartoon", false);
 			this.Tags = new HashSet<int>();
 			// Filter ids in the list become tag ids; a duplicate id is stored only once.
 			foreach (IntData intData in this.Data.GetOrCreateList("Filters"))
@@ -89,16 +89,16 @@ namespace SYDENOR.VTS.Catalog
 				this.Tags.Add(intData.Value);
 			}
 			// MinVTSVersion stays null if the field is absent or is not in the fixed-width form.
-			StringData stringData = this.Data.GetOrCreate<string>("version", string.Empty);
+			StringData stringData = this.Data.GetOrCreate("version", string.Empty);
 			if (stringData != null && stringData.HasValue)
 			{
 				this.MinVTSVersion = this.GetDisplayableVersion(stringData.Value);
 			}
-			this.MinVariant = this.Data.GetOrCreate<string>("MinVariant", string.Empty);
-			this.VRCompatible = this.Data.GetOrCreate<bool>("VRCompatible", false);
-			this.Subtitle = this.Data.GetOrCreate<string>("Subtitle", string.Empty);
-			this.Description = this.Data.GetOrCreate<string>("Description", string.Empty);
-			this.Filename = this.Data.GetOrCreate<string>("Filename", string.Empty);
+			this.MinVariant = this.Data.GetOrCreate("MinVariant", string.Empty);
+			this.VRCompatible = this.Data.GetOrCreate("VRCompatible", false);
+			this.Subtitle = this.Data.GetOrCreate("Subtitle", string.Empty);
+			this.Description = this.Data.GetOrCreate("Description", string.Empty);
+			this.Filename = this.Data.GetOrCreate("Filename", string.Empty);
 			this.Previews = this.Data.GetOrCreateList("Previews").ToStringList();
 			this.Audios = this.Data.GetOrCreateList("Audios").ToStringList();
 			this.Metas = this.Data.GetOrCreateDictionary("Metas");

@@ -116,7 +116,7 @@ namespace SYDENOR.VTS.Catalog
 		public override void OnLoaded()
 		{
 			// Load all animations and match with imported data
-			AnimationClip[] clips = bundle.LoadAllAssets<AnimationClip>();
+			AnimationClip[] clips = ((AssetBundle)bundle).LoadAllAssets<AnimationClip>();
 			for (int i = 0; i < clips.Length; ++i)
 			{
 				AnimationClip clip = clips[i];

@@ -687,7 +687,7 @@ namespace SYDENOR.VTS.Catalog
             var poseList = GetAssets<CPose>();
             foreach (var pose in poseList)
             {
-                if (pose.Gender.Value == gender || pose.Gender.Value == EGender.Unisex)
+                if (pose.Gender.Value == gender || pose.Gender.Value == EGender.Generic)
                 {
                     if (pose.Posture.Value == posture && (pose.AvailableBaseModel.Value & baseModel) == baseModel)
                     {
@@ -708,7 +708,7 @@ namespace SYDENOR.VTS.Catalog
             return GetAssets<CPose>((pose) =>
             {
                 if (!pose.IsSpecific.Value)
-                    if (pose.Gender.Value == gender || pose.Gender.Value == EGender.Unisex)
+                    if (pose.Gender.Value == gender || pose.Gender.Value == EGender.Generic)
                     {
                         if (pose.Posture.Value == posture && (pose.AvailableBaseModel.Value & baseModel) == baseModel)
                         {

@@ -44,12 +44,12 @@ namespace SYDENOR.VTS.Download
 
             // An element that already has a result is not downloaded again and goes straight to
             // Finalize.
-            if (ResultState == EResultState.None)
+            if (ResultState == EResultState.IsPending)
             {
                 State = EState.Downloading;
             
                 VTSWebRequest webRequest = VTSWebRequest.GetWebRequest(
-                    Url, GetData, targetPath: _targetPath, expectedSize: DownloadSize);
+                    Url, GetData, targetPath: _targetPath, sizeDownload: DownloadSize);
             
                 if (UseSFToken)
                 {

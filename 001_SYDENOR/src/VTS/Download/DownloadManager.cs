@@ -1,9 +1,7 @@
-using SYDENOR.VTS.Scenery;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using System.Security.Cryptography;
-using SYDENOR.CO;
 
 namespace SYDENOR.VTS.Download
 {

@@ -1,4 +1,3 @@
-using SYDENOR.Utils.GUI;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -6,8 +6,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using SYDENOR.VTS.Graphs;
 using SYDENOR.VTS.Medias;
-using SYDENOR.VTS.Refs;
-using SYDENOR.VTS.Scenarios;
 
 namespace SYDENOR.VTS.Graphs
 {

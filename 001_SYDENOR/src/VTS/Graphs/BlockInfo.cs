@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using SYDENOR.VTS.Exp;
 using SYDENOR.VTS.PL.SP.GraphPlayer;
-using SYDENOR.VTS.Scenarios;
 
 namespace SYDENOR.VTS.Graphs
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using ConvertedVars;
 
 namespace SYDENOR.VTS.Graphs
 {

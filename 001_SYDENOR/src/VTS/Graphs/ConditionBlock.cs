@@ -1,6 +1,5 @@
 using SYDENOR.VTS.PL.SP.GraphPlayer;
 using UnityEngine;
-using PL.Localization;
 
 namespace SYDENOR.VTS.Graphs
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 
 using SYDENOR.VTS.Avatars;
-using ConvertedVars;
 
 namespace SYDENOR.VTS.Graphs
 {
@@ -133,7 +132,7 @@ namespace SYDENOR.VTS.Graphs
 
             refs.AddText(QaBlock.RECAP_TITLE, "Recap_Element_Question", Question, questionSpeakerID);
             // The answer text is listed only in single message mode.
-            if (ReplyType.Value == (int)EQaReplyType.SingleMessage)
+            if (ReplyType.Value == (int)EQaReplyType.MultiQuestion)
             {
                 refs.AddText(QaBlock.RECAP_TITLE, "Recap_Element_Answer", Answer, TargetID);
             }

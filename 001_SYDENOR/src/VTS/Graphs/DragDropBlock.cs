@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SYDENOR.VTS.Refs;
 
 namespace SYDENOR.VTS.Graphs
 {
@@ -63,7 +62,7 @@ namespace SYDENOR.VTS.Graphs
 
             BackgroundMedia = BackgroundMediaInfo.GetOrCreate(Data, "bm", "m", "ebb");
 
-            DisplayData = parameters.GetOrCreate("dd", (int)EDragDropDisplay.LinkAndReorder);
+            DisplayData = parameters.GetOrCreate("dd", (int)EDragDropDisplay.Mode3);
             DisplayMode = parameters.GetOrCreate("dm", true);
             DisplayShape = parameters.GetOrCreate("s", true);
             ReorderMode = parameters.GetOrCreate("rm", false);

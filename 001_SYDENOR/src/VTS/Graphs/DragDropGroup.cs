@@ -1,4 +1,3 @@
-using SYDENOR.VTS.Refs;
 
 namespace SYDENOR.VTS.Graphs
 {

@@ -252,10 +252,10 @@ namespace SYDENOR.VTS.Graphs
             refs.additionalData = new ZoneOptionInfo(ZoneID.Value, EInteractiveZoneOptionsCategory.Text);
 
             if (!Style.TextDisplayed.IsEmptyForAllLanguages())
-                refs.AddText("Recap_Title_InteractiveZone", "Recap_Element_Value", Style.TextDisplayed, null);
+                refs.AddText("Recap_Title_InteractiveZone", "Recap_Element_Value", Style.TextDisplayed);
 
             if (!Style.Tooltip.IsEmptyForAllLanguages())
-                refs.AddText("Recap_Title_InteractiveZone", "Recap_Element_Tooltip", Style.Tooltip, null);
+                refs.AddText("Recap_Title_InteractiveZone", "Recap_Element_Tooltip", Style.Tooltip);
 
             refs.additionalData = new ZoneOptionInfo(ZoneID.Value, EInteractiveZoneOptionsCategory.Style);
 

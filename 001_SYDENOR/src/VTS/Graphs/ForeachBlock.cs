@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using SYDENOR.Code;
 using SYDENOR.VTS.PL.SP.GraphPlayer;
 using UnityEngine;
-using PL.Localization;
 
 namespace SYDENOR.VTS.Graphs
 {

@@ -1,7 +1,4 @@
 using System.Collections.Generic;
-using Localization;
-using PL.Localization;
-using PL.Util;
 using SYDENOR.VTS.PL.SP.GraphPlayer;
 
 namespace SYDENOR.VTS.Graphs
@@ -30,8 +27,8 @@ namespace SYDENOR.VTS.Graphs
             Title = TextModel.GetOrCreateTextModel(parameters, "t", "Title");
             AllowExit = parameters.GetOrCreate("a", "AllowExit", false);
             ExitButtonText = TextModel.GetOrCreateTextModel(parameters, "e", "ExitButtonText");
-            UseDefaultValues = parameters.GetOrCreate("d", defaultValue: false);
-            Pagination = parameters.GetOrCreate("p", defaultValue: false);
+            UseDefaultValues = parameters.GetOrCreate("d", value: false);
+            Pagination = parameters.GetOrCreate("p", value: false);
                 BindUtils.Bind(parameters.GetOrCreateList("v", "Values"), Values);
             // A form always keeps at least one field.
             if (Values.Count == 0)

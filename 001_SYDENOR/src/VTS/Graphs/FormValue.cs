@@ -1,6 +1,3 @@
-using VVV.Utils;
-using PL.Localization;
-using PL.Util;
 
 namespace SYDENOR.VTS.Graphs
 {

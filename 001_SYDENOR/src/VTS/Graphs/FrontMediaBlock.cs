@@ -24,7 +24,7 @@ namespace SYDENOR.VTS.Graphs
         protected override void Init(DictionaryData parameters)
         {
             MediaReference = parameters.GetOrCreate("m", "Media", string.Empty);
-            AlignmentData = parameters.GetOrCreate("a", "Alignment", (int)EScreenAlignment.Center);
+            AlignmentData = parameters.GetOrCreate("a", "Alignment", (int)EScreenAlignment.MiddleCenter);
             // Size defaults to 0.5 and the offsets to 0, which means centred at half size when
             // Alignment is Center.
             Size = parameters.GetOrCreate("s", "Size", 0.5f);

@@ -1,5 +1,4 @@
 using System;
-using SYDENOR.VTS.Refs;
 using TMPro;
 using UnityEngine;
 

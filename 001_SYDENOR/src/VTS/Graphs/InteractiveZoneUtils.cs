@@ -37,7 +37,7 @@ namespace SYDENOR.VTS.Graphs
                 {
                     // Every reference points at the current scenario, even when the scene passed
                     // in is another one.
-                    ret.Add(new DataRef(VTSEngine.Instance.Scenario, block));
+                    ret.Add(new DataRef(VTSEngine.Instance.Scenario, block, null));
                 }
             }
 

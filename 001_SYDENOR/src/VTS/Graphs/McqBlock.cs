@@ -99,16 +99,16 @@ public class McqBlock : StatsBlock, IScoreBlock, IScoredChoicesBlock, IVoiceOver
     protected override void OnGetRefs(RefsCollector refs)
     {
         base.OnGetRefs(refs);
-        refs.AddText(RECAP_TITLE, "Recap_Element_Title", Title, null);
+        refs.AddText(RECAP_TITLE, "Recap_Element_Title", Title);
         refs.AddText(RECAP_TITLE, "Recap_Element_Question", Question, SpeakerID);
 
         foreach (McqAnswer item in Answers)
         {
-            refs.AddText(RECAP_TITLE, "Recap_Element_Answer", item.Text, null);
+            refs.AddText(RECAP_TITLE, "Recap_Element_Answer", item.Text);
         }
 
-        refs.AddText(RECAP_TITLE, "Recap_Element_GoodComment", GoodComment, null);
-        refs.AddText(RECAP_TITLE, "Recap_Element_BadComment", BadComment, null);
+        refs.AddText(RECAP_TITLE, "Recap_Element_GoodComment", GoodComment);
+        refs.AddText(RECAP_TITLE, "Recap_Element_BadComment", BadComment);
     }
 
     /// <summary>

@@ -96,7 +96,7 @@ public class MenuBlock : StatsBlock
         {
             refs.AddSuggestion(ESuggestionType.Error, null, "VR_IncompatibleMenuTemplate");
         }
-        refs.AddText(string.Empty, "Recap_Element_Title", Title, null);
+        refs.AddText(string.Empty, "Recap_Element_Title", Title);
         refs.AddMediaRef(BackgroundMedia.MediaReference, null);
 
         foreach (MenuChoice choice in Choices)

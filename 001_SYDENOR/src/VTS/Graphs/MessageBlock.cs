@@ -50,9 +50,9 @@ public class MessageBlock : TransitionBlock, IVoiceOverBlock
     protected override void OnGetRefs(RefsCollector refs)
     {
         base.OnGetRefs(refs);
-        refs.AddText(RECAP_TITLE, "Recap_Element_Title", Title, null);
+        refs.AddText(RECAP_TITLE, "Recap_Element_Title", Title);
         refs.AddText(RECAP_TITLE, "Recap_Element_Value", Content, SpeakerID);
-        refs.AddText(RECAP_TITLE, "Recap_Element_Continue", ValidateButtonText, null);
+        refs.AddText(RECAP_TITLE, "Recap_Element_Continue", ValidateButtonText);
         // The image ref passes 0.13, while the sound ref passes no such value.
         refs.AddMediaRef(Image, 0.13f, null);
         refs.AddMediaRef(Sound, null);

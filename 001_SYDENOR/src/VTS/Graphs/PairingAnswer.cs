@@ -61,7 +61,7 @@ public class PairingAnswer : DataObject
 
         public void OnGetRefs(RefsCollector refs)
         {
-            refs.AddText(PairingAnswer.RECAP_CONTENT, string.Empty, Text, null);
+            refs.AddText(PairingAnswer.RECAP_CONTENT, string.Empty, Text);
             refs.AddMediaRef(Media, 0.14f, null);
 
             // An item with neither media nor text raises a warning attached to its media field.

@@ -74,7 +74,7 @@ namespace SYDENOR.VTS.Graphs
                 return false;
 
             // Gender Test
-            if (pose.Gender.Value != target.Gender && pose.Gender.Value != EGender.Unisex)
+            if (pose.Gender.Value != target.Gender && pose.Gender.Value != EGender.Generic)
                 return false;
 
             return true;

@@ -1,4 +1,3 @@
-using PL.Localization;
 using SYDENOR.ExpressionParsing;
 using SYDENOR.VTS.PL.SP.GraphPlayer;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using PL.Localization;
 using SYDENOR.VTS.PL.SP.GraphPlayer;
 using UnityEngine;
 
@@ -48,8 +47,8 @@ namespace SYDENOR.VTS.Graphs
             OverrideStatus = Data.GetOrCreateWithInitValue("ovs", false, hasPreviousPercentProgress);
             // Defaults come from the player-side Status enum, so saved integers must keep matching
             // that enum's order.
-            Completed = Data.GetOrCreate("sc", "Completed", (int)SYDENOR.VTS.PL.SP.GraphPlayer.ScormProgressBlock.Status.Incomplete);
-            Success = Data.GetOrCreate("ss", "Success", (int)SYDENOR.VTS.PL.SP.GraphPlayer.ScormProgressBlock.Status.Unknown);
+            Completed = Data.GetOrCreate("sc", "Completed", (int)SYDENOR.VTS.PL.SP.Scorm.ECompletionStatus.incomplete);
+            Success = Data.GetOrCreate("ss", "Success", (int)SYDENOR.VTS.PL.SP.Scorm.ESuccessStatus.unknown);
 
             OverrideScore = Data.GetOrCreate("suos", false);
             IgnoreScoreIfLower = Data.GetOrCreate("isl", false);

@@ -1,6 +1,3 @@
-using PL.Util;
-using SYDENOR.Code;
-using SYDENOR.Loggers;
 using SYDENOR.VTS.PL.SP;
 using SYDENOR.VTS.PL.SP.GraphPlayer;
 using UnityEngine;

@@ -68,7 +68,7 @@ namespace SYDENOR.VTS.Graphs
                     // variable, so no variable reference is recorded.
                     if (varSetter.ExecMode.Value == false)
                     {
-                        refs.AddVariableRef(varSetter.VariableName.Value, varSetter.VariableName, 0, displayName, showInList:true);
+                        refs.AddVariableRef(varSetter.VariableName.Value, varSetter.VariableName, 0, displayName, assigned:true);
                     }
                     refs.SearchVariableRefsInExpression(varSetter.Expression, displayName, variantNumber);
                 }

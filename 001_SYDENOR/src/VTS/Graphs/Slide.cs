@@ -1,4 +1,3 @@
-using Localization;
 using UnityEngine;
 
 namespace SYDENOR.VTS.Graphs

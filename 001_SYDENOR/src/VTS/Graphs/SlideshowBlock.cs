@@ -1,8 +1,5 @@
-using Localization;
-using PL.Localization;
 using SYDENOR.VTS.PL.SP;
 using SYDENOR.VTS.PL.SP.GraphPlayer;
-using SoundSystem;
 
 namespace SYDENOR.VTS.Graphs
 {

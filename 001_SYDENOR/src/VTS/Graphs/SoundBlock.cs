@@ -1,6 +1,5 @@
 using SYDENOR.VTS.PL.SP.GraphPlayer;
 using UnityEngine;
-using PL.Localization;
 
 namespace SYDENOR.VTS.Graphs
 {
@@ -35,7 +34,7 @@ namespace SYDENOR.VTS.Graphs
             WaitEnd = parameters.GetOrCreate("w", "WaitEnd", true);
             Ambient = parameters.GetOrCreate("a", "Ambient", false);
             // Fade has only a short key and is off for data saved without it.
-            Fade = parameters.GetOrCreate("f", defaultValue: false);
+            Fade = parameters.GetOrCreate("f", value: false);
             Sound = parameters.GetOrCreate("s", "Sound", string.Empty);
             Volume = parameters.GetOrCreate("v", "Volume", 0.8f);
             // These two are read from Data rather than parameters, unlike the fields above.

@@ -1,6 +1,3 @@
-using Localization;
-using PL.Localization;
-using PL.Util;
 using SYDENOR.VTS.PL.SP.GraphPlayer;
 
 namespace SYDENOR.VTS.Graphs

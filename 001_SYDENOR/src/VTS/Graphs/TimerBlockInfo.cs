@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using SYDENOR.ExpressionParsing;
-using SYDENOR.Loggers;
 using SYDENOR.VTS.PL.SP;
 using SYDENOR.VTS.PL.SP.GraphPlayer;
 

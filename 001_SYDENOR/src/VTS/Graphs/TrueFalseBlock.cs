@@ -1,6 +1,3 @@
-using Localization;
-using PL.Localization;
-using PL.Util;
 using SYDENOR.VTS.PL.SP.GraphPlayer;
 
 namespace SYDENOR.VTS.Graphs
@@ -42,7 +39,7 @@ namespace SYDENOR.VTS.Graphs
             FalseComment = TextModel.GetOrCreateTextModel(parameters, "fc");
             // ShowAnswers defaults to true here, unlike TextFieldBlock's false.
             ShowAnswers = parameters.GetOrCreate("a", true);
-            SingleOutput = parameters.GetOrCreate("o", defaultValue: false);
+            SingleOutput = parameters.GetOrCreate("o", value: false);
             // Default true keeps older blocks with no stored value on zoom; only new blocks are
             // switched off below.
             AllowZoom = parameters.GetOrCreate("z", true);

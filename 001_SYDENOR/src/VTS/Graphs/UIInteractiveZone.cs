@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Button = SYDENOR.VTS.Graphs.ButtonBehaviors.Button;
 using Image = UnityEngine.UI.Image;
 using SYDENOR.VTS.Medias;
 using SYDENOR.VTS.SceneMedia;

@@ -1,6 +1,4 @@
 using System;
-using PL.Localization;
-using SYDENOR.Loggers;
 using SYDENOR.VTS.PL.SP.GraphPlayer;
 
 namespace SYDENOR.VTS.Graphs

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Networking;
-using SYDENOR.VTS.PLM.PageLogin;
 
 namespace SYDENOR.VTS.Login
 {

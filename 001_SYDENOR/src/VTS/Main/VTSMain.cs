@@ -1,6 +1,5 @@
 using System.Collections;
 using SYDENOR.MainThreadDispatch;
-using SYDENOR.ToClean;
 using SYDENOR.VTS.Download;
 using SYDENOR.VTS.ED;
 using SYDENOR.VTS.PL;

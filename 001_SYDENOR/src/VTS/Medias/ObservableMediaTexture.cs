@@ -1,4 +1,3 @@
-using SYDENOR.VTS.Libraries;
 
 namespace SYDENOR.VTS.Medias
 {

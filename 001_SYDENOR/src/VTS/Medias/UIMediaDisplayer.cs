@@ -75,7 +75,7 @@ namespace SYDENOR.VTS.Medias
         /// Starts loading a media and returns the coroutine, or null when media is null;
         /// executeOnLoad runs once loading ends, or at once for a null media.
         /// </summary>
-        public Coroutine Load(MediaElement media, Action executeOnLoad, bool sound, bool loop, bool aspectFit, bool loadTextureIfNull = true, float volume = 0.8f)
+        public Coroutine Load(MediaElement media, Action executeOnLoad = null, bool sound = true, bool loop = false, bool aspectFit = true, bool loadTextureIfNull = true, float volume = 0.8f)
         {
             CurrentMedia = media;
 
@@ -301,7 +301,7 @@ namespace SYDENOR.VTS.Medias
                         Project project = VTSEngine.Instance.Project;
                         if (project != null)
                         {
-                            volume = project.GetSoundVolume(mediaElement, volume);
+                            volume = project.GetSoundVolume(mediaElement, volume, loop);
                         }
                         else
                         {

@@ -1,4 +1,3 @@
-using SYDENOR.VTS.Libraries;
 using ValneNix;
 using System;
 using System.Collections;

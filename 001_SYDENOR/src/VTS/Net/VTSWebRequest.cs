@@ -4,7 +4,6 @@ using UnityEngine;
 using System;
 using System.Linq;
 using System.Net.NetworkInformation;
-using UI;
 using UnityEngine.Networking;
 using System.IO;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using TMPro;
-using SYDENOR.DataObjects;
 
 namespace SYDENOR.VTS.PL
 {

@@ -46,7 +46,7 @@ namespace SYDENOR.VTS.PL
                 sessionName = ("<" + sessionName + ">").ToItalic();
             }
 
-            CreateExperienceBadges().Init(project.Badges, sessionName, project.Name.Value, ActiveBadges, project.ContextID.Value);
+            CreateExperienceBadges().Init(project.Badges, sessionName, project.Name.Value, ActiveBadges, project.ContextID.Value, null);
         }
 
         private void InitForOneExperience(ProjectInfoController experience)

@@ -210,7 +210,7 @@ namespace SYDENOR.VTS.PL {
             // When the texture is unchanged, including a GIF or a missing media, the project color
             // multiplier is applied.
             if (_background.texture == oldTex) {
-                _background.color = _project.GetMenuBackgroundColorMultiplier();
+                _background.color = _project.GetMenuBackgroundColorMultiplier(false);
             }
             MediaElement soundMedia = MediaManager.Instance.GetMediaByPath(_project.MenuSound.Value);
             if (soundMedia != null) {
@@ -236,7 +236,7 @@ namespace SYDENOR.VTS.PL {
             if (_project.UseStats.Value) {
                 // The tab passed is the one being left: with DisplayStatsAtStart the stats page is
                 // shown, otherwise the scenario list.
-                RefreshTabs((DisplayStatsAtStart ? _scenariosPage : _statsPage).transform, false, true);
+                RefreshTabs((DisplayStatsAtStart ? (Component)_scenariosPage : _statsPage).transform, false, true);
             }
             else if(!AllowScenarioChoice()) {
                 if (_project.EndGameMessage.GetText(true).HasValue) {
@@ -382,7 +382,7 @@ namespace SYDENOR.VTS.PL {
             VTSEngine.Instance.Scenario = scenario;
             vtsPlayer.LastPlayedScenarioID = scenarioID;
             vtsPlayer.LaunchInfo.Block = null;
-            TransitionManager.Instance.StartSceneInstantFading("ScenarioScene");
+            TransitionManager.Instance.StartSceneInstantFading("ScenarioScene", Color.black, true, true);
         }
 
         GameState GetSavedGame() {

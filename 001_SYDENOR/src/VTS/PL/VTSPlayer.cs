@@ -207,7 +207,7 @@ namespace SYDENOR.VTS.PL
                     firstScenario = project.ScenarioGroups[0].Scenarios[0];
             }
 
-            var launchInfo = new LaunchInfo(project, firstScenario);
+            var launchInfo = new LaunchInfo(project, firstScenario, null, null, false, false);
 
             if (UseScorm)
             {

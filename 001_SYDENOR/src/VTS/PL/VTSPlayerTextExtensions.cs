@@ -1,6 +1,7 @@
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using SYDENOR.VTS.PL.SP;
 
 namespace SYDENOR.VTS.PL
 {

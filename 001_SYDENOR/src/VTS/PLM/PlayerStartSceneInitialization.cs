@@ -17,7 +17,7 @@ namespace SYDENOR.VTS.PLM
 
         public void Start()
         {
-            PersistentSingleton<VTSPlayer>.Instance.SetPlayerColor();
+            PersistentSingleton<VTSPlayer>.Instance.SetPlayerColor(null, false);
 
             //Localization
             if (LanguageChanged)

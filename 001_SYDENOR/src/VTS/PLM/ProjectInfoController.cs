@@ -7,7 +7,7 @@ using SYDENOR.VTS.Download;
 using SYDENOR.VTS.Perform;
 using UnityEngine;
 
-namespace SYDENOR.VTS.PLM
+namespace SYDENOR.VTS.PLM.PageHome
 {
 	/// <summary>
 	/// Per-project model that merges local project data, server data and pending update data, and

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Assertions;
+using SYDENOR.VTS.PLM.PageHome;
 
 namespace SYDENOR.VTS.PLM
 {

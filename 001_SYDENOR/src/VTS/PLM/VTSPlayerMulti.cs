@@ -3,7 +3,6 @@ using UnityEngine;
 using SYDENOR.Localization;
 using SYDENOR.VTS.PL;
 using SYDENOR.VTS.PLM.PageHome;
-using SYDENOR.VTS.PL.UI.Home;
 
 namespace SYDENOR.VTS.PLM
 {

@@ -9,7 +9,6 @@ using SYDENOR.VTS.Graphs;
 using SYDENOR.VTS.Medias;
 using ICSharpCode.SharpZipLib.BZip2;
 using ICSharpCode.SharpZipLib.Zip;
-using SYDENOR.Serialisation;
 using SYDENOR.MediaConversion;
 using SYDENOR.ProcessManagement;
 
@@ -735,7 +734,7 @@ namespace SYDENOR.VTS.Retrocompatibility
 							hasInteractiveZoneExpression = true;
 						}
 					}
-					zoneBlock.CursorOnHover = hover ? InteractiveZoneBlock.EZoneCursor.Pointer : InteractiveZoneBlock.EZoneCursor.Arrow;
+					zoneBlock.CursorOnHover = hover ? InteractiveZoneBlock.EZoneCursor.PointingHand : InteractiveZoneBlock.EZoneCursor.None;
 				}
 
 				if (hasInteractiveZoneExpression)

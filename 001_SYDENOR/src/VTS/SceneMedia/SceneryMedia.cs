@@ -130,7 +130,7 @@ namespace SYDENOR.VTS.SceneMedia
                     SetVideoPlayMode(playMode);
 
                     onLoaded?.Invoke();
-                }, loop: (playMode == EVideoPlayMode.Loop) , transparent:false, auto: true, volume:volume);
+                }, loop: (playMode == EVideoPlayMode.Loop), volume: volume);
             }
             else
             {

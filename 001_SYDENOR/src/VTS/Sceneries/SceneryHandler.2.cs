@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using SYDENOR.Navigation3D;
 using UnityEngine;
-using SYDENOR.StudioEditor.Extensions;
-using SYDENOR.VTS.Sceneries.SceneryPlacement;
 using SYDENOR.VTS.Avatars;
 using SYDENOR.VTS.Catalog;
 using SYDENOR.VTS.Medias;
@@ -15,7 +13,7 @@ using Object = UnityEngine.Object;
 
 namespace SYDENOR.VTS.Sceneries
 {
-    public class SceneryHandler
+    public partial class SceneryHandler
     {
         #region Fields
 
@@ -35,6 +33,11 @@ namespace SYDENOR.VTS.Sceneries
         public Dictionary<int, VTSAvatar> AvatarsUsed { get; set; }
         public Dictionary<string, VTSAvatar> CharactersAvatarUsed { get; set; }
         public Dictionary<int, SceneryMedia> SceneriesMediaUsed { get; set; }
+        // Merged from SceneryHandler.cs (left out of the build): the scene switch places avatars under
+        // CharacterPositions, keeps wall media by slot and preloads the postures of the scene.
+        public GameObject CharacterPositions { get; set; }
+        public Dictionary<int, SceneryMedia> WallMediasUsed { get; set; }
+        public HashSet<CPose> PosturesUsed { get; set; }
         #endregion
 
         #region Properties
@@ -68,6 +71,8 @@ namespace SYDENOR.VTS.Sceneries
             AvatarsUsed = new Dictionary<int, VTSAvatar>();
             CharactersAvatarUsed = new Dictionary<string, VTSAvatar>();
             SceneriesMediaUsed = new Dictionary<int, SceneryMedia>();
+            WallMediasUsed = new Dictionary<int, SceneryMedia>();
+            PosturesUsed = new HashSet<CPose>();
 
 			_vrLeftEyeInfo = new VREyeInfo("#LeftEye", "VRLeftEye");
 			_vrRightEyeInfo = new VREyeInfo("#RightEye", "VRRightEye");
@@ -444,6 +449,18 @@ namespace SYDENOR.VTS.Sceneries
             // Cleared after the catalog pass, which reads AvatarsUsed through the scenario's
             // current handler.
             AvatarsUsed.Clear();
+
+            foreach (var posture in PosturesUsed)
+                posture.Dispose();
+            PosturesUsed.Clear();
+
+            foreach (var m in WallMediasUsed.Values)
+            {
+                if (m != null)
+                    Object.Destroy(m.gameObject);
+            }
+            WallMediasUsed.Clear();
+            CharacterPositions = null;
 
             if (_currentLoadedSceneryBundle)
             {

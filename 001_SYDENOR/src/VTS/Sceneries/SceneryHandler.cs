@@ -3,12 +3,10 @@ using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Glutin;
 using SYDENOR.VTS.Catalog;
 using SYDENOR.VTS.Avatars;
 using SYDENOR.VTS.PL.SP;
 using SYDENOR.VTS.SceneMedia;
-using SYDENOR.VTS.PL.SP.Input;
 using SYDENOR.Navigation3D;
 
 namespace SYDENOR.VTS.Sceneries

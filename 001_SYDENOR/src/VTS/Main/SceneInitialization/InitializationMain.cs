@@ -4,7 +4,7 @@ using SYDENOR.VTS.Login;
 using SYDENOR.VTS.Net;
 using SYDENOR.VTS.PL;
 using SYDENOR.VTS.PLM;
-using SYDENOR.VTS.Upgrade;
+using SYDENOR.UIStyle;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -115,19 +115,19 @@ namespace SYDENOR.VTS.Main.SceneInitialization
             //Setup Override environnement
             if (ExecOptions.IsEnumSetTo<EExec_Web>(EExec_Web.Dev, false))
             {
-                connexionEnvironmentMode = (int)EConnexionEnvironmentMode.Dev;
+                connexionEnvironmentMode = (int)EWebMode.Dev;
             }
             else if (ExecOptions.IsEnumSetTo<EExec_Web>(EExec_Web.Preprod, false))
             {
-                connexionEnvironmentMode = (int)EConnexionEnvironmentMode.Preprod;
+                connexionEnvironmentMode = (int)EWebMode.Preprod;
             }
 
             switch (connexionEnvironmentMode)
             {
-                case (int)EConnexionEnvironmentMode.Preprod:
+                case (int)EWebMode.Preprod:
                     selectedConfiguration = configData.Preprod;
                     break;
-                case (int)EConnexionEnvironmentMode.Dev:
+                case (int)EWebMode.Dev:
                     selectedConfiguration = configData.Dev;
                     break;
                 default: //EConnexionEnvironmentMode.Prod
@@ -211,7 +211,7 @@ namespace SYDENOR.VTS.Main.SceneInitialization
             }
             else
             {
-                VTSInfos.App = playerVersionToBuild ? EVTSApp.Player : EVTSApp.PlayerMulti;
+                VTSInfos.App = playerVersionToBuild ? EVTSApp.DedicatedPlayer : EVTSApp.PlayerMulti;
                 VTSEngineWebApi.ProductId = "VTSPLAYER";
             }
 
@@ -223,7 +223,7 @@ namespace SYDENOR.VTS.Main.SceneInitialization
             if (AppInfos.WebGL)
             {
                 AssetManager.TextContainer packedProjectText = new AssetManager.TextContainer();
-                yield return StartCoroutine(PersistentSingleton<AssetManager>.Instance.LoadText(Path.Combine(Application.streamingAssetsPath, "PackedProjectData.data"), packedProjectText));
+                yield return StartCoroutine(PersistentSingleton<AssetManager>.Instance.LoadText(Path.Combine(Application.streamingAssetsPath, "PackedProjectData.data"), packedProjectText, false));
                 Dictionary<string, object> packedData = Json.Deserialize(packedProjectText.text) as Dictionary<string, object>;
 
                 PersistentSingleton<AssetManager>.Instance.PerFileData = packedData;
@@ -320,7 +320,7 @@ namespace SYDENOR.VTS.Main.SceneInitialization
 
             if (!editorMode)
             {
-                VTSEngine.Instance.CreateBlockFactories();
+                VTSEngine.Instance.CreateBlockFactories(null);
             }
             PersistentSingleton<VTSMain>.CreateIfDoNotExist();
 

@@ -7,7 +7,6 @@ using SYDENOR.VTS.Avatars;
 using SYDENOR.VTS.ExpressionParsing;
 
 using SYDENOR.ExpressionParsing;
-using SYDENOR.ExpressionFormatting;
 
 using UnityEngine.UI;
 using UnityEngine;

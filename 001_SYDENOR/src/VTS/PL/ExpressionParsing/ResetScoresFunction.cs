@@ -23,7 +23,7 @@ namespace SYDENOR.VTS.PL.ExpressionParsing
                     // The total is recomputed after the loop so it reflects all zeroed skills at
                     // once.
                     game.CalculateScore();
-                    GraphPlayer.PlayerSetVarBlock.ScoreReset = true;
+                    SP.GraphPlayer.PlayerSetVarBlock.ScoreReset = true;
                 }
             });
         }

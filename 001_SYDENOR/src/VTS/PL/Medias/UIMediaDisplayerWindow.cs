@@ -26,7 +26,7 @@ namespace SYDENOR.VTS.PL.Medias
                 displayer.transform.localEulerAngles = Vector3.zero;
             }
 
-            displayer.gameObject.DestroyWithOwner(container.gameObject);
+            OnDestroyListener.DestroyWithOwner(displayer.gameObject, container.gameObject);
 
             return displayer;
 		}

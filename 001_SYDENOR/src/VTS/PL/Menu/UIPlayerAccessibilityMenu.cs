@@ -233,9 +233,9 @@ namespace SYDENOR.VTS.PL.Menu
 		{
 			// The home page menu volume is refreshed only while that page exists; the ambient
 			// player is refreshed only when one is returned.
-			if(SYDENOR.VTS.PLM.PageHome.UIProjectHomePage.Exists)
+			if(SYDENOR.VTS.PL.UIProjectHomePage.Exists)
 			{
-				SYDENOR.VTS.PLM.PageHome.UIProjectHomePage.Instance.SetMenuVolume();
+				SYDENOR.VTS.PL.UIProjectHomePage.Instance.SetMenuVolume();
 			}
 
 			SYDENOR.VTS.PL.SP.GraphPlayer.SoundPlayer soundPlayer = SoundPlayer.GetAmbientSoundPlayer();

@@ -207,7 +207,7 @@ namespace SYDENOR.VTS.PL.Menu
 		private void Update()
 		{
 			// The menu closes itself as soon as any scene transition starts.
-			if(TransitionManager.Instance.Status != ETransitionStatus.NONE)
+			if(TransitionManager.Instance.Status != ETransitionStatus.Clear)
 			{
 				Destroy(gameObject);
 			}

@@ -1,8 +1,7 @@
-using SYDENOR.VTS.PL.SP.OptionBlockComponents;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using static SYDENOR.VTS.PL.VariableUtils;
+using static SYDENOR.VTS.VariableUtils;
 
 namespace SYDENOR.VTS.PL.SP
 {
@@ -91,7 +90,7 @@ namespace SYDENOR.VTS.PL.SP
             ScenarioMain.Instance.AddLocalizedVarError(sender, expressionData, "VarError_NotHexaColor");
         }
 
-        public static bool IsConditionMet(GraphPlayer.PlayerBlock sender, StringData conditionData, bool resultIfConditionIsEmpty)
+        public static bool IsConditionMet(this GraphPlayer.PlayerBlock sender, StringData conditionData, bool resultIfConditionIsEmpty = true)
         {
             // An empty condition returns the caller's default; a missing scenario or a non-bool
             // result gives false.

@@ -20,11 +20,7 @@ using TMPro;
 using SYDENOR.VTS.Medias;
 using SYDENOR.ExpressionParsing;
 using SYDENOR.VTS.Sceneries;
-using SYDENOR.VTS.PL.SP.Input;
 using SYDENOR.Navigation3D;
-using SYDENOR.VTS.PL.SP.Inscryption;
-using SF.RecodedUI;
-using SF.UI;
 using UnityEngine.XR.Management;
 using Object = UnityEngine.Object;
 using System.Runtime.InteropServices;
@@ -498,7 +494,7 @@ namespace SYDENOR.VTS.PL.SP
 				Anchor.SetTopRight(EditorToolsContainer.transform, true, true);
 				EditorToolsContainer.transform.position = TopRightLayout.transform.position;
 			}
-			else if (!LaunchInfo.PreviewRecord && LaunchInfo.Preview && Project.PreviewDevice.Value != EDevice.Computer)
+			else if (!LaunchInfo.PreviewRecord && LaunchInfo.Preview && Project.PreviewDevice.Value != EPreviewDevice.Computer)
 			{
 				EditorToolsContainer = _screenTopRightLayout;
 			}
@@ -692,7 +688,7 @@ namespace SYDENOR.VTS.PL.SP
 			if (_hasTriggeredOutOfTime)
 				return;
 
-			if (PersistentSingleton<TransitionManager>.Instance.Status != ETransitionStatus.None)
+			if (PersistentSingleton<TransitionManager>.Instance.Status != ETransitionStatus.Clear)
 				return;
 
 			if (SpaceSkip())
@@ -1055,11 +1051,11 @@ namespace SYDENOR.VTS.PL.SP
 
 			var ctransition = transition;
 
-			if (newScene.OverrideTransition.Value)
-				ctransition = newScene.Transitions.First(t => t.Input.Value == inputIndex);
+			if (ctransition == null)
+				ctransition = DataObject.Create<SceneTransition>(null);
 
-			ESceneTransitionType transitionType = ctransition.TransitionType.Value;
-			Color transitionColor = ctransition.Color.Color;
+			ESceneTransitionType transitionType = ctransition.Type;
+			Color transitionColor = ctransition.Color.Value.HexaToColor();
 
 			var transitionMngr = PersistentSingleton<TransitionManager>.Instance;
 			float progress = 0;
@@ -1071,21 +1067,20 @@ namespace SYDENOR.VTS.PL.SP
 				if (!isIdenticalScenery)
 				{
 					progress = 0;
-					transitionMngr.Display.Progress = progress;
-					transitionMngr.Display.ProgressDescription = string.Empty;
+					transitionMngr.Display.SetProgress(progress);
+					transitionMngr.Display.LoadingText.text = string.Empty;
 
 					_vtsEngine.Scene = newScene;
-					yield return _vtsEngine.LoadSceneryAsset(PersistentSingleton<AssetManager>.Instance, CurrentSceneryHandler);
+					yield return CurrentSceneryHandler.LoadScenery(Project.GetScenery(newScene.SceneryID.Value), Camera, false);
 				}
 				else
 				{
-					transitionType = ESceneTransitionType.InstantFading;
-					transitionColor = newScene.BackgroundColor.Color;
+					transitionType = ESceneTransitionType.Cut;
 
 					CurrentSceneryHandler = PreviousSceneryHandler;
 					_vtsEngine.Scene = newScene;
 
-					if (!GameScreenshot.ScreenshotMode)
+					if (!LaunchInfo.PreviewRecord)
 						Hide360Display();
 					else
 						Allow360LookAround(false);
@@ -1093,18 +1088,16 @@ namespace SYDENOR.VTS.PL.SP
 					if (DisplayedTime > 0.25f)
 						yield return null;  // simulate an actual "scene change"
 				}
-				yield return CurrentSceneryHandler.InstantiateScenery(CurrentSceneryHandler.Scenery, Project);
-
-				PersistentSingleton<InputManager>.Instance.StopUsingEventSystemCoroutine(typeof(CameraController));
+				CurrentSceneryHandler.InstantiateScenery(Camera, CurrentSceneryHandler.Scenery.Config.IsVR, ActualVR);
 			}
 			else
 			{
 				CurrentSceneryHandler = new SceneryHandler();
 				_vtsEngine.Scene = newScene;
-				yield return _vtsEngine.LoadSceneryAsset(PersistentSingleton<AssetManager>.Instance, CurrentSceneryHandler);
+				yield return CurrentSceneryHandler.LoadScenery(Project.GetScenery(newScene.SceneryID.Value), Camera, true);
 			}
 
-			yield return transitionMngr.RepaintSplashSceen();
+			yield return transitionMngr.FadeToColor(transitionColor, 0f);
 
 			if (CurrentSceneryHandler.Scenery.Config.Type.Value != ESceneryType.Scenery360)
 				Hide360Display();
@@ -1130,31 +1123,15 @@ namespace SYDENOR.VTS.PL.SP
 				}
 
 
-				Dictionary<CTTSVoice, CTTSVoice> voiceSwap = GraphPlayer.GraphPlayer.CttsVoiceSwap;
-				if (voiceSwap != null)
-				{
-					_vtsEngine.Scene.Slots = _vtsEngine.Scene.Slots.Select(slot =>
-					{
-						var newSlot = new CharacterSlotLink(slot);
-						if (voiceSwap.TryGetValue(slot.CTTSVoice.Value, out var newVoice))
-						{
-							newSlot.CTTSVoice.Value = newVoice;
-
-						}
-						return newSlot;
-
-					}).ToList();
-				}
-
 				// Preload next posture animations
-				foreach (CharacterSlotLink character in _vtsEngine.Scene.Slots)
+				foreach (CharacterSlotLink character in _vtsEngine.Scene.Characters)
 				{
-					CPose pose = Project.GetPosture(character.PostureID.Value);
+					CPose pose = Project.GetPosture(character, CurrentSceneryHandler.Scenery);
 					if (pose != null)
 						CurrentSceneryHandler.PosturesUsed.Add(pose);
 				}
 				foreach (CPose posture in CurrentSceneryHandler.PosturesUsed)
-					yield return posture.PreLoad();
+					yield return CatalogManager.Instance.LoadBundle(posture);
 
 				List<CharacterSlotLink> slotLinks = GetSlotLinkToLoad(_vtsEngine.Scene, CurrentSceneryHandler.Scenery);
 				List<CharacterSlot> teleportSlots = GetSlotTeleportToLoad(_vtsEngine.Scene, CurrentSceneryHandler.Scenery);
@@ -1162,37 +1139,35 @@ namespace SYDENOR.VTS.PL.SP
 				{
 					if (m.Slot.Value < 0 || m.Slot.Value >= CurrentSceneryHandler.Scenery.Config.MediaSlots.Count)
 						return false;
-					var condition = CurrentSceneryHandler.Scenery.Config.MediaSlots[m.Slot.Value].Condition.Value;
-					return PlayerVariableUtils.IsConditionMet(this, condition, true);
+					return true;
 				});
-				List<MediaSlotLink> wallMediaSlots = _vtsEngine.Scene.WallMedias.FindAll(m => !CurrentSceneryHandler.Scenery.Config.WallMedias.IsEmpty);
 
 				// Keep scenery POIs that already exist
 				var scenery = CurrentSceneryHandler.Scenery;
 				float avatarCount = slotLinks.Count + teleportSlots.Count;
-				float mediaCount = mediaSlots.Count + wallMediaSlots.Count;
+				float mediaCount = mediaSlots.Count;
 				float poiCount = scenery.Config.POISlots.Count;
 				float mediaProgress = (mediaCount > 0 ? 0.50f : 0f) * percentPerElement / (avatarCount + teleportSlots.Count + mediaCount + poiCount);
 				float slotProgress = (avatarCount > 0 ? 0.50f : 1f) * percentPerElement / (avatarCount + teleportSlots.Count + mediaCount + poiCount);
 				float teleportSlotProgress = mediaProgress / 2; // /2 because the load is instant, so no progress animation is needed
 				progress = mediaProgress * mediaCount + percentPerElement * avatarCount + teleportSlotProgress * teleportSlots.Count + slotProgress * avatarCount;
 
-				transitionMngr.Display.Progress = progress;
-				transitionMngr.Display.ProgressDescription = Loc.Get("ProgressBar_Loading_Slots");
+				transitionMngr.Display.SetProgress(progress);
+				transitionMngr.Display.LoadingText.text = Loc.Get("ProgressBar_Loading_Slots");
 				yield return null;
 
 				//keep avatiMeshes that already exists
 				yield return LoadAvatars(scenery, slotLinks, slotProgress);
 				progress = (100 - mediaProgress * mediaCount) * percentPerElement / poiCount;
-				transitionMngr.Display.Progress = progress;
-				transitionMngr.Display.ProgressDescription = Loc.Get("ProgressBar_Loading_POI");
+				transitionMngr.Display.SetProgress(progress);
+				transitionMngr.Display.LoadingText.text = Loc.Get("ProgressBar_Loading_POI");
 				yield return null;
 
 				ClearSceneryPOIs();
 				//Load scenery POIs that are missing and assign parent transform to the avatars
-				foreach (var pos in scenery.Config.POISlots)
+				for (int pos = 0; pos < scenery.Config.POISlots.Count; pos++)
 				{
-					GetSceneryPOI(pos.Slot.Value);
+					GetSceneryPOI(pos);
 				}
 
 				List<SceneryMedia> newElements = new List<SceneryMedia>();
@@ -1206,7 +1181,7 @@ namespace SYDENOR.VTS.PL.SP
 						{
 							if (PreviousSceneryHandler != null && PreviousSceneryHandler.SceneriesMediaUsed.ContainsKey(slotIndex))
 							{
-								PreviousSceneryHandler.SceneriesMediaUsed[slotIndex].SetContent(m.Media.MediaPath, m.Media.StartValues, m.Media.KeepRatio, m.Media.RawText, m.Media.GraySquareSerieAssetKeys, m.Media.GifSpeed, m.Media.FramesPerSecond, m.Media.VideoVolume, m.Media.FixedSize, m.Media.VideoLoop, m.Media.JPGQuality, m.Media.PDFPage);
+								PreviousSceneryHandler.SceneriesMediaUsed[slotIndex].LoadAndInit(slotIndex, m, slot);
 								CurrentSceneryHandler.SceneriesMediaUsed.Add(slotIndex, PreviousSceneryHandler.SceneriesMediaUsed[slotIndex]);
 								PreviousSceneryHandler.SceneriesMediaUsed.Remove(slotIndex);
 							}
@@ -1227,14 +1202,11 @@ namespace SYDENOR.VTS.PL.SP
 								Transform go = new GameObject("Media " + m.Slot.Value.ToString()).transform;
 								go.SetParent(container);
 								go.localPosition = slot.Position.Value;
-								int slotInt = slot.Slot.Value;
+								int slotInt = slotIndex;
 
 								SceneryMedia container3d = go.gameObject.AddComponent<SceneryMedia>();
-								container3d.ID = slotInt;
 								newElements.Add(container3d);
-								container3d.SetContent(m.Media.MediaPath, m.Media.StartValues, m.Media.KeepRatio, m.Media.RawText, m.Media.GraySquareSerieAssetKeys, m.Media.GifSpeed, m.Media.FramesPerSecond, m.Media.VideoVolume, m.Media.FixedSize, m.Media.VideoLoop, m.Media.JPGQuality, m.Media.PDFPage,
-													m.Media.GetWidth(), m.Media.GetHeight(), slot.UseMediaVariableWidth.Value ? slot.Width.Value : -1, slot.UseMediaVariableHeight.Value ? slot.Height.Value : -1, slot.UseMediaVariableScale.Value ? slot.RatioScale.Value : 1,
-													m.Display360UI.Value, CurrentSceneryHandler.Camera, m.Follow3DRotate.Value);
+								container3d.LoadAndInit(slotInt, m, slot);
 
 								CurrentSceneryHandler.SceneriesMediaUsed.Add(slotInt, go.GetComponent<SceneryMedia>());
 							}
@@ -1246,28 +1218,6 @@ namespace SYDENOR.VTS.PL.SP
 					}
 				}
 
-				List<SceneryMedia> newWallMedias = new List<SceneryMedia>();
-				foreach (MediaSlotLink m in wallMediaSlots)
-				{
-					int slotIndex = m.Slot.Value;
-					if (scenery.Config is Scenery360Config scenery360Config && slotIndex >= 0 && slotIndex <= _vtsEngine.Scene.Medias.Count)
-					{
-						try
-						{
-							SceneryMedia container = new GameObject("WallMedia " + m.Media.MediaPath).AddComponent<SceneryMedia>();
-							container.ID = slotIndex;
-							newWallMedias.Add(container);
-							container.SetContent(m.Media.MediaPath, m.Media.StartValues, m.Media.KeepRatio, m.Media.RawText, m.Media.GraySquareSerieAssetKeys, m.Media.GifSpeed, m.Media.FramesPerSecond, m.Media.VideoVolume, m.Media.FixedSize, m.Media.VideoLoop, m.Media.JPGQuality, m.Media.PDFPage,
-												m.Media.GetWidth(), m.Media.GetHeight(), -1, -1, 1,
-												m.Display360UI.Value, CurrentSceneryHandler.Camera, m.Follow3DRotate.Value);
-							CurrentSceneryHandler.WallMediasUsed.Add(slotIndex, container);
-						}
-						catch (Exception e)
-						{
-							Debug.LogError(e.Message + e.StackTrace);
-						}
-					}
-				}
 				DisableSceneryMediaClicks();
 				if (PreviousSceneryHandler != null && PreviousSceneryHandler != CurrentSceneryHandler)
 					PreviousSceneryHandler.DisposeAllContents(true, true, new List<SYDENOR.VTS.Medias.MediaElement>());
@@ -1276,59 +1226,30 @@ namespace SYDENOR.VTS.PL.SP
 				{
 					InstantiateAvatar(avatarSlot.Value, avatarSlot.Key);
 				}
-				foreach (var container3d in newWallMedias)
-				{
-					if (CurrentSceneryHandler.Scenery is Scenery360)
-					{
-						Scenery360 scenery360 = (Scenery360)CurrentSceneryHandler.Scenery;
-						container3d.transform.position = scenery360.Config.WallMedias.Position.Value;
-						container3d.transform.eulerAngles = scenery360.Config.WallMedias.Rotation.Value;
-					}
-				}
 			}
 
 			// PERF: Preload Medias and ignore exceptions when media are not used anymore
 
 			_vtsEngine.Scene = newScene;
-			float mediasToLoadCount = CurrentSceneryHandler.SceneriesMediaUsed.Count + _vtsEngine.Scene.LaunchMediasPreloading.Count + _vtsEngine.Scene.Medias.Count;
+			float mediasToLoadCount = CurrentSceneryHandler.SceneriesMediaUsed.Count + _vtsEngine.Scene.Medias.Count;
 			if (mediasToLoadCount > 0)
 			{
 				foreach (SceneryMedia media in CurrentSceneryHandler.SceneriesMediaUsed.Values)
 				{
-					//Preload all media events
-					var list = media.Media.StartValues.Action.GetAllMediaEvents();
-					foreach (var element in list)
+					var location = media.LoadedElement;
+					if (location != null)
 					{
-						var mediaManager = PersistentSingleton<MediaManager>.Instance;
-						var location = mediaManager.GetMediaByPath(element.Value);
-						if (location == null)
-							location = mediaManager.CreateMediaFromPath(element.Value);
-
-						if (location != null)
-						{
-							element.Location = location;
-							yield return mediaManager.Load(location);
-							progress += percentPerElement / mediasToLoadCount;
-							transitionMngr.Display.Progress = progress;
-							transitionMngr.Display.ProgressDescription = Loc.Get("ProgressBar_Loading_Medias");
-							yield return null;
-						}
+						yield return PersistentSingleton<MediaManager>.Instance.LoadMedia(location);
+						progress += percentPerElement / mediasToLoadCount;
+						transitionMngr.Display.SetProgress(progress);
+						transitionMngr.Display.LoadingText.text = Loc.Get("ProgressBar_Loading_Medias");
+						yield return null;
 					}
-				}
-
-				// preload undisplayed medias
-				foreach (var mediaStringData in _vtsEngine.Scene.LaunchMediasPreloading)
-				{
-					yield return PersistentSingleton<MediaManager>.Instance.Load(mediaStringData.Value);
-					progress += percentPerElement / mediasToLoadCount;
-					transitionMngr.Display.Progress = progress;
-					transitionMngr.Display.ProgressDescription = Loc.Get("ProgressBar_Loading_Medias");
-					yield return null;
 				}
 			}
 
 			yield return new WaitForEndOfFrame();
-			yield return transitionMngr.ChangeScene(_vtsEngine.Scene, ctransition, transitionType, transitionColor);
+			yield return transitionMngr.FadeToClear(transitionType == ESceneTransitionType.Fade ? TransitionManager.DEFAULT_FADE_DURATION : 0f);
 			OnAfterSwitchLevel(EventArgs.Empty);
 		}
 
@@ -1432,7 +1353,7 @@ namespace SYDENOR.VTS.PL.SP
 						PersistentSingleton<TransitionManager>.Instance.Display.AddProgress(progressByElement);
 
 						// - Destroy AvatarMesh if no avatar
-						if (vtsAvatar.AvatarRef == null || vtsAvatar.Posture == EGeneriquePosture.VOID)
+						if (vtsAvatar.AvatarRef == null || vtsAvatar.Posture == EPosture.NULL)
 						{
 							UnityEngine.Object.DestroyImmediate(vtsAvatar.gameObject);
 						}
@@ -1469,7 +1390,7 @@ namespace SYDENOR.VTS.PL.SP
 
 		int _360LookLocked = 0;
 
-		public void Allow360LookAround(bool allow, bool force = false)
+		public void Allow360LookAround(bool allow = true, bool force = false)
 		{
 			if (CurrentSceneryHandler.Scenery.Config.Type.Value == ESceneryType.Scenery2D)
 				return;
@@ -1491,7 +1412,7 @@ namespace SYDENOR.VTS.PL.SP
 			else
 			{
 				var cameraController = CurrentSceneryHandler.CameraController;
-				cameraController.Mode = _360LookLocked == 0 ? CameraController.EDisplacementMode.LookAround : CameraController.EDisplacementMode.Locked;
+				cameraController.Mode = _360LookLocked == 0 ? CameraController.EDisplacementMode.LookAround : CameraController.EDisplacementMode.None;
 				Update360Display();
 			}
 		}

@@ -1,6 +1,5 @@
 using SYDENOR.VTS;
 using SYDENOR.VTS.PL.SP;
-using SYDENOR.VTS.PL.SP.OptionBlockComponents;
 using UnityEngine;
 
 namespace SYDENOR.VTS.PL.SP

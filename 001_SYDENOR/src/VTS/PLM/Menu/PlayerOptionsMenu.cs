@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using SYDENOR.VTS.Page;
-using SYDENOR.VTS.PL.Page;
 
 namespace SYDENOR.VTS.PLM.Menu
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using SYDENOR.VTS.GDPR;
 using SYDENOR.VTS.PL;
 using SYDENOR.VTS.PL.SP;
 

@@ -135,7 +135,7 @@ namespace SYDENOR.VTS.PLM.Menu
                 if (_deleteAccountButton != null)
                 {
                     // Deletion is only offered when the login is a valid e-mail.
-                    _deleteAccountButton.SetActive(AccountManager.I.Login.EmailIsValid());
+                    _deleteAccountButton.SetActive(Utils.EmailIsValid(AccountManager.I.Login));
                     _deleteAccountButton.AddListener(DeleteMyAccount);
                 }
 

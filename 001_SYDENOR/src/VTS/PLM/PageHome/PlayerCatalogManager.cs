@@ -1,5 +1,4 @@
 using SYDENOR.VTS.PL.SP;
-using SYDENOR.VTS.PL.PageHome;
 using SYDENOR.VTS.Download;
 using SYDENOR.VTS.PLM;
 using UnityEngine;
@@ -137,7 +136,7 @@ namespace SYDENOR.VTS.PLM.PageHome
                 // After a bulk download the whole catalog is reloaded; a project-specific package
                 // is handed to that project instead.
                 if (dcatalog != null)
-                    dcatalog.SetDownloadCompleteEvents(onCompleteCoroutine: () =>
+                    dcatalog.SetDownloadCompleteEvents(onSuccesDownloadComplete: () =>
                         StartCoroutine(this.LoadCatalog()));
             }
 

@@ -1,4 +1,3 @@
-using SYDENOR.Extensions;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

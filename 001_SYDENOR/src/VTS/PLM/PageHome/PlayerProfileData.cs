@@ -1,4 +1,3 @@
-using SYDENOR.VTS.Config;
 
 namespace SYDENOR.VTS.PLM.PageHome
 {

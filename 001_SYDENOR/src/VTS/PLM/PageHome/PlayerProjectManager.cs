@@ -9,15 +9,12 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using SYDENOR.VTS.PL;
-using SYDENOR.VTS.Localization;
 using SYDENOR.VTS.PL.SP;
-using SYDENOR.ToPort;
 using SYDENOR.VTS.Retrocompatibility;
 using SYDENOR.VTS.Account;
 using SYDENOR.VTS.Perform;
 using SYDENOR.VTS.Download;
 using SYDENOR.VTS.Catalog;
-using SYDENOR.VTS.Scoring;
 using SYDENOR.VTS.Medias;
 using SYDENOR.VTS.Net;
 using SYDENOR.InAppFileBrowser;
@@ -496,7 +493,7 @@ namespace SYDENOR.VTS.PLM.PageHome
                 }
             }
             DateTime dateNow = DateTime.Now;
-            SessionController defaultSessionController = new SessionController(-1, PlayerProjectManager.LOCAL_SESSION_NAME, dateNow, dateNow);
+            SessionController defaultSessionController = new SessionController(-1, PlayerProjectManager.LOCAL_SESSION_NAME, dateNow, dateNow, string.Empty);
             defaultSessionController.IsTitleLocalized = true;
             foreach (ProjectInfoController pInfoController in ProjectInfoControllerList) {
                 bool projectIsNotFromSession = false;
@@ -877,13 +874,13 @@ namespace SYDENOR.VTS.PLM.PageHome
                         int result = Utils.CompareDate(importedInfo.Version, project.GenerationDate.Value);
                         if (result == 0) {
                             if (importedInfo.LaunchAtEnd) {
-                                if (importedInfo.InfoController.State == EProjectState.Ready) {
+                                if (importedInfo.InfoController.State == EProjectState.Playable) {
                                     OpenProject(importedInfo.InfoController);
                                     return;
                                 }
                             }
                             var detail = Prefabs.Instantiate<UIProjectInfoDetail>("UIProjectInfoDetail");
-                            detail.Init(importedInfo.InfoController);
+                            detail.Init(importedInfo.InfoController, null);
                         } else {
                             if (result > 0) {
                                 UIDialog.Show("PlayerStartScene_UpdateProjectConfirmation").SetQuestionIcon().SetOkCancel("Player_Update", "Keep", (bool choice) => {
@@ -914,7 +911,7 @@ namespace SYDENOR.VTS.PLM.PageHome
                 CreateProjectFromUrl(importedInfo);
             } else {
                 if (importedInfo.LaunchAtEnd) {
-                    if (importedInfo.InfoController.State == EProjectState.Ready) {
+                    if (importedInfo.InfoController.State == EProjectState.Playable) {
                         OpenProject(importedInfo.InfoController);
                         return;
                     }
@@ -1058,7 +1055,7 @@ namespace SYDENOR.VTS.PLM.PageHome
                 OpenProject(pInfoController);
             }
             else if (importedInfo.LaunchAtEnd || importedInfo.OpenDetail) {
-                UIProjectInfoDetail.Open(pInfoController);
+                UIProjectInfoDetail.Open(pInfoController, null);
             }
             else {
                 if (importedInfo.Confirmation) {

@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using SYDENOR.VTS.CLM;
 using TMPro;
-using SYDENOR.VTS.Config;
 using System.Collections;
 using SYDENOR.VTS.PL;
 using SYDENOR.VTS.Account;

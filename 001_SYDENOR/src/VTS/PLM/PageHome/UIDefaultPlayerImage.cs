@@ -1,4 +1,3 @@
-using SYDENOR.VTS.Config;
 using UnityEngine;
 
 namespace SYDENOR.VTS.PLM.PageHome

@@ -1,9 +1,7 @@
 using System;
-using SYDENOR.Extensions;
 using SYDENOR.VTS.Account;
 using SYDENOR.VTS.PL;
 using SYDENOR.VTS.Page;
-using SYDENOR.VTS.Tracking;
 using UnityEngine;
 using TMPro;
 using UnityEngine.UI;

@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using SYDENOR.VTS.CLM;
 using TMPro;
-using SYDENOR.VTS.Config;
 using System.Collections;
 using Paroxe.PdfRenderer;
 using SYDENOR.VTS.PL;
@@ -10,7 +8,6 @@ using SYDENOR.VTS.Account;
 using SYDENOR.VTS.Login;
 using SYDENOR.VTS.Net;
 using SYDENOR.VTS.PLM.Menu;
-using SYDENOR.VTS.Utils;
 
 namespace SYDENOR.VTS.PLM.PageHome
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using SYDENOR.VTS.Account;
-using SYDENOR.VTS.Config;
 using SYDENOR.VTS.Login;
 using SYDENOR.VTS.PL;
 using SYDENOR.VTS.PLM.Menu;

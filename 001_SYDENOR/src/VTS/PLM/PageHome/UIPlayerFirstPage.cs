@@ -1,9 +1,6 @@
 using UnityEngine;
 using System;
 using Paroxe.PdfRenderer;
-using SF.Model;
-using SYDENOR.VTS.CLM;
-using SYDENOR.VTS.Config;
 using SYDENOR.VTS.Net;
 using SYDENOR.VTS.Page;
 using SYDENOR.VTS.PL;

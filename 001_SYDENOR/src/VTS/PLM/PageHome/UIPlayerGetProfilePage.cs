@@ -1,5 +1,4 @@
 using System.Collections;
-using SYDENOR.VTS.Logger;
 using SYDENOR.VTS.Login;
 using SYDENOR.VTS.Net;
 using SYDENOR.VTS.Perform;

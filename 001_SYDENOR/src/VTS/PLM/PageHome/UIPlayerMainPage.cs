@@ -216,7 +216,7 @@ namespace SYDENOR.VTS.PLM.PageHome
                             // is attached.
                             _updateCloseButton.AddListener(() => _updateContainer.SetActive(false));
                             _updateContainer.SetActive(true);
-                            _updateIsAvailable.text = "Player_UpdateLabel".Format(updateManager.VersionText);
+                            _updateIsAvailable.text = Loc.Format("Player_UpdateLabel", updateManager.VersionText);
                             if (!_isSmartphone)
                             {
                                 _updateButton.AddListener(OnCheckUpdateClicked);
@@ -516,7 +516,7 @@ namespace SYDENOR.VTS.PLM.PageHome
                         }
                     }
 
-                    else if (pic.State == EProjectState.Ready)
+                    else if (pic.State == EProjectState.Playable)
                     {
                         RemoveCommandAfterAction(() => { projectManager.OpenProject(pic); });
                     }

@@ -1,5 +1,4 @@
 using System;
-using SYDENOR.Extensions;
 using SYDENOR.Localization;
 using SYDENOR.Tools;
 using SYDENOR.VTS.Catalog;

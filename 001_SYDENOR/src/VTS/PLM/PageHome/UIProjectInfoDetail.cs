@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SYDENOR.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
 

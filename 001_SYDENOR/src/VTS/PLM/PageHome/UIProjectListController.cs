@@ -1,15 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SYDENOR.Async;
-using SYDENOR.Extensions;
 using SYDENOR.Localization;
-using SYDENOR.Page;
 using SYDENOR.VTS.Account;
 using SYDENOR.VTS.Catalog;
 using SYDENOR.VTS.PL;
 using SYDENOR.VTS.PL.Menu;
-using SYDENOR.VTS.Tracking;
 using UnityEngine;
 
 namespace SYDENOR.VTS.PLM.PageHome

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SYDENOR.Extensions;
 using SYDENOR.Localization;
 using SYDENOR.VTS.PL;
 using TMPro;

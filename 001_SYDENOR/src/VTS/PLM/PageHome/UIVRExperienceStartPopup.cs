@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using SYDENOR.Extensions;
 using SYDENOR.VTS.PL;
 using TMPro;
 using UnityEngine;

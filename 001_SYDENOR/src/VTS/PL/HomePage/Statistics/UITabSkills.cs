@@ -112,7 +112,7 @@ namespace SYDENOR.VTS.PL.HomePage.Statistics
                 // the scenario's display mode picks stars or a bar.
                 if (skillRule.Rules.Count == 0)
                     skillPanel = UISkillPanelMono.Create(skill.Name.GetText(true).Value, rawSkillScore, bestScore);
-                else if (scenario.ScoreDisplayMode.Value == ScenarioScoreDisplayMode.Stars)
+                else if (scenario.ScoreDisplayMode.Value == ESkillDisplayMode.Star)
                     skillPanel = UISkillPanelStar.Create(skill.Name.GetText(true).Value, skillRule, rawSkillScore, bestScore);
                 else
                     skillPanel = UISkillPanelProgressBar.Create(skill.Name.GetText(true).Value, skillRule, rawSkillScore, bestScore);
@@ -144,7 +144,7 @@ namespace SYDENOR.VTS.PL.HomePage.Statistics
             // Title text fades in only after the container has finished growing horizontally.
             Tweener.Begin(_titleContainer, 1f).ScaleX(1, false).SetDelay(0.5f).SetCallback(() =>
             {
-                Tweener.Begin(_title.gameObject, 0.5f).Smooth(smoothInBack: true).Visible();
+                Tweener.Begin(_title.gameObject, 0.5f).Smooth(smoothStart: true).Visible();
             });
         }
 

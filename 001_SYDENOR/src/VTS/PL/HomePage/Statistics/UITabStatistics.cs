@@ -87,7 +87,7 @@ namespace SYDENOR.VTS.PL.HomePage.Statistics
             // background is only shown in game player
             _backgroundShadow.SetActive(!_vtsPlayer.LaunchInfo.Preview || _vtsPlayer.IsComputerPreview);
 
-            PersistentSingleton<VTSPlayer>.Instance.UserOptions.Zoom.SetActionOnChange(this, OnResolutionChanged);
+            this.SetActionOnChange(PersistentSingleton<VTSPlayer>.Instance.UserOptions.Zoom, OnResolutionChanged);
 
             _projectStatsButton.AddListener(ShowProjectStats);
 

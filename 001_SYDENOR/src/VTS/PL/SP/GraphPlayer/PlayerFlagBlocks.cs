@@ -21,7 +21,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
 
             if (Model.ConditionIsOR.Value)
             {
-                foreach (var flag in Model.Flags)
+                foreach (StringData flag in Model.Flags)
                 {
                     // Only a boxed true counts. Missing or non-boolean values count as false.
                     if (Equals(_sim.GetVariableValue(flag.Value), true))
@@ -33,7 +33,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
                 return false;
             }
 
-            foreach (var flag in Model.Flags)
+            foreach (StringData flag in Model.Flags)
             {
                 if (!Equals(_sim.GetVariableValue(flag.Value), true))
                 {

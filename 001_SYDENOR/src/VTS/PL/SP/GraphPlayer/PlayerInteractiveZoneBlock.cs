@@ -79,7 +79,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer {
 
 			if (zone.EditZone.InventoryItem.HasValue)
 			{
-				_sim.OpenInventory(zone.EditZone.InventoryItem.Value);
+				_sim.OpenInventory(zone.EditZone.InventoryItem.Value, null);
 				return;
 			}
 

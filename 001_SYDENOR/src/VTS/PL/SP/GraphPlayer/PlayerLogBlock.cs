@@ -3,7 +3,6 @@ using System.IO;
 using System.Text;
 using SYDENOR.VTS.Graphs;
 using SYDENOR.VTS.PL.Medias;
-using SYDENOR.VTS.Tools;
 using UnityEngine;
 
 namespace SYDENOR.VTS.PL.SP.GraphPlayer
@@ -38,7 +37,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
 
             // The output fires on every device, so non-computer runs still continue through the
             // graph.
-            TriggerOutput();
+            TriggerOutput(0);
         }
 
         //---------------------------------------------------------------------

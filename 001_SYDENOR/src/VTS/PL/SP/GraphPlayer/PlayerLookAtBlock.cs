@@ -15,11 +15,11 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
 			// Lock keeps the current camera rotation; Unlock resets it.
 			if (Model.LookMode.Value == ELookMode.Lock)
 			{
-				_sim.Allow360LookAround(allow: false, resetCameraRotation: false);
+				_sim.Allow360LookAround(allow: false);
 			}
 			else if (Model.LookMode.Value == ELookMode.Unlock)
 			{
-				_sim.Allow360LookAround(allow: true, resetCameraRotation: true);
+				_sim.Allow360LookAround(allow: true);
 			}
 
 			CameraController.EDisplacementMode previousDeplacementMode = handler.CameraController.Mode;
@@ -31,8 +31,8 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
 
 			Tweener tweener = null;
 			// The tween goes into the scenery's active list and removes itself when it finishes.
-			tweener = Tweener.Begin(handler.Camera.gameObject, Model.Duration.Value, playForward: true)
-				.Rotation(rot, local: true)
+			tweener = Tweener.Begin(handler.Camera.gameObject, Model.Duration.Value)
+				.Rotation(rot)
 				.Smooth(2.2f)
 				.SetCallback(() =>
 				{

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using SYDENOR.VTS.Graphs;
 using SYDENOR.VTS.Medias;
 using SYDENOR.VTS.PL.Medias;
-using SYDENOR.VTS.Tools;
 using UnityEngine;
 
 namespace SYDENOR.VTS.PL.SP.GraphPlayer

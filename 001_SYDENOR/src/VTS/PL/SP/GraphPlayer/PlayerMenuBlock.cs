@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using SYDENOR.VTS.Graphs;
 using SYDENOR.VTS.PL.Medias;
-using SYDENOR.VTS.Tools;
 
 namespace SYDENOR.VTS.PL.SP.GraphPlayer
 {

@@ -8,7 +8,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
 		public override void OnExecute()
         {
 			_sim.Hide360Display();
-			_sim.Allow360LookAround(dragEnabled: false, zoomEnabled: false);
+			_sim.Allow360LookAround(false);
             base.OnExecute();
         }
 		public override void Exit()

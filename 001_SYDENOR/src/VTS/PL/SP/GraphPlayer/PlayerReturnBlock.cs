@@ -12,9 +12,9 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
 
 			switch (mode)
 			{
-				case EReturnMode.CheckPoint:
+				case EReturnMode.LastCheckpoint:
 					// If no checkpoint has run yet, this passes null.
-					_sim.GraphManager.MoveToBlock(PlayerCheckpointBlock.LastCheckpoint);
+					_sim.GraphManager.MoveToBlock(PlayerCheckpointBlock.LastCheckpoint, 0);
 					break;
 				case EReturnMode.LastBlock:
 					_sim.GraphManager.PopTeleportStack();

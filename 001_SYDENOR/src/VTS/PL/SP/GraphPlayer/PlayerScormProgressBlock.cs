@@ -103,7 +103,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
                         // The overridden score is reported on a fixed range of 0 to 100.
                         scorm.MinScoreOverride = 0;
                         scorm.MaxScoreOverride = 100;
-                        scorm.SendScore();
+                        scorm.SendScore(scoreValue, 0, 100);
                     }
                 }
             }

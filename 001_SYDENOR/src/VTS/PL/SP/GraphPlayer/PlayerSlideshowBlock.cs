@@ -44,7 +44,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
 
             _nextButton.AddListener(Next);
             _nextButton.gameObject.SetTransparent();
-            _nextButton.gameObject.Begin(0.5f).Smooth(addSpeed: 2f).Visible();
+            Tweener.Begin(_nextButton.gameObject, 0.5f).Smooth(2f).Visible();
 
             // The counter is zero-padded to the width of the total: with 12 slides, the first
             // reads "01 / 12".

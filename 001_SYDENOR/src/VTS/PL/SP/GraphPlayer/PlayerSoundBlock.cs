@@ -176,7 +176,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
                 FadingOut = true;
                 // Leaves the static list only once the fade is done; FadingOut keeps
                 // GetAmbientSoundPlayer from returning it meanwhile.
-                gameObject.Begin(FADE_DURATION, true).AddInterpolator(new FloatInterpolator(_audioSource.volume, 0f, value => _audioSource.volume = value)).SetCallback(SelfDestroy);
+                Tweener.Begin(gameObject, FADE_DURATION, true).AddInterpolator(new FloatInterpolator(_audioSource.volume, 0f, value => _audioSource.volume = value)).SetCallback(SelfDestroy);
             }
             else
             {
@@ -228,7 +228,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
             _audioSource.Play();
 
             if (FadeIn)
-                gameObject.Begin(FADE_DURATION).AddInterpolator(new FloatInterpolator(0f, _volume, value => _audioSource.volume = value));
+                Tweener.Begin(gameObject, FADE_DURATION).AddInterpolator(new FloatInterpolator(0f, _volume, value => _audioSource.volume = value));
 
             if (!Ambient)
             {
@@ -264,7 +264,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
             }
             else
             {
-                gameObject.Begin(fadeDuration).AddInterpolator(new FloatInterpolator(_audioSource.volume, _volume, value => _audioSource.volume = value)).Smooth(addSpeed: 2f);
+                Tweener.Begin(gameObject, fadeDuration).AddInterpolator(new FloatInterpolator(_audioSource.volume, _volume, value => _audioSource.volume = value)).Smooth(2f);
             }
         }
 

@@ -98,11 +98,11 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
                 // Each of the first seven targets lifts the panel 30 units: 1 target gives -180
                 // and 7 or more give 0, next to -240 when collapsed.
                 var newy = Mathf.Max(7 - _tpCount, 0) * 30;
-                _navigationPanel.Begin(0.25f).PositionY(0 - newy).Smooth(addSpeed: 2f);
+                Tweener.Begin(_navigationPanel, 0.25f).PositionY(0 - newy).Smooth(2f);
             }
             else
             {
-                _navigationPanel.Begin(0.25f).PositionY(-240f).Smooth(addSpeed: 2f);
+                Tweener.Begin(_navigationPanel, 0.25f).PositionY(-240f).Smooth(2f);
             }
         }
 
@@ -139,7 +139,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
             if (_expanded)
             {
                 var newy = Mathf.Max(7 - _tpCount, 0) * 30;
-                _navigationPanel.Begin(0.25f).PositionY(0 - newy);
+                Tweener.Begin(_navigationPanel, 0.25f).PositionY(0 - newy);
             }
             else
             {

@@ -34,9 +34,9 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
             // Raw data replaces the post fields; empty raw data sends no body.
             if (Model.UseRawData)
             {
-                if (!string.IsNullOrEmpty(Model.RawData))
+                if (!string.IsNullOrEmpty(Model.RawData.Value))
                 {
-                    byte[] bytes = Encoding.UTF8.GetBytes(ScenarioMain.ReplaceTextVariables(Model.RawData, false));
+                    byte[] bytes = Encoding.UTF8.GetBytes(ScenarioMain.ReplaceTextVariables(Model.RawData.Value, false));
                     _request.SetRawPostData(bytes);
                 }
             }
@@ -57,7 +57,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
             {
                 _resultProcessed = true;
 
-                if (!string.IsNullOrEmpty(Model.ResultVar))
+                if (!string.IsNullOrEmpty(Model.ResultVar.Value))
                 {
                     if (_request.HasError)
                     {

@@ -143,7 +143,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
 		void AnimateResetHighlight()
 		{
 			_resetHighlight.SetTransparent();
-			_resetHighlight.Tweener(0.2f).Visible().Loop(false, true);
+			Tweener.Begin(_resetHighlight, 0.2f).Visible().Loop(false, true);
 		}
 
 		#region Validate
@@ -201,7 +201,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
 			bool success = (_answerState == EAnswerState.Success);
 
 			// Fadeout digicode
-			_digicodeContainer.Tweener(ANIM_DURATION).Hidden().Smooth(true).SetCallback(() =>
+			Tweener.Begin(_digicodeContainer, ANIM_DURATION).Hidden().Smooth(true).SetCallback(() =>
 			{
 				// Show the given answer
 				_answerIcon.SetState(success);
@@ -212,7 +212,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
 				_correctionText.text = _answer;
 
 				_solutionContainer.SetActive(true);
-				_solutionContainer.gameObject.Tweener(ANIM_DURATION).Visible().Smooth(true);
+				Tweener.Begin(_solutionContainer.gameObject, ANIM_DURATION).Visible().Smooth(true);
 			});
 		}
 
@@ -291,7 +291,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
             SetInteractable(false);
             _continue.SetInteractable(false);
             gameObject.DeactivateRaycast();
-            gameObject.Tweener(ANIM_DURATION).Hidden().Smooth(true).SetCallback(TriggerOutput);
+            Tweener.Begin(gameObject, ANIM_DURATION).Hidden().Smooth(true).SetCallback(TriggerOutput);
         }
 		private void TriggerOutput()
 		{

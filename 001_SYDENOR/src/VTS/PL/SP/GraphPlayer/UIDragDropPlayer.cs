@@ -115,7 +115,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
         
         private void PlayVoiceOver()
         {
-            gameObject.PlayVoice(Model.Instruction, Model.VoiceOverID);
+            VoiceOverPlayer.PlayVoice(gameObject, Model.Instruction, Model.VoiceOverID);
         }
 
         /// <summary>
@@ -386,7 +386,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
             {
                 if (Model.ScoreMode.Value)
                 {
-                    ScoreData scores = _success ? Model.GoodGeneralScores : Model.WrongGeneralScores;
+                    ListData scores = _success ? Model.GoodGeneralScores : Model.WrongGeneralScores;
                     scoreSum = ScoreData.GetScoreSum(VTSEngine.Instance.Scenario, scores);
                     _sim.CurrentGame.AddSkillScores(scores);
                     _sim.CurrentGame.AddScormInteraction(Block, scores, "-", _success ? "CORRECT" : "WRONG", $"DRAG DROP: {_questionLabel.text}", Scorm.EInteractionType.matching);

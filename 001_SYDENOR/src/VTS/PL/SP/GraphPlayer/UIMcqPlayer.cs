@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using SYDENOR.VTS.Graphs;
 using SYDENOR.VTS.Medias;
-using SYDENOR.VTS.Settings;
-using SYDENOR.VTS.Tools;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

@@ -96,7 +96,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
 		{
 			gameObject.SetVisible(false);
 			transform.SetLocalScale(1.15f);
-			gameObject.Tweener(UIMenuPlayer.ANIM_DURATION).Opacity(_available ? 1 : 0.33f).Scale(1f).SetDelay(delay).SetCallback(() =>
+			Tweener.Begin(gameObject, UIMenuPlayer.ANIM_DURATION).Opacity(_available ? 1 : 0.33f).Scale(1f).SetDelay(delay).SetCallback(() =>
 			{
 				gameObject.SetBlocksRaycasts(_available);
 			});

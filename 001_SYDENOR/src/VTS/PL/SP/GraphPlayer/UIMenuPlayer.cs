@@ -33,7 +33,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
 		}
 		void OnInitEnd()
 		{
-			gameObject.Tweener(ANIM_DURATION).Visible().Smooth(true).SetCallback(OnOpenAnimEnd);
+			Tweener.Begin(gameObject, ANIM_DURATION).Visible().Smooth(true).SetCallback(OnOpenAnimEnd);
 		}
 		void OnOpenAnimEnd()
 		{
@@ -47,7 +47,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
 			Block.AlreadySelectedChoices.Add(choiceIndex);
 			_sim.AddGameEvent(new GameEvent(Block, "menu", choiceIndex));
 			// The delay lets the selection feedback show before the menu fades.
-			gameObject.Tweener(ANIM_DURATION).Hidden().Smooth(true).SetDelay(ANIM_DURATION).SetCallback(()=>
+			Tweener.Begin(gameObject, ANIM_DURATION).Hidden().Smooth(true).SetDelay(ANIM_DURATION).SetCallback(()=>
 			{
 				OnCloseAnimationEnd(choiceIndex);
 			}); ;

@@ -5,13 +5,7 @@ using UnityEngine.UI;
 using SYDENOR.VTS.Graphs;
 using SYDENOR.VTS.Medias;
 using SYDENOR.VTS.PL.Medias;
-using SYDENOR.VTS.Tools.Extensions;
-using SYDENOR.VTS.Tools;
-using SYDENOR.VTS.Settings;
-using SYDENOR.VTS.Tools.Qt;
 using TMPro;
-using SYDENOR.UIStyle.Extensions;
-using UIStyle = SYDENOR.UIStyle.UIStyle;
 
 namespace SYDENOR.VTS.PL.SP.GraphPlayer
 {

@@ -102,7 +102,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
 			_sound.Init(this);
 
 			transform.localPosition = new Vector3(0f, -20f, 0f);
-			gameObject.Tweener(ANIM_DURATION).Position(Vector3.zero).Visible().Smooth(true).SetCallback(OnOpenEnd);
+			Tweener.Begin(gameObject, ANIM_DURATION).Position(Vector3.zero).Visible().Smooth(true).SetCallback(OnOpenEnd);
 		}
 		void OnOpenEnd()
 		{
@@ -142,11 +142,11 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
 				if (soundComp != null)
 					soundComp.StopSound();
 				_closed = true;
-				gameObject.Tweener(ANIM_DURATION).Scale(CLOSED_SCALE).Hidden().Smooth(true).SetCallback(() =>
+				Tweener.Begin(gameObject, ANIM_DURATION).Scale(CLOSED_SCALE).Hidden().Smooth(true).SetCallback(() =>
 				{
 					Destroy(gameObject);
 					if (triggerOutput)
-						Block.TriggerOutput();
+						Block.TriggerOutput(0);
 				});
 			}
 		}

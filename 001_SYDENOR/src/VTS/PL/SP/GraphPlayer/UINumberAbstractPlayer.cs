@@ -36,7 +36,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
             OnSpecificInit();
 
             gameObject.SetVisible(false);
-            gameObject.Tweener(ANIM_DURATION).Visible().Smooth(true).SetCallback(OnOpenAnimEnd);
+            Tweener.Begin(gameObject, ANIM_DURATION).Visible().Smooth(true).SetCallback(OnOpenAnimEnd);
         }
         void OnOpenAnimEnd()
         {

@@ -7,7 +7,6 @@ using SYDENOR.VTS.PL.SP.Scorm;
 using TMPro;
 using UnityEngine.UI;
 using SYDENOR.VTS.PL.Medias;
-using static SYDENOR.VTS.PL.UITextLocalizer;
 
 namespace SYDENOR.VTS.PL.SP.GraphPlayer
 {
@@ -118,11 +117,11 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
                 }
             }
 
-            if (Model.RandomMode.Value == EPairingRandomMode.Left || Model.RandomMode.Value == EPairingRandomMode.All)
+            if (Model.RandomMode.Value == EPairingRandomMode.Left || Model.RandomMode.Value == EPairingRandomMode.Both)
             {
                 _leftWidgets.Shuffle();
             }
-            if (Model.RandomMode.Value == EPairingRandomMode.Right || Model.RandomMode.Value == EPairingRandomMode.All)
+            if (Model.RandomMode.Value == EPairingRandomMode.Right || Model.RandomMode.Value == EPairingRandomMode.Both)
             {
                 _rightWidgets.Shuffle();
             }

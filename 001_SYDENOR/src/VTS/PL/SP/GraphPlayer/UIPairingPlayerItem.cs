@@ -1,3 +1,4 @@
+using SYDENOR.VTS.Graphs;
 using SYDENOR.VTS.Medias;
 using SYDENOR.VTS.PL.Medias;
 using System;
@@ -92,7 +93,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
                     Material newMat = new Material(_mediaDisplayer.RawImage.material);
                     newMat.SetFloat("_MainTexRatio", _mediaDisplayer.RawImage.texture.GetAspectRatio());
                     _mediaDisplayer.RawImage.material = newMat;
-                }, true, false, false, staging: true);
+                }, true, false, false);
 
                 if (_mediaDisplayer.ProgressionPanel)
                 {
@@ -130,7 +131,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
         }
         private void OnProgressionPanelStateChanged(UIProgressionPanel.EState state)
         {
-            if (state == UIProgressionPanel.EState.EndReached)
+            if (state == UIProgressionPanel.EState.Stop)
             {
                 OnMediaAction(this);
             }

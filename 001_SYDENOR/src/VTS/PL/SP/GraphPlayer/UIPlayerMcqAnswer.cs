@@ -1,13 +1,8 @@
 using SYDENOR.VTS.Graphs;
 using SYDENOR.VTS.Medias;
-using SYDENOR.UIStyle.Extensions;
-using SYDENOR.VTS.Settings;
-using SYDENOR.VTS.Tools;
-using SYDENOR.VTS.Tools.Extensions;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using UIStyle = SYDENOR.UIStyle.UIStyle;
 
 namespace SYDENOR.VTS.PL.SP.GraphPlayer
 {

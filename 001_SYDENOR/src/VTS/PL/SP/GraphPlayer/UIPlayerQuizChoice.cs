@@ -234,7 +234,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
 
 		private void OnProgressionPanelStateChanged(UIProgressionPanel.EState state)
         {
-            if (state == UIProgressionPanel.EState.Playing)
+            if (state == UIProgressionPanel.EState.Play)
             {
 				// Tells listeners which choice started playing, so they can stop the others.
 				OnMediaAction(Item);

@@ -94,7 +94,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
                 {
                     base.SetPositionInUI();
                     this._content.GetComponent<RectTransform>().sizeDelta = size;
-                    this._content.transform.SetMiddleCenter();
+                    Anchor.SetMiddleCenter(this._content.transform);
                 }
             }
             else
@@ -102,7 +102,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
                 base.SetPositionInUI();
                 switch (Model.Template)
                 {
-                    case QaBlock.ETemplate.LeftInterlocutor:
+                    case QaBlock.ETemplate.Left:
                         RectTransform rect = (RectTransform)this._content.transform;
                         Vector2 pos = rect.anchorMin;
                         // Mirrors the anchors and offsets horizontally around the centre so the
@@ -114,9 +114,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
                         rect.offsetMin = new Vector2(-rect.offsetMax.x, rect.offsetMin.y);
                         rect.offsetMax = new Vector2(-offset.x, rect.offsetMax.y);
                         break;
-                    case QaBlock.ETemplate.TargetedInterlocutor:
-                    case QaBlock.ETemplate.WholeClass:
-                    case QaBlock.ETemplate.WholeScreen:
+                    case QaBlock.ETemplate.Right:
                     default:
                         break;
                 }

@@ -1,4 +1,3 @@
-using EasyStyleSheets;
 using SYDENOR.Localization;
 using SYDENOR.VTS.Graphs;
 using SYDENOR.VTS.Medias;

@@ -21,7 +21,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
 
         protected override void OnInit()
         {
-            transform.GetChild(0).GetComponent<RectTransform>().ApplyShadow(EShadowType.Squared);
+            UIUtils.ApplyShadow(transform.GetChild(0).GetComponent<RectTransform>(), EShadowType.Squared);
             transform.SetLocalScale(CLOSED_SCALE);
             gameObject.SetTransparent();
             

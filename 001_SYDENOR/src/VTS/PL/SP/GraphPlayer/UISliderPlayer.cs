@@ -62,7 +62,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
             // loop.
             slider.onValueChanged.AddListener(f =>
             {
-                f = f.RoundDecimal(Model.DecimalLimit.Value);
+                f = MathUtils.RoundDecimal(f, Model.DecimalLimit.Value);
                 slider.value = f;
             });
 
@@ -124,14 +124,14 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
             // variable values.
             var min = GetValue(Model.MinValid, Model.MinValidExpression);
             var max = GetValue(Model.MaxValid, Model.MaxValidExpression);
-            _success = slider.IsBetween(min, max);
+            _success = Utils.IsBetween(slider, min, max);
 
             // save a given answer into a variable
             if (!Model.GivenAnswerVariable.IsNullOrEmpty)
             {
 				// Whole values are stored as int so integer variables receive an int and not a
 				// float.
-				if(slider.IsInteger())
+				if(MathUtils.IsInteger(slider))
 					_sim.AssignVariable(Block, Model.GivenAnswerVariable, Mathf.RoundToInt(slider));
 				else
 					_sim.AssignVariable(Block, Model.GivenAnswerVariable, slider);

@@ -133,7 +133,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
 
             PlayVideoParams options = new PlayVideoParams
             {
-                path = MediaManager.GetMediaFile(Model.MediaElementRef),
+                path = MediaManager.GetMediaFile(Model.MediaElementRef.Value),
                 onFinish = HandleOnVideoEnd,
                 sound = !Model.MuteVideo
             };

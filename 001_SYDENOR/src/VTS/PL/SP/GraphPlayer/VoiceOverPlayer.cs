@@ -8,7 +8,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
         /// Plays only when both a character and a text are set; otherwise it does nothing, and any
         /// sound already playing keeps going.
         /// </summary>
-        public static void PlayVoice(GameObject container, Graphs.TextModel text, Graphs.StringData characterID)
+        public static void PlayVoice(GameObject container, TextModel text, StringData characterID)
         {
             if (characterID.HasValue && text.HasValue)
             {
@@ -16,7 +16,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
             }
         }
 
-        private void PlayVoice(Graphs.TextModel text, Graphs.StringData characterID)
+        private void PlayVoice(TextModel text, StringData characterID)
         {
             // The previous voice is stopped first so two voices never overlap.
             StopSound();

@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using SYDENOR;
-using SYDENOR.Translation;
 using SYDENOR.PDF;
 using SYDENOR.UIStyle;
 using SYDENOR.VTS.Medias;

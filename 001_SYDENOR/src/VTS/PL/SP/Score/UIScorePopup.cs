@@ -1,4 +1,3 @@
-using SYDENOR.VTS.PL.SP.UI;
 using System.Collections;
 using System.Collections.Generic;
 using TMPro;

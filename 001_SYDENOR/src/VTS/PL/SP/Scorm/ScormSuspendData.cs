@@ -13,8 +13,8 @@ namespace SYDENOR.VTS.PL.SP.Scorm
 		{
 			base.Create(isNew);
 			// Fields are looked up by name, so renaming a key loses earlier saved values.
-			AttemptCount = Data.GetOrCreate<int>("AttemptCount", 0);
-			SavedGame = Data.GetOrCreate<string>("SavedGame", string.Empty);
+			AttemptCount = Data.GetOrCreate("AttemptCount", 0);
+			SavedGame = Data.GetOrCreate("SavedGame", string.Empty);
 			ActiveBadges = Data.GetOrCreateList("ActiveBadge");
 		}
 	}

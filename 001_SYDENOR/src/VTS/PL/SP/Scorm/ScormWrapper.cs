@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using SYDENOR.VTS.PL.SP.UI;
 using UnityEngine;
 
 namespace SYDENOR.VTS.PL.SP.Scorm

@@ -1,0 +1,163 @@
+// Stand-in for the Unity engine: Component and Behaviour, the parts attached to a GameObject.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// A part attached to a GameObject.
+    /// </summary>
+    public class Component : Object
+    {
+        [ThreadStatic]
+        private static GameObject _owner;
+
+        internal GameObject _gameObject;
+
+        public Component()
+        {
+            _gameObject = _owner;
+            _owner = null;
+        }
+
+        /// <summary>
+        /// Builds a component of the type already attached to the object, so its constructor sees gameObject.
+        /// </summary>
+        internal static Component Create(Type type, GameObject owner)
+        {
+            _owner = owner;
+            try
+            {
+                var component = (Component)Activator.CreateInstance(type, true);
+                component._gameObject = owner;
+                return component;
+            }
+            finally
+            {
+                _owner = null;
+            }
+        }
+
+        internal void Attach(GameObject owner)
+        {
+            _gameObject = owner;
+        }
+
+        public GameObject gameObject => _gameObject;
+
+        public Transform transform => _gameObject?.transform;
+
+        public override string name
+        {
+            get => _gameObject != null ? _gameObject.name : base.name;
+            set
+            {
+                if (_gameObject != null)
+                {
+                    _gameObject.name = value;
+                }
+                else
+                {
+                    base.name = value;
+                }
+            }
+        }
+
+        public string tag
+        {
+            get => _gameObject.tag;
+            set => _gameObject.tag = value;
+        }
+
+        public bool CompareTag(string tag) => _gameObject.tag == tag;
+
+        public T GetComponent<T>() => _gameObject.GetComponent<T>();
+
+        public Component GetComponent(Type type) => _gameObject.GetComponent(type);
+
+        public Component GetComponent(string type) => _gameObject.GetComponent(type);
+
+        public bool TryGetComponent<T>(out T component) => _gameObject.TryGetComponent(out component);
+
+        public bool TryGetComponent(Type type, out Component component) => _gameObject.TryGetComponent(type, out component);
+
+        public T[] GetComponents<T>() => _gameObject.GetComponents<T>();
+
+        public Component[] GetComponents(Type type) => _gameObject.GetComponents(type);
+
+        public void GetComponents<T>(List<T> results) => _gameObject.GetComponents(results);
+
+        public T GetComponentInChildren<T>() => _gameObject.GetComponentInChildren<T>();
+
+        public T GetComponentInChildren<T>(bool includeInactive) => _gameObject.GetComponentInChildren<T>(includeInactive);
+
+        public Component GetComponentInChildren(Type type) => _gameObject.GetComponentInChildren(type);
+
+        public Component GetComponentInChildren(Type type, bool includeInactive) => _gameObject.GetComponentInChildren(type, includeInactive);
+
+        public T[] GetComponentsInChildren<T>() => _gameObject.GetComponentsInChildren<T>();
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive) => _gameObject.GetComponentsInChildren<T>(includeInactive);
+
+        public void GetComponentsInChildren<T>(List<T> results) => _gameObject.GetComponentsInChildren(results);
+
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) => _gameObject.GetComponentsInChildren(includeInactive, results);
+
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => _gameObject.GetComponentsInChildren(type, includeInactive);
+
+        public T GetComponentInParent<T>() => _gameObject.GetComponentInParent<T>();
+
+        public T GetComponentInParent<T>(bool includeInactive) => _gameObject.GetComponentInParent<T>(includeInactive);
+
+        public Component GetComponentInParent(Type type) => _gameObject.GetComponentInParent(type);
+
+        public T[] GetComponentsInParent<T>() => _gameObject.GetComponentsInParent<T>();
+
+        public T[] GetComponentsInParent<T>(bool includeInactive) => _gameObject.GetComponentsInParent<T>(includeInactive);
+
+        public void SendMessage(string methodName, object value = null) => _gameObject.SendMessage(methodName, value);
+
+        internal override void DestroyNow()
+        {
+            if (this is Transform)
+            {
+                if (_gameObject != null && !_gameObject._destroyed)
+                {
+                    FrameLoop.DestroyGameObjectNow(_gameObject);
+                }
+                return;
+            }
+            FrameLoop.DestroyComponentNow(this);
+        }
+    }
+
+    /// <summary>
+    /// A component that can be enabled and disabled.
+    /// </summary>
+    public class Behaviour : Component
+    {
+        private bool _enabled = true;
+
+        /// <summary>
+        /// Enabling or disabling a script on an active object calls its OnEnable or OnDisable.
+        /// </summary>
+        public bool enabled
+        {
+            get => _enabled;
+            set
+            {
+                if (_enabled == value)
+                {
+                    return;
+                }
+                _enabled = value;
+                if (this is MonoBehaviour behaviour)
+                {
+                    FrameLoop.RefreshEnabled(behaviour);
+                }
+            }
+        }
+
+        public bool isActiveAndEnabled => _enabled && _gameObject != null && !_destroyed && _gameObject.activeInHierarchy;
+    }
+}

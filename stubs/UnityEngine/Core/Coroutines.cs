@@ -1,0 +1,204 @@
+// Stand-in for the Unity engine: coroutines and the instructions they yield.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// Base of the instructions a coroutine yields to wait.
+    /// </summary>
+    public class YieldInstruction
+    {
+    }
+
+    /// <summary>
+    /// A running coroutine; yielding it waits until it ends.
+    /// </summary>
+    public sealed class Coroutine : YieldInstruction
+    {
+        internal readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
+        internal MonoBehaviour _owner;
+        internal IEnumerator _routine;
+        internal string _methodName;
+        internal object _waitingFor;
+        internal float _resumeTime;
+        internal int _yieldFrame;
+        internal bool _finished;
+
+        internal Coroutine()
+        {
+        }
+    }
+
+    /// <summary>
+    /// Waits the given number of seconds of game time (scaled by Time.timeScale).
+    /// </summary>
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        internal readonly float _seconds;
+
+        public WaitForSeconds(float seconds)
+        {
+            _seconds = seconds;
+        }
+    }
+
+    /// <summary>
+    /// Waits until the end of the current frame.
+    /// </summary>
+    public sealed class WaitForEndOfFrame : YieldInstruction
+    {
+    }
+
+    /// <summary>
+    /// Waits for the next fixed step (here: the next frame).
+    /// </summary>
+    public sealed class WaitForFixedUpdate : YieldInstruction
+    {
+    }
+
+    /// <summary>
+    /// Base of the instructions that wait while keepWaiting is true; checked once per frame.
+    /// </summary>
+    public abstract class CustomYieldInstruction : IEnumerator
+    {
+        public abstract bool keepWaiting { get; }
+
+        public object Current => null;
+
+        public bool MoveNext() => keepWaiting;
+
+        public virtual void Reset()
+        {
+        }
+    }
+
+    /// <summary>
+    /// Waits the given number of seconds of unscaled time.
+    /// </summary>
+    public class WaitForSecondsRealtime : CustomYieldInstruction
+    {
+        private float _waitUntil = -1f;
+
+        public WaitForSecondsRealtime(float time)
+        {
+            waitTime = time;
+        }
+
+        public float waitTime { get; set; }
+
+        public override bool keepWaiting
+        {
+            get
+            {
+                if (_waitUntil < 0f)
+                {
+                    _waitUntil = Time.realtimeSinceStartup + waitTime;
+                }
+                var waiting = Time.realtimeSinceStartup < _waitUntil;
+                if (!waiting)
+                {
+                    _waitUntil = -1f;
+                }
+                return waiting;
+            }
+        }
+
+        public override void Reset()
+        {
+            _waitUntil = -1f;
+        }
+    }
+
+    /// <summary>
+    /// Waits until the condition is true.
+    /// </summary>
+    public sealed class WaitUntil : CustomYieldInstruction
+    {
+        private readonly Func<bool> _predicate;
+
+        public WaitUntil(Func<bool> predicate)
+        {
+            _predicate = predicate;
+        }
+
+        public override bool keepWaiting => !_predicate();
+    }
+
+    /// <summary>
+    /// Waits while the condition is true.
+    /// </summary>
+    public sealed class WaitWhile : CustomYieldInstruction
+    {
+        private readonly Func<bool> _predicate;
+
+        public WaitWhile(Func<bool> predicate)
+        {
+            _predicate = predicate;
+        }
+
+        public override bool keepWaiting => _predicate();
+    }
+
+    /// <summary>
+    /// An operation that ends in a later frame (scene load, web request...). Yielding it waits until isDone.
+    /// </summary>
+    public class AsyncOperation : YieldInstruction
+    {
+        private bool _isDone;
+        private float _progress;
+        private Action<AsyncOperation> _completed;
+
+        public virtual bool isDone => _isDone;
+
+        public virtual float progress => _isDone ? 1f : _progress;
+
+        public bool allowSceneActivation { get; set; } = true;
+
+        public int priority { get; set; }
+
+        /// <summary>
+        /// Raised when the operation ends; a handler added after the end is called at once.
+        /// </summary>
+        public event Action<AsyncOperation> completed
+        {
+            add
+            {
+                if (isDone)
+                {
+                    value(this);
+                }
+                else
+                {
+                    _completed += value;
+                }
+            }
+            remove => _completed -= value;
+        }
+
+        /// <summary>
+        /// Sets the progress (0 to 1) shown while the operation runs.
+        /// </summary>
+        protected internal void SetProgress(float value)
+        {
+            _progress = value;
+        }
+
+        /// <summary>
+        /// Ends the operation and raises completed.
+        /// </summary>
+        protected internal void SetDone()
+        {
+            if (_isDone)
+            {
+                return;
+            }
+            _isDone = true;
+            _progress = 1f;
+            var handlers = _completed;
+            _completed = null;
+            handlers?.Invoke(this);
+        }
+    }
+}

@@ -1,0 +1,201 @@
+// Stand-in for the Unity engine: Object, the base of every engine object.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// Base of every engine object. A destroyed object compares equal to null.
+    /// </summary>
+    public class Object
+    {
+        private static int _lastInstanceId;
+
+        private int _instanceId;
+        private string _name;
+        internal bool _destroyed;
+
+        public Object()
+        {
+            _instanceId = ++_lastInstanceId;
+        }
+
+        public virtual string name
+        {
+            get => _name ?? "";
+            set => _name = value;
+        }
+
+        public int GetInstanceID() => _instanceId;
+
+        /// <summary>
+        /// Destroys the object at the end of the frame, or after the delay in seconds.
+        /// </summary>
+        public static void Destroy(Object obj, float t = 0f)
+        {
+            if (obj is null || obj._destroyed)
+            {
+                return;
+            }
+            FrameLoop.ScheduleDestroy(obj, t);
+        }
+
+        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false)
+        {
+            if (obj is null || obj._destroyed)
+            {
+                return;
+            }
+            obj.DestroyNow();
+        }
+
+        /// <summary>
+        /// Keeps the root of the object alive when another scene is loaded.
+        /// </summary>
+        public static void DontDestroyOnLoad(Object target)
+        {
+            GameObject gameObject = target as GameObject ?? (target as Component)?.gameObject;
+            if (gameObject != null)
+            {
+                gameObject.transform.root.gameObject._dontDestroyOnLoad = true;
+            }
+        }
+
+        public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
+
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent, false);
+
+        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object => (T)Instantiate((Object)original, parent, instantiateInWorldSpace);
+
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
+
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Instantiate((Object)original, position, rotation, parent);
+
+        public static Object Instantiate(Object original) => Instantiate(original, null, false);
+
+        public static Object Instantiate(Object original, Transform parent) => Instantiate(original, parent, false);
+
+        /// <summary>
+        /// Copies the object; a GameObject or component is copied with its whole hierarchy, under the parent when given.
+        /// </summary>
+        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
+        {
+            if (original == null)
+            {
+                throw new ArgumentException("The Object you want to instantiate is null.");
+            }
+            if (original is GameObject || original is Component)
+            {
+                return ObjectCloner.CloneHierarchy(original, parent, instantiateInWorldSpace, null, null);
+            }
+            var copy = original.MemberwiseClone();
+            var copied = (Object)copy;
+            copied._instanceId = ++_lastInstanceId;
+            copied._name = original.name + "(Clone)";
+            return copied;
+        }
+
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+        {
+            return Instantiate(original, position, rotation, null);
+        }
+
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
+        {
+            if (original == null)
+            {
+                throw new ArgumentException("The Object you want to instantiate is null.");
+            }
+            if (original is GameObject || original is Component)
+            {
+                return ObjectCloner.CloneHierarchy(original, parent, true, position, rotation);
+            }
+            return Instantiate(original);
+        }
+
+        public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T), false);
+
+        public static T FindObjectOfType<T>(bool includeInactive) where T : Object => (T)FindObjectOfType(typeof(T), includeInactive);
+
+        public static Object FindObjectOfType(Type type) => FindObjectOfType(type, false);
+
+        public static Object FindObjectOfType(Type type, bool includeInactive)
+        {
+            foreach (var found in FrameLoop.FindObjects(type, includeInactive))
+            {
+                return found;
+            }
+            return null;
+        }
+
+        public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType<T>(false);
+
+        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object
+        {
+            var found = new List<T>();
+            foreach (var obj in FrameLoop.FindObjects(typeof(T), includeInactive))
+            {
+                found.Add((T)obj);
+            }
+            return found.ToArray();
+        }
+
+        public static Object[] FindObjectsOfType(Type type) => FindObjectsOfType(type, false);
+
+        public static Object[] FindObjectsOfType(Type type, bool includeInactive)
+        {
+            return new List<Object>(FrameLoop.FindObjects(type, includeInactive)).ToArray();
+        }
+
+        /// <summary>
+        /// Destroys the object now: a GameObject takes its components and children along.
+        /// </summary>
+        internal virtual void DestroyNow()
+        {
+            _destroyed = true;
+        }
+
+        /// <summary>
+        /// Shallow copy with a fresh identity, used by the hierarchy copy.
+        /// </summary>
+        internal Object CloneShallow()
+        {
+            var copy = (Object)MemberwiseClone();
+            copy._instanceId = ++_lastInstanceId;
+            return copy;
+        }
+
+        internal void RenewIdentity()
+        {
+            _instanceId = ++_lastInstanceId;
+        }
+
+        public static bool operator ==(Object x, Object y)
+        {
+            var xIsNull = x is null || x._destroyed;
+            var yIsNull = y is null || y._destroyed;
+            if (xIsNull || yIsNull)
+            {
+                return xIsNull && yIsNull;
+            }
+            return ReferenceEquals(x, y);
+        }
+
+        public static bool operator !=(Object x, Object y) => !(x == y);
+
+        public static implicit operator bool(Object exists) => !(exists is null) && !exists._destroyed;
+
+        public override bool Equals(object other)
+        {
+            if (other is null)
+            {
+                return _destroyed;
+            }
+            return other is Object obj && this == obj;
+        }
+
+        public override int GetHashCode() => _instanceId;
+
+        public override string ToString() => name + " (" + GetType().FullName + ")";
+    }
+}

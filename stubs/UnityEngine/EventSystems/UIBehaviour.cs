@@ -1,0 +1,70 @@
+// Stand-in for the Unity engine: UIBehaviour, the base of the UI components.
+namespace UnityEngine.EventSystems
+{
+    /// <summary>
+    /// Base of every UI component: the engine messages as protected virtual methods, so the UI
+    /// types and their subclasses override them.
+    /// </summary>
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+        protected virtual void Awake()
+        {
+        }
+
+        protected virtual void OnEnable()
+        {
+        }
+
+        protected virtual void Start()
+        {
+        }
+
+        protected virtual void OnDisable()
+        {
+        }
+
+        protected virtual void OnDestroy()
+        {
+        }
+
+        /// <summary>
+        /// True while the component is enabled on an active object.
+        /// </summary>
+        public virtual bool IsActive()
+        {
+            return isActiveAndEnabled;
+        }
+
+        protected virtual void OnRectTransformDimensionsChange()
+        {
+        }
+
+        protected virtual void OnBeforeTransformParentChanged()
+        {
+        }
+
+        protected virtual void OnTransformParentChanged()
+        {
+        }
+
+        protected virtual void OnDidApplyAnimationProperties()
+        {
+        }
+
+        protected virtual void OnCanvasGroupChanged()
+        {
+        }
+
+        protected virtual void OnCanvasHierarchyChanged()
+        {
+        }
+
+        /// <summary>
+        /// True once the component has been destroyed.
+        /// </summary>
+        public bool IsDestroyed()
+        {
+            return this == null;
+        }
+    }
+}
