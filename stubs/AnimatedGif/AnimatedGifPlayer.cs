@@ -1,5 +1,4 @@
 // Stand-in for the animated GIF player asset: reads the GIF's size, holds the play state.
-using System;
 using UnityEngine;
 
 namespace ValneNix
@@ -29,15 +28,22 @@ namespace ValneNix
 
         /// <summary>
         /// Loads the GIF from its file bytes and reads its size from the header; playback is stopped.
+        /// Bytes that are not a GIF are refused with an error log: nothing is loaded and the size is 0.
         /// </summary>
         public void Init(byte[] bytes)
         {
+            _isPlaying = false;
             if (bytes == null || bytes.Length < 10 || bytes[0] != 'G' || bytes[1] != 'I' || bytes[2] != 'F')
-                throw new ArgumentException("Not a GIF file", nameof(bytes));
+            {
+                Debug.LogError("AnimatedGifPlayer: not a GIF file");
+                _bytes = null;
+                Width = 0;
+                Height = 0;
+                return;
+            }
             _bytes = bytes;
             Width = bytes[6] | (bytes[7] << 8);
             Height = bytes[8] | (bytes[9] << 8);
-            _isPlaying = false;
         }
 
         /// <summary>

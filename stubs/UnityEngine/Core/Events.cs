@@ -30,13 +30,12 @@ namespace UnityEngine.Events
             }
         }
 
+        /// <summary>
+        /// Removes every registration of the listener.
+        /// </summary>
         protected void RemoveCall(Delegate call)
         {
-            var index = _listeners.FindLastIndex(listener => Equals(listener, call));
-            if (index >= 0)
-            {
-                _listeners.RemoveAt(index);
-            }
+            _listeners.RemoveAll(listener => Equals(listener, call));
         }
 
         /// <summary>

@@ -631,9 +631,9 @@ namespace UnityEngine
             {
                 foreach (var component in member._components.ToArray())
                 {
-                    if (component is MonoBehaviour behaviour && behaviour._awakeCalled && !behaviour._destroyed)
+                    if (component is MonoBehaviour behaviour && behaviour._awakeCalled && !behaviour._destroyed && !behaviour._destroyCalled)
                     {
-                        behaviour._destroyed = true;
+                        behaviour._destroyCalled = true;
                         MessageTable.Send(behaviour, MessageTable.Kind.OnDestroy);
                     }
                 }
@@ -644,8 +644,11 @@ namespace UnityEngine
                 {
                     Forget(component);
                 }
-                member._destroyed = true;
-                _destroyedGameObjects++;
+                if (!member._destroyed)
+                {
+                    member._destroyed = true;
+                    _destroyedGameObjects++;
+                }
             }
             gameObject.transform._parent?._children.Remove(gameObject.transform);
             CompactLists();
@@ -672,9 +675,9 @@ namespace UnityEngine
             if (component is MonoBehaviour behaviour)
             {
                 Deactivate(behaviour);
-                if (behaviour._awakeCalled)
+                if (behaviour._awakeCalled && !behaviour._destroyCalled)
                 {
-                    behaviour._destroyed = true;
+                    behaviour._destroyCalled = true;
                     MessageTable.Send(behaviour, MessageTable.Kind.OnDestroy);
                 }
             }
@@ -685,6 +688,10 @@ namespace UnityEngine
 
         private static void Forget(Component component)
         {
+            if (component._destroyed)
+            {
+                return;
+            }
             component._destroyed = true;
             if (component is MonoBehaviour behaviour)
             {

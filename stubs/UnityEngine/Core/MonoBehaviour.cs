@@ -15,6 +15,7 @@ namespace UnityEngine
         internal bool _startCalled;
         internal bool _startPending;
         internal bool _registered;
+        internal bool _destroyCalled;
 
         public static void print(object message)
         {
