@@ -277,8 +277,9 @@ namespace SYDENOR
 		/// <summary>
 		/// AddComponent, then Init, then Play. Interpolators added afterwards capture the object's
 		/// values at that moment as their start.
+		/// With playForward false it plays reversed, from the end.
 		/// </summary>
-		public static Tweener Begin(GameObject go, float duration = 1f, bool stopOthers = false)
+		public static Tweener Begin(GameObject go, float duration = 1f, bool stopOthers = false, bool playForward = true)
 		{
 			// Stops the existing tweeners on go silently, so their callbacks do not fire.
 			if (stopOthers)
@@ -286,7 +287,10 @@ namespace SYDENOR
 
 			var tweener = go.AddComponent<Tweener>();
 			tweener.Init(go, duration);
-			tweener.Play();
+			if (playForward)
+				tweener.Play();
+			else
+				tweener.PlayReversed();
 			return tweener;
 		}
 
@@ -536,17 +540,24 @@ namespace SYDENOR
 			return this.Rotation(new Vector3(this._transform.localEulerAngles.x, this._transform.localEulerAngles.y, zRotation), shortestDistance);
 		}
 
-		public Tweener Rotation(Vector3 rotation, bool shortestDistance = true)
+		/// <summary>
+		/// local false turns the object in world space instead of its parent's.
+		/// </summary>
+		public Tweener Rotation(Vector3 rotation, bool shortestDistance = true, bool local = true)
 		{
 			void setter(Vector3 v)
 			{
-				this._transform.localEulerAngles = v;
+				if (local)
+					this._transform.localEulerAngles = v;
+				else
+					this._transform.eulerAngles = v;
 			}
+			Vector3 start = local ? this._transform.localEulerAngles : this._transform.eulerAngles;
 
 			if (shortestDistance)
-				this._interps.Add(new Vector3AngleInterpolator(this._transform.localEulerAngles, rotation, setter));
+				this._interps.Add(new Vector3AngleInterpolator(start, rotation, setter));
 			else
-				this._interps.Add(new Vector3Interpolator(this._transform.localEulerAngles, rotation, setter));
+				this._interps.Add(new Vector3Interpolator(start, rotation, setter));
 
 			return this;
 		}

@@ -115,7 +115,7 @@ namespace SYDENOR.VTS
 
         public bool IsMainPageLocation()
         {
-            return Location == EDataLocation.Project_MainPage || Location == EDataLocation.Project_ProjectScenery || Location == EDataLocation.Scenario_MainPage;
+            return Location == EDataLocation.None || Location == EDataLocation.Project_ProjectScenery || Location == EDataLocation.Scenario_MainPage;
         }
 
         public DataRef SetAdditionalData(object data)

@@ -23,6 +23,7 @@ namespace SYDENOR.VTS
         Scenario_Evaluation,
         Scenario_VariableTests,
 
-        Block
+        Block,
+        None
     }
 }

@@ -19,7 +19,8 @@ namespace SYDENOR.VTS
         None,
         Default,
         Custom,
-        Pac
+        Pac,
+        System
     }
 
     public enum ESceneTransitionType

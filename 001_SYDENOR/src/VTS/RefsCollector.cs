@@ -608,15 +608,17 @@ namespace SYDENOR.VTS
 		/// <summary>
 		/// An empty or null name is ignored. By default the whole data is also listed as a
 		/// not-localized text.
+		/// With showInList false the ref is kept out of the variable list.
 		/// </summary>
-		public void AddVariableRef(string variableName, StringData data, int index, string usageDisplay = null, bool addTextRef = true, bool assigned = false, object additionalData = null)
+		public void AddVariableRef(string variableName, StringData data, int index, string usageDisplay = null, bool addTextRef = true, bool assigned = false, object additionalData = null, bool showInList = true)
 		{
 			if (searchVariables && !String.IsNullOrEmpty(variableName))
 			{
 				DataRef dataRef = new DataRef(this, data, index, variableName, usageDisplay);
 				dataRef.AssignedVar = assigned;
 				dataRef.AdditionalData = additionalData;
-				Variables.AddInList(variableName, dataRef);
+				if (showInList)
+					Variables.AddInList(variableName, dataRef);
 				if (addTextRef)
 				{
 					DataRef textData = AddNotLocalizedText(data);

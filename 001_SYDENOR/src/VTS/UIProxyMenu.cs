@@ -125,7 +125,7 @@ namespace SYDENOR.VTS
             EProxyMode mode = (EProxyMode)value;
 
             // Update custom options
-            if (mode == EProxyMode.Default)
+            if (mode == EProxyMode.System || mode == EProxyMode.Default)
             {
                 _customOptionsPanel.GetOrAddComponent<LayoutElement>().ignoreLayout = false;
                 _customOptionsPanel.SetVisible(false, 0.5f);

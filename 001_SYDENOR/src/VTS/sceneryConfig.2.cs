@@ -21,7 +21,8 @@ namespace SYDENOR.VTS
         /// </summary>
         Once = 0,
         OnceThenKeep = 1,
-        Loop = 2
+        Loop = 2,
+        WaitEnd = 3
     }
 
     /// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: small types (TextAnchor, LayerMask, Random, UnityException, Caching, driven rect properties).
+// Stand-in for the Unity engine: small types (TextAnchor, LayerMask, Random, UnityException, Caching, driven rect properties, ScriptableObject, Android permissions, Assertions, Profiler).
 using System;
 using System.Collections.Generic;
 

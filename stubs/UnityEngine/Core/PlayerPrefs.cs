@@ -8,7 +8,7 @@ namespace UnityEngine
 {
     /// <summary>
     /// Preferences kept between runs, in PlayerPrefs.json under Application.persistentDataPath.
-    /// Each change is written at once.
+    /// Each change is written at once. A null key is the empty key, as the engine passes it on.
     /// </summary>
     public static class PlayerPrefs
     {
@@ -38,11 +38,11 @@ namespace UnityEngine
             }
         }
 
-        public static bool HasKey(string key) => Entries.ContainsKey(key);
+        public static bool HasKey(string key) => Entries.ContainsKey(key ?? "");
 
         public static void DeleteKey(string key)
         {
-            if (Entries.Remove(key))
+            if (Entries.Remove(key ?? ""))
             {
                 Save();
             }
@@ -58,21 +58,21 @@ namespace UnityEngine
 
         public static int GetInt(string key, int defaultValue)
         {
-            return Entries.TryGetValue(key, out var entry) && entry.Type == "int" ? int.Parse(entry.Value, CultureInfo.InvariantCulture) : defaultValue;
+            return Entries.TryGetValue(key ?? "", out var entry) && entry.Type == "int" ? int.Parse(entry.Value, CultureInfo.InvariantCulture) : defaultValue;
         }
 
         public static float GetFloat(string key) => GetFloat(key, 0f);
 
         public static float GetFloat(string key, float defaultValue)
         {
-            return Entries.TryGetValue(key, out var entry) && entry.Type == "float" ? float.Parse(entry.Value, CultureInfo.InvariantCulture) : defaultValue;
+            return Entries.TryGetValue(key ?? "", out var entry) && entry.Type == "float" ? float.Parse(entry.Value, CultureInfo.InvariantCulture) : defaultValue;
         }
 
         public static string GetString(string key) => GetString(key, "");
 
         public static string GetString(string key, string defaultValue)
         {
-            return Entries.TryGetValue(key, out var entry) && entry.Type == "string" ? entry.Value : defaultValue;
+            return Entries.TryGetValue(key ?? "", out var entry) && entry.Type == "string" ? entry.Value : defaultValue;
         }
 
         /// <summary>
@@ -87,7 +87,7 @@ namespace UnityEngine
 
         private static void Set(string key, string type, string value)
         {
-            Entries[key] = new Entry { Type = type, Value = value };
+            Entries[key ?? ""] = new Entry { Type = type, Value = value };
             Save();
         }
     }

@@ -97,7 +97,7 @@ namespace SYDENOR.VTS.Graphs
             DisplayData = parameters.GetOrCreate("d", "Display", (int)EQuizDisplay.List);
 
             // Mode
-            ModeData = parameters.GetOrCreateWithInitValue("mo", "Mode", (int)EQuizMode.MultiSelection, _defaultConfig);
+            ModeData = parameters.GetOrCreateWithInitValue("mo", "Mode", (int)EQuizMode.MultipleChoice, _defaultConfig);
 
             // Other parameters
             EnableScore = parameters.GetOrCreate("e", "EnableScore", true);

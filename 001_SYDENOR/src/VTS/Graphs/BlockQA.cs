@@ -91,7 +91,10 @@ namespace SYDENOR.VTS.Graphs
         public enum ETemplate
         {
             Left,
-            Right
+            Right,
+            TargetedInterlocutor,
+            WholeClass,
+            WholeScreen
         }
 
         public ETemplate Template { get { return (ETemplate)TemplateData.Value; } }

@@ -132,7 +132,7 @@ namespace SYDENOR.VTS.Graphs
 
             refs.AddText(QaBlock.RECAP_TITLE, "Recap_Element_Question", Question, questionSpeakerID);
             // The answer text is listed only in single message mode.
-            if (ReplyType.Value == (int)EQaReplyType.MultiQuestion)
+            if (ReplyType.Value == (int)EQaReplyType.SingleMessage)
             {
                 refs.AddText(QaBlock.RECAP_TITLE, "Recap_Element_Answer", Answer, TargetID);
             }

@@ -62,7 +62,7 @@ namespace SYDENOR.VTS.Graphs
 
             BackgroundMedia = BackgroundMediaInfo.GetOrCreate(Data, "bm", "m", "ebb");
 
-            DisplayData = parameters.GetOrCreate("dd", (int)EDragDropDisplay.Mode3);
+            DisplayData = parameters.GetOrCreate("dd", (int)EDragDropDisplay.LinkAndReorder);
             DisplayMode = parameters.GetOrCreate("dm", true);
             DisplayShape = parameters.GetOrCreate("s", true);
             ReorderMode = parameters.GetOrCreate("rm", false);

@@ -48,8 +48,8 @@ namespace SYDENOR.VTS.Graphs
     /// </summary>
     public enum EReturnMode { LastCheckpoint = 0, LastBlock = 1 }
 
-    public enum EDragDropDisplay { Mode1 = 0, Mode2, Mode3 }
-    public enum EQuizMode { SingleSelection = 0, MultiSelection, Reorder }
+    public enum EDragDropDisplay { Mode1 = 0, Mode2, Mode3, LinkAndReorder }
+    public enum EQuizMode { SingleSelection = 0, MultiSelection, Reorder, MultipleChoice }
     public enum EQuizDisplay { List = 0, ListWithMedia, Grid, GridWithText }
     public enum EPairingRandomMode { Both = 0, Left, Right }
 
@@ -64,7 +64,7 @@ namespace SYDENOR.VTS.Graphs
     /// <summary>
     /// Numbers start at zero so the first member is the default for fields that are never set.
     /// </summary>
-    public enum EQaReplyType { QuestionAnswer = 0, Question, MultiQuestion }
+    public enum EQaReplyType { QuestionAnswer = 0, Question, MultiQuestion, SingleMessage }
     public enum EQaOutputType { Single = 0, Multiple, Loop }
 
     #endregion QA cinematic enums
@@ -73,7 +73,7 @@ namespace SYDENOR.VTS.Graphs
 	/// <summary>
 	/// KEEP is zero so an unset target keeps the current look target.
 	/// </summary>
-	public enum ELookTargetType {KEEP = 0, Auto, Forward, Character, POI}
+	public enum ELookTargetType {KEEP = 0, Auto, Forward, Character, POI, Manual}
 
     #region Scored Choice utils Interface
 
@@ -165,7 +165,8 @@ namespace SYDENOR.VTS.Graphs
 		/// </summary>
 		Hidden = 0,
 		Normal = 1,
-		Countdown = 2
+		Countdown = 2,
+		MinSec = 3
 	}
 	#endregion Time component enum
 

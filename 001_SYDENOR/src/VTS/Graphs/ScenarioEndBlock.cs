@@ -61,7 +61,7 @@ namespace SYDENOR.VTS.Graphs
                 var varBlock = block as SetVarBlock;
                 if (varBlock != null)
                 {
-                    if (varBlock.Mode == SetVarBlock.EMode.Assign)
+                    if (varBlock.Mode == SetVarBlock.EMode.ScoreSetters)
                     {
                         foreach (var scoreData in varBlock.VarSetters)
                         {

@@ -25,7 +25,7 @@ namespace SYDENOR.VTS.Graphs
             // Older data kept a bool "l" for looping. If "p" is missing, an old block with "l"
             // true becomes Loop and every other block becomes WaitEnd.
             var loopData = Data.TryGet<BoolData>("l");
-            VideoPlayMode = Data.GetOrCreateIntEnum("p", loopData != null && loopData.Value && !isNew ? EVideoPlayMode.Loop : EVideoPlayMode.OnceThenKeep);
+            VideoPlayMode = Data.GetOrCreateIntEnum("p", loopData != null && loopData.Value && !isNew ? EVideoPlayMode.Loop : EVideoPlayMode.WaitEnd);
             PlayWhenReady = Data.GetOrCreate("r", true);
         }
 

@@ -12,7 +12,8 @@ namespace SYDENOR.VTS.Graphs
         {
             Assign,
             Save,
-            Load
+            Load,
+            ScoreSetters
         }
 
         public IntData ModeData { get; private set; }
@@ -68,7 +69,7 @@ namespace SYDENOR.VTS.Graphs
                     // variable, so no variable reference is recorded.
                     if (varSetter.ExecMode.Value == false)
                     {
-                        refs.AddVariableRef(varSetter.VariableName.Value, varSetter.VariableName, 0, displayName, assigned:true);
+                        refs.AddVariableRef(varSetter.VariableName.Value, varSetter.VariableName, 0, displayName, showInList:true);
                     }
                     refs.SearchVariableRefsInExpression(varSetter.Expression, displayName, variantNumber);
                 }

@@ -63,7 +63,7 @@ namespace SYDENOR.VTS.Graphs
                     if (Mode == EMode.SimpleVariables)
                     {
                         var displayName = textVarSetter.GetDisplayString(Mode);
-                        refs.AddVariableRef(textVarSetter.VariableName.Value, textVarSetter.VariableName, 0, displayName, assigned:true);
+                        refs.AddVariableRef(textVarSetter.VariableName.Value, textVarSetter.VariableName, 0, displayName, showInList:true);
                     }
                     else if (Mode == EMode.FillDictionary)
                     {

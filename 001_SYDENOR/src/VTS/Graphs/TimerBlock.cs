@@ -40,7 +40,7 @@ namespace SYDENOR.VTS.Graphs
             Continue = parameters.GetOrCreate("c", "Continue", false);
             Duration = parameters.GetOrCreate("d", "Duration", 60);
             VariableDuration = parameters.GetOrCreate("v", string.Empty);
-            DisplayModeData = parameters.GetOrCreate("m", "DisplayMode", (int)ETimeDisplayMode.Normal);
+            DisplayModeData = parameters.GetOrCreate("m", "DisplayMode", (int)ETimeDisplayMode.MinSec);
 
             // Base setup runs after the timer fields exist.
             base.Init(parameters);

@@ -137,7 +137,8 @@ namespace SYDENOR.VTS.Medias
         {
             Play,
             Pause,
-            Stop
+            Stop,
+            EndReached
         }
     }
 

@@ -16,7 +16,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
             foreach (var kv in Model.LookTargets)
             {
                 CharacterLookTargetInfo lookTarget = kv.Value;
-                if (lookTarget.Type.Value != ELookTargetType.KEEP)
+                if (lookTarget.Type.Value != ELookTargetType.Manual)
                 {
 
                     VTSAvatar avatar = _sim.GetAvatarByCharacterID(kv.Key, false);

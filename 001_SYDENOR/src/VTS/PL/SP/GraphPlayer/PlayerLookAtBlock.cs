@@ -31,8 +31,8 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
 
 			Tweener tweener = null;
 			// The tween goes into the scenery's active list and removes itself when it finishes.
-			tweener = Tweener.Begin(handler.Camera.gameObject, Model.Duration.Value)
-				.Rotation(rot)
+			tweener = Tweener.Begin(handler.Camera.gameObject, Model.Duration.Value, playForward: true)
+				.Rotation(rot, local: true)
 				.Smooth(2.2f)
 				.SetCallback(() =>
 				{

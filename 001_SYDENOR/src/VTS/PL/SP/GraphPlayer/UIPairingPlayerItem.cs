@@ -131,7 +131,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
         }
         private void OnProgressionPanelStateChanged(UIProgressionPanel.EState state)
         {
-            if (state == UIProgressionPanel.EState.Stop)
+            if (state == UIProgressionPanel.EState.EndReached)
             {
                 OnMediaAction(this);
             }

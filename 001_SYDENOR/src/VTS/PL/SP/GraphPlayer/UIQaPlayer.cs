@@ -114,7 +114,9 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
                         rect.offsetMin = new Vector2(-rect.offsetMax.x, rect.offsetMin.y);
                         rect.offsetMax = new Vector2(-offset.x, rect.offsetMax.y);
                         break;
-                    case QaBlock.ETemplate.Right:
+                    case QaBlock.ETemplate.TargetedInterlocutor:
+                    case QaBlock.ETemplate.WholeClass:
+                    case QaBlock.ETemplate.WholeScreen:
                     default:
                         break;
                 }

@@ -1,0 +1,379 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using SYDENOR.VTS;
+using SYDENOR.VTS.Graphs;
+using SYDENOR.VTS.PL;
+using SYDENOR.VTS.PL.SP;
+using SYDENOR.VTS.PLM;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace SYDENOR.Tests
+{
+    /// <summary>
+    /// Plays a small project through the player, as the application does: initialises what
+    /// InitializationMain would (paths, engine, block library and factories, player), writes a
+    /// project folder whose scenario graph the test builds with the model, loads and plays it
+    /// through VTSPlayer, gives ScenarioScene the objects ScenarioMain expects (a scene is an
+    /// engine asset, not written) and runs frames until the scenario has ended.
+    /// Tests using it share the frame loop: put them in [Collection("Start")].
+    /// </summary>
+    public sealed class ScenarioHarness : IDisposable
+    {
+        /// <summary>
+        /// A temporary folder for this harness: persistent data and the project folder.
+        /// </summary>
+        public string Folder { get; }
+
+        /// <summary>
+        /// The project folder written by Write and loaded by Play.
+        /// </summary>
+        public string ProjectFolder { get; }
+
+        /// <summary>
+        /// The ScenarioMain of the last scenario played; still readable once its scene is gone.
+        /// </summary>
+        public ScenarioMain Main { get; private set; }
+
+        /// <summary>
+        /// True once the scenario has ended and the player has left ScenarioScene.
+        /// </summary>
+        public bool Ended { get; private set; }
+
+        /// <summary>
+        /// The scene switches ScenarioMain has finished (its AfterSwitchLevel event) in the last play.
+        /// </summary>
+        public int SceneSwitches { get; private set; }
+
+        /// <summary>
+        /// The prefabs that ScenarioScene instantiates, wired as the editor would have.
+        /// </summary>
+        private static readonly string[] ScenarioScenePrefabs = { "UIInGamePlayerMenu", "UIScenarioScore", "UIScenarioTime", "UIScorePopup", "Popups/UIPlayerDialog", "UITeleportMenu", "ProjectScenery_Scenery2D" };
+
+        public ScenarioHarness()
+        {
+            FrameLoop.Reset();
+            Folder = Path.Combine(Path.GetTempPath(), "ScenarioTests_" + Guid.NewGuid().ToString("N"));
+            ProjectFolder = Path.Combine(Folder, "Project");
+            Directory.CreateDirectory(ProjectFolder);
+
+            string root = FindProjectFolder();
+            Application.dataPath = root;
+            Application.streamingAssetsPath = Path.Combine(root, "StreamingAssets");
+            Resources.RootPath = Path.Combine(root, "Resources");
+            Application.persistentDataPath = Path.Combine(Folder, "persistent");
+            Application.temporaryCachePath = Path.Combine(Folder, "cache");
+            Directory.CreateDirectory(Application.persistentDataPath);
+            Directory.CreateDirectory(Application.temporaryCachePath);
+            SceneManager.sceneLoaded += OnSceneLoaded;
+            Initialize();
+        }
+
+        public void Dispose()
+        {
+            SceneManager.sceneLoaded -= OnSceneLoaded;
+            FrameLoop.Reset();
+            try
+            {
+                Directory.Delete(Folder, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+
+        /// <summary>
+        /// The engine's part of InitializationMain's coroutine: paths, languages, engine assets,
+        /// the engine with its block library, the player, the block factories, the application texts.
+        /// </summary>
+        private void Initialize()
+        {
+            Utils.ForceCultureToUS();
+            foreach (var prefab in ScenarioScenePrefabs)
+            {
+                WirePrefab(prefab);
+            }
+            var transitionDisplay = WirePrefab("UITransitionDisplay");
+            transitionDisplay.AddComponent<Canvas>();
+            transitionDisplay.transform.Find("_transitionPanel").gameObject.AddComponent<RawImage>();
+            transitionDisplay.transform.Find("_spinner").gameObject.AddComponent<UIStyle.UIGraphicStyle>();
+            transitionDisplay.transform.Find("_progressFill").gameObject.AddComponent<UIStyle.UIGraphicStyle>();
+            VTSPaths.Init();
+            VTSPaths.VtsDirectory = Path.Combine(Folder, "VTS_DATA");
+            VTSLanguages.Init();
+            PersistentSingleton<EngineAssets>.CreateFromPrefab();
+            PersistentSingleton<TransitionManager>.CreateIfDoNotExist();
+            VTSInfos.App = EVTSApp.DedicatedPlayer;
+            // The UnknownBlockInfo prefab is marked as the library's default block, so a block
+            // type the library does not know is built as an UnknownBlock.
+            Resources.Load<GameObject>("BlockInfo/UnknownBlockInfo").GetComponent<UnknownBlockInfo>().isDefaultBlock = true;
+            Run(VTSEngine.Instance.Init());
+            VTSPlayerMulti.Instance.Init();
+            VTSEngine.Instance.CreateBlockFactories(null);
+            PersistentSingleton<TransitionManager>.Instance.ShowBlack();
+            PlayerPrefs.SetString("VTS_LOCALIZATION", "EN");
+            PersistentSingleton<AssetManager>.Instance.LoadApplicationData();
+        }
+
+        /// <summary>
+        /// A new project in the project folder with one group holding one scenario that auto-launches.
+        /// The scenario's graph is emptied for the test to fill (Graph.AddBlock, Graph.AddLink).
+        /// </summary>
+        public Scenario NewScenario(out Project project)
+        {
+            project = new Project(ProjectFolder);
+            VTSEngine.Instance.Project = project;
+            project.Create(null);
+            project.CreateSubBinds();
+            project.AutoLaunch.Value = true;
+            var group = project.CreateProjectElement<ScenarioGroup>();
+            project.ScenarioGroups.Add(group);
+            var scenario = project.CreateNewScenario();
+            group.Scenarios.Add(scenario);
+            scenario.Graph.Links.Clear();
+            scenario.Graph.Blocks.Clear();
+            return scenario;
+        }
+
+        /// <summary>
+        /// A Scene block added to the graph, its scene set in the project's own scenery: a 2D
+        /// scenery with no media (the catalog's sceneries are not loaded here).
+        /// </summary>
+        public SceneBlock AddScene(Graph graph)
+        {
+            var project = graph.Project;
+            if (project.Sceneries.Count == 0)
+            {
+                project.Sceneries.Add(DataObject.Create<ProjectScenery>());
+            }
+            var scene = graph.AddBlock<SceneBlock>(Vector2.zero);
+            scene.Scene.SceneryID.Value = project.Sceneries[0].ID.Value;
+            return scene;
+        }
+
+        /// <summary>
+        /// Writes the project's ProjectOptions.data as plain JSON.
+        /// </summary>
+        public void Write(Project project)
+        {
+            File.WriteAllText(Path.Combine(ProjectFolder, "ProjectOptions.data"), project.Serialize());
+            VTSEngine.Instance.Project = null;
+        }
+
+        /// <summary>
+        /// Loads the project folder through VTSPlayer and plays it until the scenario has ended
+        /// (or the frame budget is spent).
+        /// </summary>
+        public void Play(int maxFrames = 3000)
+        {
+            Launch();
+            RunUntil(() => Ended, maxFrames);
+        }
+
+        /// <summary>
+        /// Loads the project folder through VTSPlayer and starts the player; frames are left to the caller.
+        /// </summary>
+        public void Launch()
+        {
+            Ended = false;
+            Main = null;
+            SceneSwitches = 0;
+            Run(VTSPlayer.Instance.LoadProject(ProjectFolder));
+            VTSPlayer.Instance.StartPlayer();
+        }
+
+        /// <summary>
+        /// Answers the dialog shown (Yes/OK or No), as its user does with its buttons.
+        /// </summary>
+        public void Answer(bool yes)
+        {
+            var dialog = UnityEngine.Object.FindObjectOfType<UIDialog>();
+            dialog.transform.Find(yes ? "_validateButton" : "_noButton").GetComponent<Button>().onClick.Invoke();
+        }
+
+        /// <summary>
+        /// Runs frames until the condition holds or the budget is spent; true if it holds.
+        /// </summary>
+        public bool RunUntil(Func<bool> condition, int maxFrames = 3000)
+        {
+            return FrameLoop.RunUntil(condition, maxFrames);
+        }
+
+        /// <summary>
+        /// Runs a coroutine on a host object until it is over.
+        /// </summary>
+        public static void Run(IEnumerator coroutine, int maxFrames = 3000)
+        {
+            var host = new GameObject("ScenarioHarness").AddComponent<CoroutineHost>();
+            bool done = false;
+            host.StartCoroutine(Wrap(coroutine, () => done = true));
+            FrameLoop.RunUntil(() => done, maxFrames);
+            UnityEngine.Object.Destroy(host.gameObject);
+        }
+
+        private static IEnumerator Wrap(IEnumerator coroutine, Action done)
+        {
+            yield return coroutine;
+            done();
+        }
+
+        private void OnSceneLoaded(UnityEngine.SceneManagement.Scene scene, LoadSceneMode mode)
+        {
+            if (scene.name == ScenarioMain.SCENE_NAME)
+            {
+                Main = CreateScenarioScene();
+                Main.AfterSwitchLevel += sender => SceneSwitches++;
+            }
+            else if (!(Main is null))
+            {
+                Ended = true;
+            }
+        }
+
+        /// <summary>
+        /// The objects of ScenarioScene that ScenarioMain's serialized fields point at.
+        /// </summary>
+        private static ScenarioMain CreateScenarioScene()
+        {
+            var canvas = new GameObject("Canvas").AddComponent<Canvas>();
+            canvas.gameObject.AddComponent<GraphicRaycaster>();
+            var sceneryConfig = new GameObject("SceneryConfigManager").AddComponent<VTS.Sceneries.SceneryConfigManager>();
+            Set(sceneryConfig, "_dirLight", sceneryConfig.gameObject.AddComponent<Light>());
+            var main = new GameObject("ScenarioMain").AddComponent<ScenarioMain>();
+            main.transform.SetParent(canvas.transform);
+            Set(main, "_topCanvas", canvas);
+            Set(main, "_aspectRatioFitter", Child<AspectRatioFitter>(main, "AspectRatio"));
+            Set(main, "_watermarkImage", Child<Image>(main, "WatermarkImage").gameObject);
+            Set(main, "_watermarkPanel", Child<RectTransform>(main, "WatermarkPanel").gameObject);
+            Set(main, "_watermarkLabel", Child<TextMeshProUGUI>(main, "WatermarkLabel"));
+            Set(main, "_behindBlocksUI", Child<RectTransform>(main, "BehindBlocksUI"));
+            Set(main, "_blocksUI", Child<RectTransform>(main, "BlocksUI"));
+            Set(main, "_overBlocksUI", Child<RectTransform>(main, "OverBlocksUI"));
+            Set(main, "_inputBlocker", Child<CanvasGroup>(main, "InputBlocker"));
+            Set(main, "_mainMenuContainer", Child<RectTransform>(main, "MainMenu"));
+            Set(main, "_scenarioTopRightLayout", Child<RectTransform>(main, "ScenarioTopRight").gameObject);
+            Set(main, "_screenTopRightLayout", Child<RectTransform>(main, "ScreenTopRight").gameObject);
+            Set(main, "_display360", Child<RectTransform>(main, "Display360").gameObject);
+            return main;
+        }
+
+        private static T Child<T>(Component parent, string name) where T : Component
+        {
+            var child = new GameObject(name);
+            child.transform.SetParent(parent.transform);
+            return child.GetComponent<T>() ?? child.AddComponent<T>();
+        }
+
+        private static void Set(object target, string field, object value)
+        {
+            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+        }
+
+        /// <summary>
+        /// Wires a prefab as the editor would have: each unset serialized reference of its scripts
+        /// (and of the children made for them) points at a child object carrying that component.
+        /// Prefabs are engine assets and are not written; the engine's stand-in gives them unset.
+        /// </summary>
+        public static GameObject WirePrefab(string path)
+        {
+            GameObject prefab = null;
+            foreach (var type in new[] { typeof(UnityEngine.Object), typeof(GameObject) })
+            {
+                var asset = (GameObject)Resources.Load(path, type);
+                foreach (var component in asset.GetComponents<Component>())
+                {
+                    Wire(component, 0);
+                }
+                prefab = prefab ?? asset;
+            }
+            return prefab;
+        }
+
+        private static void Wire(Component component, int depth)
+        {
+            if (depth > 1 || component is Transform)
+            {
+                return;
+            }
+            for (var type = component.GetType(); type != null && type.Assembly != typeof(MonoBehaviour).Assembly; type = type.BaseType)
+            {
+                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if ((!field.IsPublic && !field.IsDefined(typeof(SerializeField), true)) || !typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType) || field.GetValue(component) as UnityEngine.Object != null)
+                    {
+                        continue;
+                    }
+                    var fieldType = field.FieldType == typeof(TMP_Text) ? typeof(TextMeshProUGUI)
+                        : field.FieldType == typeof(Graphic) || field.FieldType == typeof(MaskableGraphic) ? typeof(Image)
+                        : field.FieldType == typeof(Renderer) ? typeof(MeshRenderer)
+                        : field.FieldType;
+                    if (fieldType != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(fieldType) || fieldType.IsAbstract))
+                    {
+                        continue;
+                    }
+                    var child = Asset(field.Name, component.transform);
+                    if (fieldType == typeof(GameObject))
+                    {
+                        field.SetValue(component, child);
+                        continue;
+                    }
+                    var value = child.GetComponent(fieldType) ?? child.AddComponent(fieldType);
+                    if (value is Renderer renderer)
+                    {
+                        renderer.sharedMaterial = new Material(Shader.Find("Unlit/Texture"));
+                    }
+                    field.SetValue(component, value);
+                    Wire(value, depth + 1);
+                }
+            }
+        }
+
+        /// <summary>
+        /// A child object of a prefab, itself an asset (no messages, no scene).
+        /// </summary>
+        private static GameObject Asset(string name, Transform parent)
+        {
+            var constructor = typeof(GameObject).GetConstructor(BindingFlags.Instance | BindingFlags.NonPublic, new[] { typeof(string), typeof(bool) });
+            var asset = (GameObject)constructor.Invoke(new object[] { name, true });
+            asset.transform.SetParent(parent, false);
+            return asset;
+        }
+
+        private static string FindProjectFolder([CallerFilePath] string sourceFile = "")
+        {
+            for (var dir = new DirectoryInfo(Path.GetDirectoryName(sourceFile)); dir != null; dir = dir.Parent)
+            {
+                if (File.Exists(Path.Combine(dir.FullName, "001_SYDENOR", "SYDENOR.csproj")))
+                {
+                    return Path.Combine(dir.FullName, "001_SYDENOR");
+                }
+            }
+            throw new DirectoryNotFoundException("001_SYDENOR");
+        }
+
+        private sealed class CoroutineHost : MonoBehaviour
+        {
+        }
+    }
+
+    /// <summary>
+    /// The prefab of a project's own 2D scenery (an engine asset, not written).
+    /// </summary>
+    [RequireComponent(typeof(VTS.Sceneries.ProjectSceneryContainer))]
+    public class ProjectScenery_Scenery2D : MonoBehaviour
+    {
+    }
+
+    /// <summary>
+    /// ScenarioScene's camera prefab (an engine asset, not written): an object with a Camera.
+    /// </summary>
+    [RequireComponent(typeof(Camera))]
+    public class ScenarioCamera_Normal : MonoBehaviour
+    {
+    }
+}
