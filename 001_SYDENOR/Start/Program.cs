@@ -5,13 +5,17 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using SYDENOR.Localization;
+using SYDENOR.UIStyle;
 using SYDENOR.VTS;
 using SYDENOR.VTS.Main.SceneInitialization;
 using SYDENOR.VTS.PL;
 using UnityEngine;
+using TMPro;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 namespace SYDENOR.Start
 {
@@ -35,6 +39,7 @@ namespace SYDENOR.Start
             Directory.CreateDirectory(Application.temporaryCachePath);
             Debug.Log("Start: data " + Application.dataPath + ", streaming assets " + Application.streamingAssetsPath + ", persistent data " + Application.persistentDataPath);
             SceneManager.sceneLoaded += (scene, mode) => Debug.Log("Start: scene " + scene.name + " loaded");
+            WireTransitionDisplay();
 
             new GameObject("InitializationMain").AddComponent<InitializationMain>();
             Debug.Log("Start: InitializationMain created, running frames");
@@ -52,6 +57,45 @@ namespace SYDENOR.Start
             }
             Debug.Log("Start: stopped after " + Time.frameCount + " frames" + (FrameLoop.HasQuit ? " (application quit)" : " (application did not quit)"));
             return FrameLoop.HasQuit ? 0 : 1;
+        }
+
+        /// <summary>
+        /// The transition overlay's prefab (UITransitionDisplay, which TransitionManager instantiates), wired as
+        /// the editor would have it: prefabs are engine assets and the repository holds none, so the engine's
+        /// stand-in gives its references unset. Each serialized reference of its script points at a child
+        /// carrying that component; its scripts also ask the root for a Canvas, the panel for a RawImage, the
+        /// spinner and the progress bar for their style.
+        /// </summary>
+        private static void WireTransitionDisplay()
+        {
+            GameObject prefab = (GameObject)Resources.Load("UITransitionDisplay");
+            UITransitionDisplay display = prefab.GetComponent<UITransitionDisplay>();
+            foreach (FieldInfo field in typeof(UITransitionDisplay).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+            {
+                if (!field.IsDefined(typeof(SerializeField), false) || !typeof(Component).IsAssignableFrom(field.FieldType) || field.GetValue(display) as UnityEngine.Object != null)
+                {
+                    continue;
+                }
+                // The loading text's localizer sits on that text.
+                GameObject part = field.FieldType == typeof(UILocalizer) && display.LoadingText != null ? display.LoadingText.gameObject : CreatePrefabPart(field.Name, prefab.transform);
+                Type partType = field.FieldType == typeof(TMP_Text) ? typeof(TextMeshProUGUI) : field.FieldType;
+                field.SetValue(display, partType == typeof(Transform) ? part.transform : part.AddComponent(partType));
+            }
+            prefab.AddComponent<Canvas>();
+            prefab.transform.Find("_transitionPanel").gameObject.AddComponent<RawImage>();
+            prefab.transform.Find("_spinner").gameObject.AddComponent<UIGraphicStyle>();
+            prefab.transform.Find("_progressFill").gameObject.AddComponent<UIGraphicStyle>();
+        }
+
+        /// <summary>
+        /// A child object of a prefab, itself an asset (no messages, not in the scene).
+        /// </summary>
+        private static GameObject CreatePrefabPart(string name, Transform parent)
+        {
+            ConstructorInfo assetConstructor = typeof(GameObject).GetConstructor(BindingFlags.Instance | BindingFlags.NonPublic, new[] { typeof(string), typeof(bool) });
+            GameObject part = (GameObject)assetConstructor.Invoke(new object[] { name, true });
+            part.transform.SetParent(parent, false);
+            return part;
         }
 
         /// <summary>

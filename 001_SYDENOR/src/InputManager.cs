@@ -399,6 +399,32 @@ namespace SYDENOR{
         return Input.GetAxis("Mouse ScrollWheel") < 0;
     }
 
+    private readonly Dictionary<System.Type, Coroutine> _eventSystemCoroutines = new Dictionary<System.Type, Coroutine>();
+
+    /// <summary>
+    /// Runs a coroutine that reads the pointer through the event system for a user type (the
+    /// camera's navigation). Unless keepPrevious, the one that type ran before is stopped first.
+    /// </summary>
+    public void StartUsingEventSystemCoroutine(System.Collections.IEnumerator routine, System.Type user, bool keepPrevious)
+    {
+        if (!keepPrevious)
+            StopUsingEventSystemCoroutine(user);
+        _eventSystemCoroutines[user] = StartCoroutine(routine);
+    }
+
+    /// <summary>
+    /// Stops the coroutine the user type runs with the event system, if any.
+    /// </summary>
+    public void StopUsingEventSystemCoroutine(System.Type user)
+    {
+        if (_eventSystemCoroutines.TryGetValue(user, out Coroutine coroutine))
+        {
+            if (coroutine != null)
+                StopCoroutine(coroutine);
+            _eventSystemCoroutines.Remove(user);
+        }
+    }
+
     // _b == button: TouchCount = button + 1
     public int TouchCount
     {

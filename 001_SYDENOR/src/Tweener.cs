@@ -28,6 +28,7 @@ namespace SYDENOR
 		private bool _reverse;
 		private bool _smoothStart;
 		private bool _smoothEnd;
+		private bool _smoothInBack;
 		private float _smoothCoeff = 2f;
 		private float _powCoeff;
 
@@ -170,6 +171,11 @@ namespace SYDENOR
 			{
 				this._alpha = 1f - Mathf.Pow(1f - this._alpha, this._smoothCoeff);
 			}
+
+			// Ease-in-back: the value first backs off below its start, by about 10% at most, then
+			// rises to 1.
+			if (this._smoothInBack)
+				this._alpha = this._alpha * this._alpha * (2.70158f * this._alpha - 1.70158f);
 
 			OnAlphaChanged();
 		}
@@ -351,9 +357,11 @@ namespace SYDENOR
 		/// <summary>
 		/// _powCoeff is only computed here, so SmoothInOut relies on Smooth having been called,
 		/// which is the only path that enables smoothing.
+		/// smoothInBack adds a back-off at the start.
 		/// </summary>
-		public Tweener Smooth(bool smoothStart = true, bool smoothEnd = true, float smoothCoeff = 2f)
+		public Tweener Smooth(bool smoothStart = true, bool smoothEnd = true, float smoothCoeff = 2f, bool smoothInBack = false)
 		{
+			this._smoothInBack = smoothInBack;
 			this._smoothStart = smoothStart;
 			this._smoothEnd = smoothEnd;
 			this._smoothCoeff = smoothCoeff;

@@ -58,7 +58,7 @@ namespace SYDENOR.Tests
         [Fact]
         public void Sequence_TakesItsOutputsInTurnAndWraps()
         {
-            var sequence = NewGraphWithRouter<SequenceBlock>();
+            var sequence = NewGraphWithRouter<SequenceBlock>(3);
 
             PlayLoop(sequence, 4);
 
@@ -68,12 +68,17 @@ namespace SYDENOR.Tests
         [Fact]
         public void RandomOnce_UsesEachOtherOutputOnceThenFallsBackToTheFirst()
         {
-            var random = NewGraphWithRouter<RandomBlock>();
+            var random = NewGraphWithRouter<RandomBlock>(5);
             random.TriggerOnlyOnce.Value = true;
 
-            PlayLoop(random, 4);
+            PlayLoop(random, 6);
 
-            Assert.Contains(Variable("t"), new[] { 2311, 3211 });
+            // Outputs 1 to 4 (marks 2 to 5) in any order, then output 0 (mark 1) for good.
+            string marks = Variable("t").ToString();
+            char[] firstFour = marks.Substring(0, 4).ToCharArray();
+            Array.Sort(firstFour);
+            Assert.Equal("2345", new string(firstFour));
+            Assert.Equal("11", marks.Substring(4));
         }
 
         [Fact]
@@ -219,13 +224,16 @@ namespace SYDENOR.Tests
         }
 
         /// <summary>
-        /// A new graph and a block with three outputs for PlayLoop.
+        /// A new graph and a block with the given number of outputs for PlayLoop.
         /// </summary>
-        private TBlock NewGraphWithRouter<TBlock>() where TBlock : Block, new()
+        private TBlock NewGraphWithRouter<TBlock>(int outputs) where TBlock : Block, new()
         {
             NewGraph();
             var router = _graph.AddBlock<TBlock>(Vector2.zero);
-            router.AddConnector(EBlockConnectorType.Output);
+            while (router.Outputs.Count < outputs)
+            {
+                router.AddConnector(EBlockConnectorType.Output);
+            }
             return router;
         }
 

@@ -41,9 +41,11 @@ namespace SYDENOR.Tests
         public ScenarioMain Main { get; private set; }
 
         /// <summary>
-        /// True once the scenario has ended and the player has left ScenarioScene.
+        /// True once the scenario has ended and the player has left ScenarioScene, its transition over.
         /// </summary>
-        public bool Ended { get; private set; }
+        public bool Ended => _leftScenario && TransitionManager.Instance.Status != ETransitionStatus.Loading;
+
+        private bool _leftScenario;
 
         /// <summary>
         /// The scene switches ScenarioMain has finished (its AfterSwitchLevel event) in the last play.
@@ -53,7 +55,7 @@ namespace SYDENOR.Tests
         /// <summary>
         /// The prefabs that ScenarioScene instantiates, wired as the editor would have.
         /// </summary>
-        private static readonly string[] ScenarioScenePrefabs = { "UIInGamePlayerMenu", "UIScenarioScore", "UIScenarioTime", "UIScorePopup", "Popups/UIPlayerDialog", "UITeleportMenu", "ProjectScenery_Scenery2D" };
+        private static readonly string[] ScenarioScenePrefabs = { "UIInGamePlayerMenu", "UIScenarioScore", "UIScenarioTime", "UIScorePopup", "Popups/UIPlayerDialog", "UITeleportMenu", "UITimerDisplay", "ProjectScenery_Scenery2D" };
 
         public ScenarioHarness()
         {
@@ -77,6 +79,7 @@ namespace SYDENOR.Tests
         public void Dispose()
         {
             SceneManager.sceneLoaded -= OnSceneLoaded;
+            FrameLoop.PaceToRealTime = false;
             FrameLoop.Reset();
             try
             {
@@ -93,6 +96,13 @@ namespace SYDENOR.Tests
         /// </summary>
         private void Initialize()
         {
+            // The product's encryption credentials are an engine asset that is not in the
+            // repository: the tests use their own, read again by Cryptography whenever it was first used.
+            var credentials = PersistentSingleton<Cryptography_Credentials>.Instance;
+            Set(credentials, "_password", "test password");
+            Set(credentials, "_salt", "test salt");
+            Set(credentials, "_iv", "0123456789abcdef");
+            typeof(Cryptography).TypeInitializer.Invoke(null, null);
             Utils.ForceCultureToUS();
             foreach (var prefab in ScenarioScenePrefabs)
             {
@@ -157,11 +167,15 @@ namespace SYDENOR.Tests
         }
 
         /// <summary>
-        /// Writes the project's ProjectOptions.data as plain JSON.
+        /// Writes the project's ProjectOptions.data (and ProjectInfo.data if given) as plain JSON.
         /// </summary>
-        public void Write(Project project)
+        public void Write(Project project, ProjectInfo info = null)
         {
             File.WriteAllText(Path.Combine(ProjectFolder, "ProjectOptions.data"), project.Serialize());
+            if (info != null)
+            {
+                File.WriteAllText(Path.Combine(ProjectFolder, "ProjectInfo.data"), info.Serialize());
+            }
             VTSEngine.Instance.Project = null;
         }
 
@@ -180,7 +194,7 @@ namespace SYDENOR.Tests
         /// </summary>
         public void Launch()
         {
-            Ended = false;
+            _leftScenario = false;
             Main = null;
             SceneSwitches = 0;
             Run(VTSPlayer.Instance.LoadProject(ProjectFolder));
@@ -224,6 +238,8 @@ namespace SYDENOR.Tests
 
         private void OnSceneLoaded(UnityEngine.SceneManagement.Scene scene, LoadSceneMode mode)
         {
+            // Each of the player's scenes holds a canvas for its popups.
+            new GameObject("Popups").AddComponent<Canvas>().gameObject.AddComponent<UIPopupContainer>();
             if (scene.name == ScenarioMain.SCENE_NAME)
             {
                 Main = CreateScenarioScene();
@@ -231,7 +247,7 @@ namespace SYDENOR.Tests
             }
             else if (!(Main is null))
             {
-                Ended = true;
+                _leftScenario = true;
             }
         }
 
@@ -327,6 +343,10 @@ namespace SYDENOR.Tests
                     {
                         renderer.sharedMaterial = new Material(Shader.Find("Unlit/Texture"));
                     }
+                    if (value is Selectable)
+                    {
+                        child.AddComponent<UIStyle.UISelectableStyle>();
+                    }
                     field.SetValue(component, value);
                     Wire(value, depth + 1);
                 }
@@ -359,6 +379,14 @@ namespace SYDENOR.Tests
         private sealed class CoroutineHost : MonoBehaviour
         {
         }
+    }
+
+    /// <summary>
+    /// The prefab of the default font, Fonts/OpenSans (an engine asset, not written).
+    /// </summary>
+    [RequireComponent(typeof(ProjectFont))]
+    public class OpenSans : MonoBehaviour
+    {
     }
 
     /// <summary>

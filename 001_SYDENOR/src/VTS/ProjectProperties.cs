@@ -58,7 +58,8 @@ namespace SYDENOR.VTS
         Clear,
         Fading,
         Filled,
-        Loading
+        Loading,
+        LoadingFinished
     }
 
     /// <summary>

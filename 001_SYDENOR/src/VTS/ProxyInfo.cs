@@ -28,6 +28,23 @@ namespace SYDENOR.VTS
 		public StringData PacUri { get; set; }
 		public StringData PacVariable { get; set; }
 
+		/// <summary>
+		/// User settings are written crypted; a file that is not editable is never written back.
+		/// Without loadInfo the labels and the credential prompt are not taken from the file, so
+		/// only a workspace file can force them.
+		/// </summary>
+		public void Init(string path, bool isUserSettings, bool isEditable, bool loadInfo)
+		{
+			Init(path, crypted: isUserSettings, autosave: isEditable, readOnly: !isEditable);
+			if (!loadInfo)
+			{
+				LoginLabel.Value = string.Empty;
+				PasswordLabel.Value = string.Empty;
+				ForceCredentialsAtStart.Value = false;
+				ForceOnlyIfUnknown.Value = false;
+			}
+		}
+
 		protected override void Create(bool isNew)
 		{
 			EProxyMode mode = EProxyMode.None;

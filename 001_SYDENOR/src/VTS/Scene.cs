@@ -31,6 +31,31 @@ namespace SYDENOR.VTS
 		public StringData View360Horizontal { get; private set; }
 		public StringData View360Vertical { get; private set; }
 		public BoolData KeepPrevious360View { get; private set; }
+		/// <summary>
+		/// When set, the scene is entered with its own transition: the one whose Input is the input it is entered by.
+		/// </summary>
+		public BoolData OverrideTransition { get; private set; }
+		/// <summary>
+		/// The color shown behind the scene, and as the transition color when the scenery stays the same.
+		/// </summary>
+		public ColorData BackgroundColor { get; private set; }
+		/// <summary>
+		/// The medias shown on the wall-media area of the scenery.
+		/// </summary>
+		public ObservableList<MediaSlotLink> WallMedias { get; private set; } = new ObservableList<MediaSlotLink>();
+		/// <summary>
+		/// Paths of medias loaded with the scene though it does not show them.
+		/// </summary>
+		public ObservableList<StringData> LaunchMediasPreloading { get; private set; } = new ObservableList<StringData>();
+		/// <summary>
+		/// The character slots the player uses for this scene; the same as Characters, which a
+		/// replacement list (copies) takes the place of for the rest of the play.
+		/// </summary>
+		public List<CharacterSlotLink> Slots
+		{
+			get { return Characters.ToList(); }
+			set { Characters = new ObservableList<CharacterSlotLink>(value); }
+		}
 		public StringData CreationDate { get; private set; }
 		public IntData NumberEdition { get; private set; }
 		public SceneBlock SceneBlock { get; private set; }
@@ -96,6 +121,10 @@ namespace SYDENOR.VTS
 			View360Vertical = Data.GetOrCreate("v", "");
 
 			KeepPrevious360View = Data.GetOrCreate("k", false);
+			OverrideTransition = Data.GetOrCreate("ot", "OverrideTransition", false);
+			BackgroundColor = Data.GetOrCreateColor("bc", "BackgroundColor", "#000000");
+			BindUtils.Bind(Data.GetOrCreateList("w", "WallMedias"), WallMedias);
+			new ListDataConverterBind<StringData>(Data.GetOrCreateList("lp", "LaunchMediasPreloading"), LaunchMediasPreloading).SetConverters(data => (StringData)data, path => path);
 
 			CreationDate = Data.GetOrCreate("d", "CreationDate", Utils.Now.ToString("yyyy-MM-dd HH:mm:ss"));
 			NumberEdition = Data.GetOrCreate("e", "NumberEdition", 0);

@@ -15,6 +15,10 @@ namespace SYDENOR.VTS
         }
         public IntData TypeData { get; private set; }
         public StringData Color { get; private set; }
+        /// <summary>
+        /// The scene input this transition is for, when the scene overrides its transitions.
+        /// </summary>
+        public IntData Input { get; private set; }
         #endregion
 
         #region DataObject
@@ -24,6 +28,7 @@ namespace SYDENOR.VTS
             // New transitions default to type 1 with a black color stored as hex text.
             TypeData = Data.GetOrCreate("t", "Type", 1);
             Color = Data.GetOrCreate("c", "Color", UnityEngine.Color.black.ToHexa());
+            Input = Data.GetOrCreate("i", "Input", 0);
         }
         #endregion
     }

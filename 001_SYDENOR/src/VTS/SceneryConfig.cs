@@ -22,6 +22,10 @@ namespace SYDENOR.VTS
 		public ObservableList<MediaSlot> MediaSlots { get; private set; }
 		/// <summary> List of point of interest slots </summary>
 		public ObservableList<ScenerySlot> POISlots { get; private set; }
+		/// <summary>
+		/// The area where a 360 scenery shows the scene's wall medias.
+		/// </summary>
+		public MediaSlot WallMedias { get; private set; }
 		public FloatData AmbiantLightIntensity { get; private set; }
 		public ColorData AmbiantLightColor { get; private set; }
 		public FloatData LightIntensity { get; private set; }
@@ -62,6 +66,7 @@ namespace SYDENOR.VTS
 
 			ListData poiSlotListData = Data.GetOrCreateList("POISlots");
 			BindUtils.Bind(poiSlotListData, POISlots);
+			WallMedias = Create<MediaSlot>(Data.GetOrCreateDictionary("WallMedias", "w"));
 
 			// Lights
 			LightsData = Data.GetOrCreateDictionary("Lights", "l");

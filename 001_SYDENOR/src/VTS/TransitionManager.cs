@@ -203,7 +203,7 @@ namespace SYDENOR.VTS
 
             // LoadingFinished tells callers the new scene is loaded but the screen is still
             // filled.
-            Status = transitionData._keepFilled ? ETransitionStatus.Filled : ETransitionStatus.Clear;
+            Status = transitionData._keepFilled ? ETransitionStatus.LoadingFinished : ETransitionStatus.Clear;
         }
 
         public void SetClear()

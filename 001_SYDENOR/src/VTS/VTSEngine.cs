@@ -104,7 +104,7 @@ namespace SYDENOR.VTS
                 //Specific proxy settings for workspace
 
                 //Load as if User data/Proxyinfo (always try to get mode, but not credentials)
-                ProxyInfo.Init(workspaceProxyFilePath, crypted: false, autosave: false, readOnly: true);
+                ProxyInfo.Init(workspaceProxyFilePath, isUserSettings: false, isEditable: false, loadInfo: true);
 
                 // Workspace settings win, but user credentials are still copied in unless the
                 // workspace forces credentials unconditionally at start.
@@ -116,7 +116,7 @@ namespace SYDENOR.VTS
                     ProxyInfo proxyInfoForLogin = new ProxyInfo();
                     // Read-only second instance, used only as a source for login and password; its
                     // mode and other values are discarded.
-                    proxyInfoForLogin.Init(userProxyFilePath, crypted: true, autosave: false, readOnly: true);
+                    proxyInfoForLogin.Init(userProxyFilePath, isUserSettings: true, isEditable: false, loadInfo: true);
                     //Copy Login and Pwd only
                     ProxyInfo.LoginProxy.Value = proxyInfoForLogin.LoginProxy.Value;
                     ProxyInfo.PwdProxy.Value = proxyInfoForLogin.PwdProxy.Value;
@@ -125,7 +125,7 @@ namespace SYDENOR.VTS
             else
             {
                 //Load User Options Proxy (no check)
-                ProxyInfo.Init(userProxyFilePath, crypted: true, autosave: true, readOnly: false);
+                ProxyInfo.Init(userProxyFilePath, isUserSettings: true, isEditable: true, loadInfo: false);
             }
 
             // The PAC value must be resolved before the first web request, so startup waits for it

@@ -225,18 +225,19 @@ namespace UnityEngine
         public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
 
         /// <summary>
-        /// First component of the type on this object or below it, depth first; inactive objects are skipped unless asked for.
+        /// First component of the type on this object or below it, depth first; the object's own components come first,
+        /// inactive children are skipped unless asked for.
         /// </summary>
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
-            if (!includeInactive && !activeInHierarchy && !_isAsset)
-            {
-                return null;
-            }
             var own = GetComponent(type);
             if (own != null)
             {
                 return own;
+            }
+            if (!includeInactive && !activeInHierarchy && !_isAsset)
+            {
+                return null;
             }
             foreach (var child in transform._children)
             {

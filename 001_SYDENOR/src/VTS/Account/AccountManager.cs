@@ -48,30 +48,20 @@ namespace SYDENOR.VTS.Account
         #endregion
 
         #region Password
-        public const int PASSWORD_MIN_LENGTH = 8;
+        /// <summary>
+        /// The account pages check a password only once it is longer than 6 characters.
+        /// </summary>
+        public const int PASSWORD_MIN_LENGTH = 7;
         private const string WRONG_PASSWORD_FORMAT_KEY = "WebError_WrongPasswordFormat";
 
         /// <summary>
-        /// Checks a new password against the account rules before it is sent: at least
-        /// PASSWORD_MIN_LENGTH characters with a lower-case letter, an upper-case letter and a digit.
+        /// Checks a new password before it is sent: at least PASSWORD_MIN_LENGTH characters; any
+        /// further rule is the server's, which answers 4016 (WebError_WrongPasswordFormat).
         /// Returns the localization key of the error, or an empty string when the password is valid.
         /// </summary>
         public static string VerifyPassword(string password)
         {
-            if (string.IsNullOrEmpty(password) || password.Length < PASSWORD_MIN_LENGTH)
-                return WRONG_PASSWORD_FORMAT_KEY;
-
-            bool hasLower = false;
-            bool hasUpper = false;
-            bool hasDigit = false;
-            foreach (char c in password)
-            {
-                hasLower |= char.IsLower(c);
-                hasUpper |= char.IsUpper(c);
-                hasDigit |= char.IsDigit(c);
-            }
-
-            return hasLower && hasUpper && hasDigit ? string.Empty : WRONG_PASSWORD_FORMAT_KEY;
+            return string.IsNullOrEmpty(password) || password.Length < PASSWORD_MIN_LENGTH ? WRONG_PASSWORD_FORMAT_KEY : string.Empty;
         }
         #endregion
 

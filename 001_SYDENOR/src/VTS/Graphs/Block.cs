@@ -398,7 +398,7 @@ namespace SYDENOR.VTS.Graphs
         }
 
         /// <summary>
-        /// The type key is the class name without its Block suffix. Qa and Mcq are upper-cased to
+        /// The type key is the class name without its Block suffix. Qa, Mcq and Url are upper-cased to
         /// match the registered types.
         /// </summary>
         public static string GetTypeKey<TBlock>() where TBlock : Block
@@ -408,6 +408,8 @@ namespace SYDENOR.VTS.Graphs
                 return "QA";
             if (type == "Mcq")
                 return "MCQ";
+            if (type == "Url")
+                return "URL";
             return type;
         }
 

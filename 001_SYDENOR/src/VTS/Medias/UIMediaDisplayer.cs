@@ -31,6 +31,7 @@ namespace SYDENOR.VTS.Medias
 
         Coroutine _loadCoroutine;
         bool _aspectFit;
+        float _maxRatio;
         EMediaType _currentType;
         /// <summary>
         /// While true, a running load waits before starting playback or showing the image, so a
@@ -74,10 +75,12 @@ namespace SYDENOR.VTS.Medias
         /// <summary>
         /// Starts loading a media and returns the coroutine, or null when media is null;
         /// executeOnLoad runs once loading ends, or at once for a null media.
+        /// With aspectFit, a ratio (width over height) above maxRatio is limited to it.
         /// </summary>
-        public Coroutine Load(MediaElement media, Action executeOnLoad = null, bool sound = true, bool loop = false, bool aspectFit = true, bool loadTextureIfNull = true, float volume = 0.8f)
+        public Coroutine Load(MediaElement media, Action executeOnLoad = null, bool sound = true, bool loop = false, bool aspectFit = true, bool loadTextureIfNull = true, float volume = 0.8f, float maxRatio = float.MaxValue)
         {
             CurrentMedia = media;
+            _maxRatio = maxRatio;
 
             if (RawImage == null)
             {
@@ -356,6 +359,10 @@ namespace SYDENOR.VTS.Medias
             _currentType = mediaElement.Type;
             // Not forced: keeps the media just loaded and stops only leftovers of other types.
             Clear();
+            if (_aspectFit && GetRatio() > _maxRatio)
+            {
+                RawImage.SetAspectRatio(_maxRatio);
+            }
             executeOnLoad?.Invoke();
         }
 

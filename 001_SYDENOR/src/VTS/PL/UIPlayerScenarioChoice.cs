@@ -91,7 +91,7 @@ namespace SYDENOR.VTS.PL
 					this._logo.gameObject.SetActive(true);
 					
 					// The logo is limited to a ratio of 0.8.
-					yield return this._logo.Load(logo);
+					yield return this._logo.Load(logo, maxRatio: 0.8f);
 				}
 
 				// Waits one frame so the texture is ready before the aspect ratio is read; this

@@ -112,6 +112,15 @@ namespace SYDENOR.VTS.PL.SP
             return false;
         }
 
+        /// <summary>
+        /// A condition of the scenario itself, outside any block (a scenery media slot's): the same
+        /// rules, errors reported without a block.
+        /// </summary>
+        public static bool IsConditionMet(this ScenarioMain sender, string condition, bool resultIfConditionIsEmpty = true)
+        {
+            return IsConditionMet((GraphPlayer.PlayerBlock)null, new StringData(condition), resultIfConditionIsEmpty);
+        }
+
         public static void NotAFlagError(GraphPlayer.PlayerBlock sender, StringData expressionData)
         {
             ScenarioMain.Instance.AddLocalizedVarError(sender, expressionData, "VarError_NotAFlag");

@@ -1051,6 +1051,8 @@ namespace SYDENOR.VTS.PL.SP
 
 			var ctransition = transition;
 
+			if (newScene.OverrideTransition.Value)
+				ctransition = newScene.Transitions.First(t => t.Input.Value == inputIndex);
 			if (ctransition == null)
 				ctransition = DataObject.Create<SceneTransition>(null);
 
@@ -1076,6 +1078,7 @@ namespace SYDENOR.VTS.PL.SP
 				else
 				{
 					transitionType = ESceneTransitionType.Cut;
+					transitionColor = newScene.BackgroundColor.Value;
 
 					CurrentSceneryHandler = PreviousSceneryHandler;
 					_vtsEngine.Scene = newScene;
@@ -1089,6 +1092,8 @@ namespace SYDENOR.VTS.PL.SP
 						yield return null;  // simulate an actual "scene change"
 				}
 				CurrentSceneryHandler.InstantiateScenery(Camera, CurrentSceneryHandler.Scenery.Config.IsVR, ActualVR);
+
+				PersistentSingleton<InputManager>.Instance.StopUsingEventSystemCoroutine(typeof(CameraController));
 			}
 			else
 			{
@@ -1123,6 +1128,22 @@ namespace SYDENOR.VTS.PL.SP
 				}
 
 
+				Dictionary<CTTSVoice, CTTSVoice> voiceSwap = GraphPlayer.GraphPlayer.CttsVoiceSwap;
+				if (voiceSwap != null)
+				{
+					_vtsEngine.Scene.Slots = _vtsEngine.Scene.Slots.Select(slot =>
+					{
+						var newSlot = new CharacterSlotLink(slot);
+						if (voiceSwap.TryGetValue(slot.CTTSVoice.Value, out var newVoice))
+						{
+							newSlot.CTTSVoice.Value = newVoice;
+
+						}
+						return newSlot;
+
+					}).ToList();
+				}
+
 				// Preload next posture animations
 				foreach (CharacterSlotLink character in _vtsEngine.Scene.Characters)
 				{
@@ -1139,13 +1160,15 @@ namespace SYDENOR.VTS.PL.SP
 				{
 					if (m.Slot.Value < 0 || m.Slot.Value >= CurrentSceneryHandler.Scenery.Config.MediaSlots.Count)
 						return false;
-					return true;
+					var condition = CurrentSceneryHandler.Scenery.Config.MediaSlots[m.Slot.Value].Condition.Value;
+					return PlayerVariableUtils.IsConditionMet(this, condition, true);
 				});
+				List<MediaSlotLink> wallMediaSlots = _vtsEngine.Scene.WallMedias.FindAll(m => !CurrentSceneryHandler.Scenery.Config.WallMedias.IsEmpty);
 
 				// Keep scenery POIs that already exist
 				var scenery = CurrentSceneryHandler.Scenery;
 				float avatarCount = slotLinks.Count + teleportSlots.Count;
-				float mediaCount = mediaSlots.Count;
+				float mediaCount = mediaSlots.Count + wallMediaSlots.Count;
 				float poiCount = scenery.Config.POISlots.Count;
 				float mediaProgress = (mediaCount > 0 ? 0.50f : 0f) * percentPerElement / (avatarCount + teleportSlots.Count + mediaCount + poiCount);
 				float slotProgress = (avatarCount > 0 ? 0.50f : 1f) * percentPerElement / (avatarCount + teleportSlots.Count + mediaCount + poiCount);
@@ -1218,6 +1241,25 @@ namespace SYDENOR.VTS.PL.SP
 					}
 				}
 
+				List<SceneryMedia> newWallMedias = new List<SceneryMedia>();
+				foreach (MediaSlotLink m in wallMediaSlots)
+				{
+					int slotIndex = m.Slot.Value;
+					if (scenery.Config.Type.Value == ESceneryType.Scenery360 && slotIndex >= 0 && slotIndex <= _vtsEngine.Scene.Medias.Count)
+					{
+						try
+						{
+							SceneryMedia container = new GameObject("WallMedia " + m.Media.Value).AddComponent<SceneryMedia>();
+							newWallMedias.Add(container);
+							container.LoadAndInit(slotIndex, m, scenery.Config.WallMedias);
+							CurrentSceneryHandler.WallMediasUsed.Add(slotIndex, container);
+						}
+						catch (Exception e)
+						{
+							Debug.LogError(e.Message + e.StackTrace);
+						}
+					}
+				}
 				DisableSceneryMediaClicks();
 				if (PreviousSceneryHandler != null && PreviousSceneryHandler != CurrentSceneryHandler)
 					PreviousSceneryHandler.DisposeAllContents(true, true, new List<SYDENOR.VTS.Medias.MediaElement>());
@@ -1226,12 +1268,21 @@ namespace SYDENOR.VTS.PL.SP
 				{
 					InstantiateAvatar(avatarSlot.Value, avatarSlot.Key);
 				}
+				foreach (var container3d in newWallMedias)
+				{
+					if (CurrentSceneryHandler.Scenery.Config.Type.Value == ESceneryType.Scenery360)
+					{
+						var scenery360 = CurrentSceneryHandler.Scenery;
+						container3d.transform.position = scenery360.Config.WallMedias.Position.Value;
+						container3d.transform.eulerAngles = scenery360.Config.WallMedias.Rotation.Value;
+					}
+				}
 			}
 
 			// PERF: Preload Medias and ignore exceptions when media are not used anymore
 
 			_vtsEngine.Scene = newScene;
-			float mediasToLoadCount = CurrentSceneryHandler.SceneriesMediaUsed.Count + _vtsEngine.Scene.Medias.Count;
+			float mediasToLoadCount = CurrentSceneryHandler.SceneriesMediaUsed.Count + _vtsEngine.Scene.LaunchMediasPreloading.Count + _vtsEngine.Scene.Medias.Count;
 			if (mediasToLoadCount > 0)
 			{
 				foreach (SceneryMedia media in CurrentSceneryHandler.SceneriesMediaUsed.Values)
@@ -1245,6 +1296,16 @@ namespace SYDENOR.VTS.PL.SP
 						transitionMngr.Display.LoadingText.text = Loc.Get("ProgressBar_Loading_Medias");
 						yield return null;
 					}
+				}
+
+				// preload undisplayed medias
+				foreach (var mediaStringData in _vtsEngine.Scene.LaunchMediasPreloading)
+				{
+					yield return PersistentSingleton<MediaManager>.Instance.LoadMedia(PersistentSingleton<MediaManager>.Instance.GetMediaByPath(mediaStringData));
+					progress += percentPerElement / mediasToLoadCount;
+					transitionMngr.Display.SetProgress(progress);
+					transitionMngr.Display.LoadingText.text = Loc.Get("ProgressBar_Loading_Medias");
+					yield return null;
 				}
 			}
 

@@ -144,7 +144,7 @@ namespace SYDENOR.VTS.PL.HomePage.Statistics
             // Title text fades in only after the container has finished growing horizontally.
             Tweener.Begin(_titleContainer, 1f).ScaleX(1, false).SetDelay(0.5f).SetCallback(() =>
             {
-                Tweener.Begin(_title.gameObject, 0.5f).Smooth(smoothStart: true).Visible();
+                Tweener.Begin(_title.gameObject, 0.5f).Smooth(smoothInBack: true).Visible();
             });
         }
 

@@ -1,0 +1,264 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using SYDENOR.VTS;
+using SYDENOR.VTS.Graphs;
+using SYDENOR.VTS.PL;
+using SYDENOR.VTS.Retrocompatibility;
+using UnityEngine;
+using Xunit;
+
+namespace SYDENOR.Tests
+{
+    /// <summary>
+    /// A project loaded and played through VTSPlayer, from the scenario's start to its end.
+    /// </summary>
+    [Collection("Start")]
+    public class ScenarioTests : IDisposable
+    {
+        private readonly ScenarioHarness _harness = new ScenarioHarness();
+
+        public void Dispose()
+        {
+            _harness.Dispose();
+        }
+
+        [Fact]
+        public void Play_RunsTheGraphToItsEndWithVariablesAndScore()
+        {
+            var scenario = _harness.NewScenario(out var project);
+            var skill = project.CreateProjectElement<Skill>();
+            project.Skills.Add(skill);
+            ScoreData.CheckScenarioSkills(scenario);
+
+            var graph = scenario.Graph;
+            var start = graph.AddBlock<ScenarioStartBlock>(Vector2.zero);
+            var setVar = graph.AddBlock<SetVarBlock>(Vector2.zero);
+            Set(setVar, "a", "2 + 3");
+            var scene = _harness.AddScene(graph);
+            var condition = graph.AddBlock<ConditionBlock>(Vector2.zero);
+            condition.Conditions[0].Expression.Value = "a > 4";
+            var score = graph.AddBlock<ScoreBlock>(Vector2.zero);
+            ((DictionaryData)score.Scores[0]).GetOrCreate("Score", 0).Value = 7;
+            var counter = graph.AddBlock<CounterBlock>(Vector2.zero);
+            var wrongWay = graph.AddBlock<SetVarBlock>(Vector2.zero);
+            Set(wrongWay, "wrong", "1");
+            var readScores = graph.AddBlock<SetVarBlock>(Vector2.zero);
+            Set(readScores, "scores", "getSkillScores()");
+            var end = graph.AddBlock<ScenarioEndBlock>(Vector2.zero);
+            graph.AddLink(start, setVar);
+            graph.AddLink(setVar, scene);
+            graph.AddLink(scene, condition);
+            graph.AddLink(condition, condition.Outputs[0].ID.Value, score, score.FirstInputID);
+            graph.AddLink(condition, condition.Outputs[1].ID.Value, wrongWay, wrongWay.FirstInputID);
+            graph.AddLink(score, counter);
+            graph.AddLink(counter, counter.Outputs[0].ID.Value, readScores, readScores.FirstInputID);
+            graph.AddLink(readScores, end);
+            _harness.Write(project);
+
+            _harness.Play();
+
+            Assert.True(_harness.Ended);
+            Assert.Equal(1, _harness.SceneSwitches);
+            Assert.Equal(scene.Scene.ID.Value, VTSEngine.Instance.Scene.ID.Value);
+            Assert.True(_harness.Main.VariablesManager.TryGetValue("a", out object a));
+            Assert.Equal(5, Convert.ToInt32(a));
+            Assert.False(_harness.Main.VariablesManager.TryGetValue("wrong", out _));
+            Assert.Equal(7, _harness.Main.CurrentGame.GetSkillScore(skill.ID.Value));
+            Assert.True(_harness.Main.VariablesManager.TryGetValue("scores", out object scores));
+            Assert.Equal(new object[] { 7 }, Assert.IsAssignableFrom<System.Collections.IEnumerable>(scores).Cast<object>());
+            Assert.True(_harness.Main.CurrentGame.HasFinished.Value);
+            Assert.True(VTSPlayer.Instance.LastGameSaved);
+        }
+
+        [Theory]
+        [InlineData(true, 1)]
+        [InlineData(false, 2)]
+        public void SavedGame_TakenResumesAtTheSceneWhereItStopped_RefusedStartsAgain(bool resume, int sceneSwitches)
+        {
+            var scenario = _harness.NewScenario(out var project);
+            var graph = scenario.Graph;
+            var start = graph.AddBlock<ScenarioStartBlock>(Vector2.zero);
+            var setA = graph.AddBlock<SetVarBlock>(Vector2.zero);
+            Set(setA, "a", "5");
+            var first = _harness.AddScene(graph);
+            var second = _harness.AddScene(graph);
+            var secondGraph = second.Scene.Graph;
+            var wait = secondGraph.AddBlock<WaitBlock>(Vector2.zero);
+            wait.Duration.Value = 2f;
+            secondGraph.Links.Clear();
+            secondGraph.AddLink(second.Scene.StartBlock, wait);
+            secondGraph.AddLink(wait, secondGraph.GetRootBlock<SceneEndBlock>());
+            var setB = graph.AddBlock<SetVarBlock>(Vector2.zero);
+            Set(setB, "b", "a * 2");
+            var end = graph.AddBlock<ScenarioEndBlock>(Vector2.zero);
+            graph.AddLink(start, setA);
+            graph.AddLink(setA, first);
+            graph.AddLink(first, second);
+            graph.AddLink(second, setB);
+            graph.AddLink(setB, end);
+            _harness.Write(project);
+
+            // First session: stopped while the second scene waits, its state saved as a scene
+            // switch saves it (nothing in the first commit calls SaveGameState: the test does).
+            _harness.Launch();
+            Assert.True(_harness.RunUntil(() => _harness.Main?.GraphManager?.Current is VTS.PL.SP.GraphPlayer.PlayerWaitBlock));
+            typeof(VTS.PL.SP.ScenarioMain).GetMethod("SaveGameState", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(_harness.Main, new object[] { 0 });
+            _harness.Main.ForceEndScenario();
+            Assert.True(_harness.RunUntil(() => _harness.Ended));
+
+            // Second session: the player offers the saved game; taken, it starts again at the
+            // second scene with "a" as it was saved (the block setting it is not run again);
+            // refused, the scenario starts again from its start.
+            _harness.Launch();
+            Assert.True(_harness.RunUntil(() => UnityEngine.Object.FindObjectOfType<UIDialog>() != null));
+            _harness.Answer(resume);
+            Assert.True(_harness.RunUntil(() => _harness.Ended));
+
+            Assert.True(_harness.Main.CurrentGame.HasFinished.Value);
+            Assert.Equal(sceneSwitches, _harness.SceneSwitches);
+            Assert.True(_harness.Main.VariablesManager.TryGetValue("b", out object b));
+            Assert.Equal(10, Convert.ToInt32(b));
+        }
+
+        [Fact]
+        public void OldProject_IsUpgradedOnLoadThenPlays()
+        {
+            var scenario = _harness.NewScenario(out var project);
+            var graph = scenario.Graph;
+            var start = graph.AddBlock<ScenarioStartBlock>(Vector2.zero);
+            var flag = graph.AddBlock<FlagBlock>(Vector2.zero);
+            flag.FlagInfo.Key.Value = "_done";
+            var check = graph.AddBlock<CheckFlagsBlock>(Vector2.zero);
+            ((StringData)check.Flags[0]).Value = "_done";
+            var wrongWay = graph.AddBlock<SetVarBlock>(Vector2.zero);
+            Set(wrongWay, "wrong", "1");
+            var end = graph.AddBlock<ScenarioEndBlock>(Vector2.zero);
+            graph.AddLink(start, flag);
+            graph.AddLink(flag, check);
+            graph.AddLink(check, check.Outputs[0].ID.Value, end, end.FirstInputID);
+            graph.AddLink(check, check.Outputs[1].ID.Value, wrongWay, wrongWay.FirstInputID);
+
+            // As a version before the FlagNames step wrote it: flags could start with "_", and
+            // scenarios had a difficulty level.
+            project.RetrocompatibilitySteps.Clear();
+            for (var step = EUpgradeSteps.TextModelDictionaries; step < EUpgradeSteps.FlagNames; step++)
+            {
+                project.RetrocompatibilitySteps.Add(new StringData(step.ToString()));
+            }
+            scenario.Options.GetOrCreate("DifficultyLevel", 2);
+            var info = DataObject.Create<ProjectInfo>();
+            info.UpgradeStepsCount.Value = (int)EUpgradeSteps.FlagNames;
+            _harness.Write(project, info);
+
+            // As the player's project list opens a project of an older version: load, upgrade
+            // (files written again), then play from the files.
+            ScenarioHarness.Run(VTSPlayer.Instance.LoadProject(_harness.ProjectFolder));
+            Assert.True(VTSPlayer.Instance.UpgradeProject(VTSEngine.Instance.ProjectInfo));
+            _harness.Play();
+
+            Assert.True(_harness.Ended);
+            Assert.Equal(ProjectUpgrader.GetStepCount(), VTSEngine.Instance.ProjectInfo.UpgradeStepsCount.Value);
+            Assert.Equal(ProjectUpgrader.GetStepCount(), _harness.Main.Project.RetrocompatibilitySteps.Count);
+            Assert.False(_harness.Main.Scenario.Options.ContainsKey("DifficultyLevel"));
+            Assert.Equal(true, _harness.Main.VariablesManager.TryGetValue("F_done", out object done) ? done : null);
+            Assert.False(_harness.Main.VariablesManager.TryGetValue("wrong", out _));
+        }
+
+        [Fact]
+        public void WebRequest_SendsItsDataAndKeepsTheAnswerThenTheGraphGoesOn()
+        {
+            using var listener = new HttpListener();
+            int port = FreePort();
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            string query = null;
+            listener.BeginGetContext(result =>
+            {
+                var context = listener.EndGetContext(result);
+                query = context.Request.Url.Query;
+                var body = Encoding.UTF8.GetBytes("hello " + context.Request.QueryString["who"]);
+                context.Response.OutputStream.Write(body, 0, body.Length);
+                context.Response.Close();
+            }, null);
+
+            var scenario = _harness.NewScenario(out var project);
+            var graph = scenario.Graph;
+            var start = graph.AddBlock<ScenarioStartBlock>(Vector2.zero);
+            var request = graph.AddBlock<WebRequestBlock>(Vector2.zero);
+            request.URL.Value = "http://127.0.0.1:" + port + "/greet";
+            var who = DataObject.Create<WebRequestKeyValuePair>();
+            who.Key.Value = "who";
+            who.Value.Value = "Ann";
+            request.GetData.Add(who);
+            request.ResultVar.Value = "answer";
+            var log = graph.AddBlock<LogBlock>(Vector2.zero);
+            var wrongWay = graph.AddBlock<SetVarBlock>(Vector2.zero);
+            Set(wrongWay, "wrong", "1");
+            var end = graph.AddBlock<ScenarioEndBlock>(Vector2.zero);
+            graph.AddLink(start, request);
+            graph.AddLink(request, request.Outputs[0].ID.Value, log, log.FirstInputID);
+            graph.AddLink(request, request.Outputs[1].ID.Value, wrongWay, wrongWay.FirstInputID);
+            graph.AddLink(log, end);
+            _harness.Write(project);
+
+            // The request runs on the clock: frames keep its pace.
+            FrameLoop.PaceToRealTime = true;
+            _harness.Play();
+
+            Assert.True(_harness.Ended);
+            Assert.Equal("?who=Ann", query);
+            Assert.True(_harness.Main.VariablesManager.TryGetValue("answer", out object answer));
+            Assert.Equal("hello Ann", answer);
+            Assert.False(_harness.Main.VariablesManager.TryGetValue("wrong", out _));
+        }
+
+        [Fact]
+        public void WebRequest_WithNoServer_TakesTheErrorOutputAndKeepsTheError()
+        {
+            var scenario = _harness.NewScenario(out var project);
+            var graph = scenario.Graph;
+            var start = graph.AddBlock<ScenarioStartBlock>(Vector2.zero);
+            var request = graph.AddBlock<WebRequestBlock>(Vector2.zero);
+            request.URL.Value = "http://127.0.0.1:" + FreePort() + "/greet";
+            request.ResultVar.Value = "answer";
+            var failed = graph.AddBlock<SetVarBlock>(Vector2.zero);
+            Set(failed, "failed", "1");
+            var end = graph.AddBlock<ScenarioEndBlock>(Vector2.zero);
+            graph.AddLink(start, request);
+            graph.AddLink(request, request.Outputs[0].ID.Value, end, end.FirstInputID);
+            graph.AddLink(request, request.Outputs[1].ID.Value, failed, failed.FirstInputID);
+            graph.AddLink(failed, end);
+            _harness.Write(project);
+
+            FrameLoop.PaceToRealTime = true;
+            _harness.Play();
+
+            Assert.True(_harness.Ended);
+            Assert.True(_harness.Main.VariablesManager.TryGetValue("failed", out _));
+            Assert.True(_harness.Main.VariablesManager.TryGetValue("answer", out object answer));
+            Assert.Contains(Environment.NewLine, (string)answer);
+        }
+
+        private static int FreePort()
+        {
+            var socket = new TcpListener(IPAddress.Loopback, 0);
+            socket.Start();
+            int port = ((IPEndPoint)socket.LocalEndpoint).Port;
+            socket.Stop();
+            return port;
+        }
+
+        /// <summary>
+        /// A new SetVar block holds one empty setter: it becomes name = expression.
+        /// </summary>
+        private static void Set(SetVarBlock block, string name, string expression)
+        {
+            block.VarSetters[0].VariableName.Value = name;
+            block.VarSetters[0].Expression.Value = expression;
+        }
+    }
+}
