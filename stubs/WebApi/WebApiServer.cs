@@ -28,6 +28,7 @@ namespace WebApi
         public const string PERFORM = "api/";
         public const string WEB = "web/";
         public const string UPDATE = "update/version";
+        public const string DOWNLOAD = "download/";
 
         private const int TEMP_AUTH_CODE_MINUTES = 5;
 
@@ -82,6 +83,8 @@ namespace WebApi
             _routes["POST " + WEB + "request_deletion"] = RequestDeletion;
 
             _routes["GET " + UPDATE] = UpdateVersion;
+
+            _routes["GET " + DOWNLOAD] = DownloadPackage;
         }
 
         #region start / stop
@@ -152,7 +155,7 @@ namespace WebApi
             return new Dictionary<string, string>
             {
                 { "WebAPI", Prefix + WEB },
-                { "WebDownload", Prefix + "download/" },
+                { "WebDownload", Prefix + DOWNLOAD },
                 { "Perform", Prefix + PERFORM },
                 { "CatalogServer", Prefix + "catalog/" },
                 { "WebUpdate", Prefix + UPDATE },
@@ -562,6 +565,17 @@ namespace WebApi
         {
             Course course = _courses.FindById(request.Id);
             return course == null ? WebApiReply.Error(404) : WebApiReply.File(course.ZipPath, "application/zip");
+        }
+
+        /// <summary>
+        /// A course as a package to import from a link (com-sf-vtsplayer://import-vts?url=...):
+        /// download/&lt;course folder&gt;.vts, without sign-in.
+        /// </summary>
+        private WebApiReply DownloadPackage(WebApiRequest request)
+        {
+            const string EXTENSION = ".vts";
+            Course course = request.Id.EndsWith(EXTENSION) ? _courses.FindById(request.Id.Substring(0, request.Id.Length - EXTENSION.Length)) : null;
+            return course == null ? WebApiReply.Error(404) : WebApiReply.File(course.ZipPath, "application/octet-stream");
         }
 
         private WebApiReply CourseThumbnail(WebApiRequest request)
