@@ -19,11 +19,6 @@ namespace OneSignalSDK
     public enum LogLevel
     {
         None,
-        Fatal,
-        Error,
-        Warn,
-        Info,
-        Debug,
         Verbose
     }
 
@@ -51,11 +46,10 @@ namespace OneSignalSDK
 
         public static OneSignal Default { get; } = new OneSignal();
 
-        public LogLevel LogLevel { get; set; } = LogLevel.Warn;
+        public LogLevel LogLevel { get; set; } = LogLevel.None;
         public LogLevel AlertLevel { get; set; } = LogLevel.None;
         public bool RequiresPrivacyConsent { get; set; }
         public bool ShareLocation { get; set; }
-        public string AppId { get; private set; }
         public PushSubscriptionState PushSubscriptionState { get; } = new PushSubscriptionState();
 
         public event PermissionStateChangedDelegate NotificationPermissionChanged;
@@ -81,7 +75,6 @@ namespace OneSignalSDK
         /// </summary>
         public void Initialize(string appId)
         {
-            AppId = appId;
             if (string.IsNullOrEmpty(PushSubscriptionState.userId))
                 PushSubscriptionState.userId = Guid.NewGuid().ToString();
         }

@@ -52,13 +52,6 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Waits for the next fixed step (here: the next frame).
-    /// </summary>
-    public sealed class WaitForFixedUpdate : YieldInstruction
-    {
-    }
-
-    /// <summary>
     /// Base of the instructions that wait while keepWaiting is true; checked once per frame.
     /// </summary>
     public abstract class CustomYieldInstruction : IEnumerator
@@ -71,43 +64,6 @@ namespace UnityEngine
 
         public virtual void Reset()
         {
-        }
-    }
-
-    /// <summary>
-    /// Waits the given number of seconds of unscaled time.
-    /// </summary>
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        private float _waitUntil = -1f;
-
-        public WaitForSecondsRealtime(float time)
-        {
-            waitTime = time;
-        }
-
-        public float waitTime { get; set; }
-
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (_waitUntil < 0f)
-                {
-                    _waitUntil = Time.realtimeSinceStartup + waitTime;
-                }
-                var waiting = Time.realtimeSinceStartup < _waitUntil;
-                if (!waiting)
-                {
-                    _waitUntil = -1f;
-                }
-                return waiting;
-            }
-        }
-
-        public override void Reset()
-        {
-            _waitUntil = -1f;
         }
     }
 
@@ -127,55 +83,16 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Waits while the condition is true.
-    /// </summary>
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> _predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            _predicate = predicate;
-        }
-
-        public override bool keepWaiting => _predicate();
-    }
-
-    /// <summary>
     /// An operation that ends in a later frame (scene load, web request...). Yielding it waits until isDone.
     /// </summary>
     public class AsyncOperation : YieldInstruction
     {
         private bool _isDone;
         private float _progress;
-        private Action<AsyncOperation> _completed;
 
         public virtual bool isDone => _isDone;
 
-        public virtual float progress => _isDone ? 1f : _progress;
-
         public bool allowSceneActivation { get; set; } = true;
-
-        public int priority { get; set; }
-
-        /// <summary>
-        /// Raised when the operation ends; a handler added after the end is called at once.
-        /// </summary>
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                if (isDone)
-                {
-                    value(this);
-                }
-                else
-                {
-                    _completed += value;
-                }
-            }
-            remove => _completed -= value;
-        }
 
         /// <summary>
         /// Sets the progress (0 to 1) shown while the operation runs.
@@ -186,7 +103,7 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Ends the operation and raises completed.
+        /// Ends the operation.
         /// </summary>
         protected internal void SetDone()
         {
@@ -196,9 +113,6 @@ namespace UnityEngine
             }
             _isDone = true;
             _progress = 1f;
-            var handlers = _completed;
-            _completed = null;
-            handlers?.Invoke(this);
         }
     }
 }

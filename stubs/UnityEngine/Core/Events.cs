@@ -10,10 +10,6 @@ namespace UnityEngine.Events
 
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-
-    public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
-
     /// <summary>
     /// Base of the events: the listeners added at run time, called in the order they were added.
     /// </summary>
@@ -83,63 +79,6 @@ namespace UnityEngine.Events
             foreach (UnityAction<T0> call in Calls())
             {
                 call(arg0);
-            }
-        }
-    }
-
-    /// <summary>
-    /// An event with two arguments.
-    /// </summary>
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1> call) => AddCall(call);
-
-        public void RemoveListener(UnityAction<T0, T1> call) => RemoveCall(call);
-
-        public void Invoke(T0 arg0, T1 arg1)
-        {
-            foreach (UnityAction<T0, T1> call in Calls())
-            {
-                call(arg0, arg1);
-            }
-        }
-    }
-
-    /// <summary>
-    /// An event with three arguments.
-    /// </summary>
-    [Serializable]
-    public class UnityEvent<T0, T1, T2> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1, T2> call) => AddCall(call);
-
-        public void RemoveListener(UnityAction<T0, T1, T2> call) => RemoveCall(call);
-
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2)
-        {
-            foreach (UnityAction<T0, T1, T2> call in Calls())
-            {
-                call(arg0, arg1, arg2);
-            }
-        }
-    }
-
-    /// <summary>
-    /// An event with four arguments.
-    /// </summary>
-    [Serializable]
-    public class UnityEvent<T0, T1, T2, T3> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1, T2, T3> call) => AddCall(call);
-
-        public void RemoveListener(UnityAction<T0, T1, T2, T3> call) => RemoveCall(call);
-
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3)
-        {
-            foreach (UnityAction<T0, T1, T2, T3> call in Calls())
-            {
-                call(arg0, arg1, arg2, arg3);
             }
         }
     }

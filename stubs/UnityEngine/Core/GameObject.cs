@@ -98,8 +98,6 @@ namespace UnityEngine
 
         public string tag { get; set; } = "Untagged";
 
-        public Scene scene => _dontDestroyOnLoad ? SceneManager.DontDestroyOnLoadScene : SceneManager.GetActiveScene();
-
         public bool CompareTag(string tag) => this.tag == tag;
 
         /// <summary>
@@ -133,7 +131,7 @@ namespace UnityEngine
             }
             foreach (RequireComponent required in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (var requiredType in new[] { required.m_Type0, required.m_Type1, required.m_Type2 })
+                foreach (var requiredType in new[] { required.m_Type0, required.m_Type1 })
                 {
                     if (requiredType != null && GetComponent(requiredType) == null && !requiredType.IsAbstract)
                     {
@@ -162,34 +160,22 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (var component in _components)
-            {
-                if (component.GetType().Name == type && !component._destroyed)
-                {
-                    return component;
-                }
-            }
-            return null;
-        }
-
         public bool TryGetComponent<T>(out T component)
         {
             component = GetComponent<T>();
             return component != null;
         }
 
-        public bool TryGetComponent(Type type, out Component component)
-        {
-            component = GetComponent(type);
-            return component != null;
-        }
-
         public T[] GetComponents<T>()
         {
             var found = new List<T>();
-            GetComponents(found);
+            foreach (var component in _components)
+            {
+                if (component is T typed && !component._destroyed)
+                {
+                    found.Add(typed);
+                }
+            }
             return found.ToArray();
         }
 
@@ -206,23 +192,9 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            foreach (var component in _components)
-            {
-                if (component is T typed && !component._destroyed)
-                {
-                    results.Add(typed);
-                }
-            }
-        }
-
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 
         public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-
-        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
 
         /// <summary>
         /// First component of the type on this object or below it, depth first; the object's own components come first,
@@ -254,22 +226,14 @@ namespace UnityEngine
 
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
-            var found = new List<T>();
-            GetComponentsInChildren(includeInactive, found);
-            return found.ToArray();
-        }
-
-        public void GetComponentsInChildren<T>(List<T> results) => GetComponentsInChildren(false, results);
-
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-        {
-            results.Clear();
             var found = new List<Component>();
             CollectInChildren(typeof(T), includeInactive, found);
-            foreach (var component in found)
+            var results = new T[found.Count];
+            for (var i = 0; i < found.Count; i++)
             {
-                results.Add((T)(object)component);
+                results[i] = (T)(object)found[i];
             }
+            return results;
         }
 
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
@@ -346,20 +310,6 @@ namespace UnityEngine
                 }
             }
             return found.ToArray();
-        }
-
-        /// <summary>
-        /// Calls the named method on every component of the object that has it.
-        /// </summary>
-        public void SendMessage(string methodName, object value = null)
-        {
-            foreach (var component in _components.ToArray())
-            {
-                if (component is MonoBehaviour behaviour)
-                {
-                    MessageTable.CallByName(behaviour, methodName, value);
-                }
-            }
         }
 
         /// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: small types (TextAnchor, LayerMask, Random, UnityException, Caching, driven rect properties, ScriptableObject, Android permissions, Assertions, Profiler).
+// Stand-in for the Unity engine: small types (TextAnchor, LayerMask, Random, UnityException, Caching, driven rect properties, Android permissions, Assertions, Profiler).
 using System;
 using System.Collections.Generic;
 
@@ -31,18 +31,6 @@ namespace UnityEngine
             "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", ""
         };
 
-        private int _mask;
-
-        public int value
-        {
-            get => _mask;
-            set => _mask = value;
-        }
-
-        public static implicit operator int(LayerMask mask) => mask._mask;
-
-        public static implicit operator LayerMask(int intVal) => new LayerMask { _mask = intVal };
-
         /// <summary>
         /// Index of the named layer: the engine's built-in layers keep their index, any other name gets
         /// the next free index from 8 up when first asked for (the project's layer settings are not here);
@@ -74,8 +62,6 @@ namespace UnityEngine
     public static class Random
     {
         private static System.Random _random = new System.Random();
-
-        public static float value => (float)_random.NextDouble();
 
         /// <summary>
         /// A whole number from min up to max, max excluded (min when max is not above it).
@@ -148,21 +134,6 @@ namespace UnityEngine
             _driven?.Clear();
         }
     }
-
-    /// <summary>
-    /// Data that lives outside the scene, created by CreateInstance.
-    /// </summary>
-    public class ScriptableObject : Object
-    {
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-
-        public static ScriptableObject CreateInstance(Type type)
-        {
-            var instance = (ScriptableObject)Activator.CreateInstance(type, true);
-            SerializedFields.FillDefaults(instance);
-            return instance;
-        }
-    }
 }
 
 namespace UnityEngine.Android
@@ -185,33 +156,19 @@ namespace UnityEngine.Android
 namespace UnityEngine.Assertions
 {
     /// <summary>
-    /// Checks that log an assertion error when they fail.
+    /// Assertions; scripts import the namespace and call none of them.
     /// </summary>
     public static class Assert
     {
-        public static void IsTrue(bool condition, string message = null)
-        {
-            if (!condition)
-            {
-                Debug.LogError("Assertion failed" + (message != null ? ": " + message : ""));
-            }
-        }
     }
 }
 
 namespace UnityEngine.Profiling
 {
     /// <summary>
-    /// Profiler samples; nothing is measured here.
+    /// The profiler; scripts import the namespace and call none of it.
     /// </summary>
     public static class Profiler
     {
-        public static void BeginSample(string name)
-        {
-        }
-
-        public static void EndSample()
-        {
-        }
     }
 }

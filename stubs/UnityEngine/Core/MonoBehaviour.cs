@@ -13,14 +13,8 @@ namespace UnityEngine
         internal bool _awakeCalled;
         internal bool _enableCalled;
         internal bool _startCalled;
-        internal bool _startPending;
         internal bool _registered;
         internal bool _destroyCalled;
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
 
         /// <summary>
         /// Runs the routine at once up to its first yield, then resumes it each frame as its yields ask.
@@ -39,43 +33,12 @@ namespace UnityEngine
             return FrameLoop.StartCoroutine(this, routine, null);
         }
 
-        public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
-
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            var routine = MessageTable.CallByName(this, methodName, value) as IEnumerator;
-            if (routine == null)
-            {
-                Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
-                return null;
-            }
-            if (_gameObject == null || !_gameObject.activeInHierarchy)
-            {
-                Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
-                return null;
-            }
-            return FrameLoop.StartCoroutine(this, routine, methodName);
-        }
-
         public void StopCoroutine(Coroutine routine)
         {
             if (routine != null)
             {
                 FrameLoop.StopCoroutine(routine);
             }
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            if (routine != null)
-            {
-                FrameLoop.StopCoroutines(this, routine, null);
-            }
-        }
-
-        public void StopCoroutine(string methodName)
-        {
-            FrameLoop.StopCoroutines(this, null, methodName);
         }
 
         public void StopAllCoroutines()
@@ -99,18 +62,9 @@ namespace UnityEngine
             FrameLoop.AddInvoke(this, methodName, time, repeatRate);
         }
 
-        public void CancelInvoke()
-        {
-            FrameLoop.CancelInvoke(this, null);
-        }
-
         public void CancelInvoke(string methodName)
         {
             FrameLoop.CancelInvoke(this, methodName);
         }
-
-        public bool IsInvoking() => FrameLoop.IsInvoking(this, null);
-
-        public bool IsInvoking(string methodName) => FrameLoop.IsInvoking(this, methodName);
     }
 }

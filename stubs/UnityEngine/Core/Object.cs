@@ -63,17 +63,11 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
 
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent, false);
-
-        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object => (T)Instantiate((Object)original, parent, instantiateInWorldSpace);
-
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Instantiate((Object)original, position, rotation, parent);
 
         public static Object Instantiate(Object original) => Instantiate(original, null, false);
-
-        public static Object Instantiate(Object original, Transform parent) => Instantiate(original, parent, false);
 
         /// <summary>
         /// Copies the object; a GameObject or component is copied with its whole hierarchy, under the parent when given.
@@ -115,8 +109,6 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T), false);
 
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object => (T)FindObjectOfType(typeof(T), includeInactive);
-
         public static Object FindObjectOfType(Type type) => FindObjectOfType(type, false);
 
         public static Object FindObjectOfType(Type type, bool includeInactive)
@@ -128,8 +120,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType<T>(false);
-
         public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object
         {
             var found = new List<T>();
@@ -139,8 +129,6 @@ namespace UnityEngine
             }
             return found.ToArray();
         }
-
-        public static Object[] FindObjectsOfType(Type type) => FindObjectsOfType(type, false);
 
         public static Object[] FindObjectsOfType(Type type, bool includeInactive)
         {
@@ -153,21 +141,6 @@ namespace UnityEngine
         internal virtual void DestroyNow()
         {
             _destroyed = true;
-        }
-
-        /// <summary>
-        /// Shallow copy with a fresh identity, used by the hierarchy copy.
-        /// </summary>
-        internal Object CloneShallow()
-        {
-            var copy = (Object)MemberwiseClone();
-            copy._instanceId = ++_lastInstanceId;
-            return copy;
-        }
-
-        internal void RenewIdentity()
-        {
-            _instanceId = ++_lastInstanceId;
         }
 
         public static bool operator ==(Object x, Object y)

@@ -54,25 +54,20 @@ namespace UnityEngine
 
         public static void SetString(string key, string value) => Set(key, "string", value ?? "");
 
-        public static int GetInt(string key) => GetInt(key, 0);
-
         public static int GetInt(string key, int defaultValue)
         {
             return Entries.TryGetValue(key ?? "", out var entry) && entry.Type == "int" ? int.Parse(entry.Value, CultureInfo.InvariantCulture) : defaultValue;
         }
 
-        public static float GetFloat(string key) => GetFloat(key, 0f);
-
-        public static float GetFloat(string key, float defaultValue)
-        {
-            return Entries.TryGetValue(key ?? "", out var entry) && entry.Type == "float" ? float.Parse(entry.Value, CultureInfo.InvariantCulture) : defaultValue;
-        }
-
         public static string GetString(string key) => GetString(key, "");
 
+        /// <summary>
+        /// A null default gives "", as the engine passes a null string on (a first start reads its
+        /// saved language this way).
+        /// </summary>
         public static string GetString(string key, string defaultValue)
         {
-            return Entries.TryGetValue(key ?? "", out var entry) && entry.Type == "string" ? entry.Value : defaultValue;
+            return Entries.TryGetValue(key ?? "", out var entry) && entry.Type == "string" ? entry.Value : defaultValue ?? "";
         }
 
         /// <summary>

@@ -211,8 +211,6 @@ namespace UnityEngine
             return m;
         }
 
-        public static Matrix4x4 Scale(Vector3 vector) => new Matrix4x4 { m00 = vector.x, m11 = vector.y, m22 = vector.z, m33 = 1f };
-
         /// <summary>
         /// Orthographic projection onto the unit cube.
         /// </summary>

@@ -8,7 +8,6 @@ namespace UnityEngine
     {
         public static float time => FrameLoop.GameTime;
         public static float deltaTime => FrameLoop.DeltaTime;
-        public static float unscaledTime => FrameLoop.UnscaledTime;
         public static float unscaledDeltaTime => FrameLoop.UnscaledDeltaTime;
         public static int frameCount => FrameLoop.FrameCount;
 

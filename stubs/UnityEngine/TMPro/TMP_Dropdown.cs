@@ -50,11 +50,6 @@ namespace TMPro
             set => SetValue(value, true);
         }
 
-        public void SetValueWithoutNotify(int input)
-        {
-            SetValue(input, false);
-        }
-
         /// <summary>
         /// Shows the chosen option in the caption text and image.
         /// </summary>

@@ -44,7 +44,6 @@ namespace TMPro
     public struct TMP_FontWeightPair
     {
         public TMP_FontAsset regularTypeface;
-        public TMP_FontAsset italicTypeface;
     }
 
     /// <summary>

@@ -115,11 +115,6 @@ namespace UnityEngine.UI
             UpdateRect();
         }
 
-        protected override void OnRectTransformDimensionsChange()
-        {
-            UpdateRect();
-        }
-
         public virtual void SetLayoutHorizontal()
         {
             UpdateRect();

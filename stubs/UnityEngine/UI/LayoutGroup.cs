@@ -78,21 +78,6 @@ namespace UnityEngine.UI
 
         public abstract void SetLayoutVertical();
 
-        protected float GetTotalMinSize(int axis)
-        {
-            return _totalMinSize[axis];
-        }
-
-        protected float GetTotalPreferredSize(int axis)
-        {
-            return _totalPreferredSize[axis];
-        }
-
-        protected float GetTotalFlexibleSize(int axis)
-        {
-            return _totalFlexibleSize[axis];
-        }
-
         protected void SetLayoutInputForAxis(float totalMin, float totalPreferred, float totalFlexible, int axis)
         {
             _totalMinSize[axis] = totalMin;
@@ -179,18 +164,6 @@ namespace UnityEngine.UI
         {
             SetDirty();
             base.OnDisable();
-        }
-
-        protected override void OnRectTransformDimensionsChange()
-        {
-            base.OnRectTransformDimensionsChange();
-            SetDirty();
-        }
-
-        protected override void OnTransformParentChanged()
-        {
-            base.OnTransformParentChanged();
-            SetDirty();
         }
     }
 

@@ -233,11 +233,6 @@ namespace UnityEngine.UI
             base.OnDisable();
         }
 
-        protected override void OnCanvasGroupChanged()
-        {
-            OnSetProperty();
-        }
-
         private void OnSetProperty()
         {
             DoStateTransition(currentSelectionState, false);

@@ -102,8 +102,6 @@ namespace UnityEngine
         /// </summary>
         public int fullPathHash { get; internal set; }
 
-        public int shortNameHash { get; internal set; }
-
         /// <summary>
         /// Time in the state in lengths of its clip: the whole part counts the loops done.
         /// </summary>
@@ -194,7 +192,6 @@ namespace UnityEngine
             {
                 Name = _stateName,
                 fullPathHash = StringToHash(BaseLayerName + "." + _stateName),
-                shortNameHash = StringToHash(_stateName),
                 normalizedTime = length > 0f ? (Time.time - _stateStartTime) / length : 0f,
                 length = length
             };

@@ -418,8 +418,7 @@ namespace UnityEngine.Networking
     }
 
     /// <summary>
-    /// The pending send of a UnityWebRequest; done when the request is. The completed event is
-    /// raised on the thread that first sees it done (the frame loop polling a coroutine).
+    /// The pending send of a UnityWebRequest; done when the request is.
     /// </summary>
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
@@ -441,11 +440,6 @@ namespace UnityEngine.Networking
                 SetDone();
                 return true;
             }
-        }
-
-        public override float progress
-        {
-            get { return webRequest.downloadProgress; }
         }
     }
 }

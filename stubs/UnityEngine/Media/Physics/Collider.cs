@@ -6,7 +6,6 @@ namespace UnityEngine
     /// </summary>
     public class Collider : Component
     {
-        public bool enabled { get; set; } = true;
     }
 
     /// <summary>

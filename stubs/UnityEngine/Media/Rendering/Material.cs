@@ -142,11 +142,6 @@ namespace UnityEngine
             _floats[nameID] = value;
         }
 
-        public float GetFloat(string name)
-        {
-            return GetFloat(Shader.PropertyToID(name));
-        }
-
         public float GetFloat(int nameID)
         {
             float value;

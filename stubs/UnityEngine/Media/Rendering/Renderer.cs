@@ -38,8 +38,6 @@ namespace UnityEngine
         private Material[] _sharedMaterials = new Material[0];
         private bool _materialsInstanced;
 
-        public bool enabled { get; set; } = true;
-
         public bool receiveShadows { get; set; } = true;
 
         public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
@@ -131,12 +129,6 @@ namespace UnityEngine
         public void SetBlendShapeWeight(int index, float value)
         {
             _blendShapeWeights[index] = value;
-        }
-
-        public float GetBlendShapeWeight(int index)
-        {
-            float value;
-            return _blendShapeWeights.TryGetValue(index, out value) ? value : 0f;
         }
     }
 

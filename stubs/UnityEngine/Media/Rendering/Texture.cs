@@ -165,12 +165,7 @@ namespace UnityEngine
         /// </summary>
         public byte[] EncodeToJPG()
         {
-            return EncodeToJPG(75);
-        }
-
-        public byte[] EncodeToJPG(int quality)
-        {
-            return ImageCodec.EncodeJpeg(_width, _height, _pixels, quality);
+            return ImageCodec.EncodeJpeg(_width, _height, _pixels, 75);
         }
 
         private void SetSize(int newWidth, int newHeight, Color fill)

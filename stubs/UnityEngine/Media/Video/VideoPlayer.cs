@@ -49,8 +49,6 @@ namespace UnityEngine.Video
     {
         public delegate void EventHandler(VideoPlayer source);
 
-        public delegate void ErrorEventHandler(VideoPlayer source, string message);
-
         private int _seekFrame = -1;
         private MonoBehaviour _tickHost;
         private bool _ticking;
@@ -66,8 +64,6 @@ namespace UnityEngine.Video
         public event EventHandler loopPointReached;
 
         public event EventHandler seekCompleted;
-
-        public event ErrorEventHandler errorReceived;
 
         public VideoSource source { get; set; }
 
@@ -151,7 +147,7 @@ namespace UnityEngine.Video
         }
 
         /// <summary>
-        /// Reads the video's header and raises prepareCompleted, or errorReceived when the file
+        /// Reads the video's header and raises prepareCompleted, or logs an error when the file
         /// cannot be read.
         /// </summary>
         public void Prepare()
@@ -164,7 +160,7 @@ namespace UnityEngine.Video
             string error = ReadHeader();
             if (error != null)
             {
-                errorReceived?.Invoke(this, error);
+                Debug.LogError(error);
                 return;
             }
             isPrepared = true;

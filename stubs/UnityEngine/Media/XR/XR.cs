@@ -65,9 +65,7 @@ namespace UnityEngine.XR
     /// </summary>
     public static class CommonUsages
     {
-        public static readonly InputFeatureUsage<bool> primaryButton = new InputFeatureUsage<bool>("PrimaryButton");
         public static readonly InputFeatureUsage<bool> secondaryButton = new InputFeatureUsage<bool>("SecondaryButton");
-        public static readonly InputFeatureUsage<bool> triggerButton = new InputFeatureUsage<bool>("TriggerButton");
     }
 
     /// <summary>
