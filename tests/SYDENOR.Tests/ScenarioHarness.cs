@@ -64,14 +64,7 @@ namespace SYDENOR.Tests
             ProjectFolder = Path.Combine(Folder, "Project");
             Directory.CreateDirectory(ProjectFolder);
 
-            string root = FindProjectFolder();
-            Application.dataPath = root;
-            Application.streamingAssetsPath = Path.Combine(root, "StreamingAssets");
-            Resources.RootPath = Path.Combine(root, "Resources");
-            Application.persistentDataPath = Path.Combine(Folder, "persistent");
-            Application.temporaryCachePath = Path.Combine(Folder, "cache");
-            Directory.CreateDirectory(Application.persistentDataPath);
-            Directory.CreateDirectory(Application.temporaryCachePath);
+            SetEngineFolders(Folder);
             SceneManager.sceneLoaded += OnSceneLoaded;
             Initialize();
         }
@@ -364,7 +357,23 @@ namespace SYDENOR.Tests
             return asset;
         }
 
-        private static string FindProjectFolder([CallerFilePath] string sourceFile = "")
+        /// <summary>
+        /// Points the engine at the data shipped in 001_SYDENOR (as the start does) and at a persistent-data
+        /// and cache folder under the given test folder.
+        /// </summary>
+        internal static void SetEngineFolders(string folder)
+        {
+            string root = FindProjectFolder();
+            Application.dataPath = root;
+            Application.streamingAssetsPath = Path.Combine(root, "StreamingAssets");
+            Resources.RootPath = Path.Combine(root, "Resources");
+            Application.persistentDataPath = Path.Combine(folder, "persistent");
+            Application.temporaryCachePath = Path.Combine(folder, "cache");
+            Directory.CreateDirectory(Application.persistentDataPath);
+            Directory.CreateDirectory(Application.temporaryCachePath);
+        }
+
+        internal static string FindProjectFolder([CallerFilePath] string sourceFile = "")
         {
             for (var dir = new DirectoryInfo(Path.GetDirectoryName(sourceFile)); dir != null; dir = dir.Parent)
             {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using SYDENOR.UIStyle;
 using SYDENOR.VTS;
 using SYDENOR.VTS.Graphs;
@@ -36,14 +35,7 @@ namespace SYDENOR.Tests
         {
             _folder = Path.Combine(Path.GetTempPath(), "StartTests_" + Guid.NewGuid().ToString("N"));
             FrameLoop.Reset();
-            string root = FindProjectFolder();
-            Application.dataPath = root;
-            Application.streamingAssetsPath = Path.Combine(root, "StreamingAssets");
-            Resources.RootPath = Path.Combine(root, "Resources");
-            Application.persistentDataPath = Path.Combine(_folder, "persistent");
-            Application.temporaryCachePath = Path.Combine(_folder, "cache");
-            Directory.CreateDirectory(Application.persistentDataPath);
-            Directory.CreateDirectory(Application.temporaryCachePath);
+            ScenarioHarness.SetEngineFolders(_folder);
 
             // The transition overlay's prefab, wired as the editor would have it (prefabs are engine
             // assets, not in the repository): its scripts ask the root for a Canvas, the panel for a
@@ -79,26 +71,6 @@ namespace SYDENOR.Tests
             Assert.NotNull(VTSEngine.Instance.ScenarioBlocksFactory);
             Assert.NotNull(VTSEngine.Instance.SceneBlocksFactory);
             Assert.Equal("PlayerStartScene", SceneManager.GetActiveScene().name);
-        }
-
-        /// <summary>
-        /// The 001_SYDENOR folder, which holds StreamingAssets and Resources, found upward from the tests'
-        /// build folder, else from this source file (the build folder may lie elsewhere).
-        /// </summary>
-        private static string FindProjectFolder([CallerFilePath] string sourceFile = "")
-        {
-            foreach (string start in new[] { AppContext.BaseDirectory, Path.GetDirectoryName(sourceFile) })
-            {
-                for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
-                {
-                    string folder = Path.Combine(dir.FullName, "001_SYDENOR");
-                    if (File.Exists(Path.Combine(folder, "SYDENOR.csproj")))
-                    {
-                        return folder;
-                    }
-                }
-            }
-            throw new DirectoryNotFoundException("001_SYDENOR not found");
         }
     }
 }

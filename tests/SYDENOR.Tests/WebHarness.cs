@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using SYDENOR.VTS;
 using SYDENOR.VTS.Main;
 using SYDENOR.VTS.Net;
@@ -38,14 +37,7 @@ namespace SYDENOR.Tests
         {
             FrameLoop.Reset();
             Folder = Path.Combine(Path.GetTempPath(), "WebTests_" + Guid.NewGuid().ToString("N"));
-            string root = FindProjectFolder();
-            Application.dataPath = root;
-            Application.streamingAssetsPath = Path.Combine(root, "StreamingAssets");
-            Resources.RootPath = Path.Combine(root, "Resources");
-            Application.persistentDataPath = Path.Combine(Folder, "persistent");
-            Application.temporaryCachePath = Path.Combine(Folder, "cache");
-            Directory.CreateDirectory(Application.persistentDataPath);
-            Directory.CreateDirectory(Application.temporaryCachePath);
+            ScenarioHarness.SetEngineFolders(Folder);
 
             Application.logMessageReceived += OnLog;
             var options = new WebApiOptions { Log = line => { lock (Log) { ServerLog.Add(line); Log.Add("server: " + line); } } };
@@ -133,7 +125,7 @@ namespace SYDENOR.Tests
         {
             get
             {
-                string path = Path.Combine(FindProjectFolder(), "StreamingAssets", "Configuration", "Version.data");
+                string path = Path.Combine(ScenarioHarness.FindProjectFolder(), "StreamingAssets", "Configuration", "Version.data");
                 var version = DataObject.Create<VTSMainVersion>(DataFactory.CreateFromJson(File.ReadAllText(path)));
                 return version.Version.Value;
             }
@@ -323,17 +315,5 @@ namespace SYDENOR.Tests
         {
         }
 
-        private static string FindProjectFolder([CallerFilePath] string sourceFile = "")
-        {
-            for (var dir = new DirectoryInfo(Path.GetDirectoryName(sourceFile)); dir != null; dir = dir.Parent)
-            {
-                string candidate = Path.Combine(dir.FullName, "001_SYDENOR");
-                if (File.Exists(Path.Combine(candidate, "SYDENOR.csproj")))
-                {
-                    return candidate;
-                }
-            }
-            throw new DirectoryNotFoundException("001_SYDENOR not found above " + sourceFile);
-        }
     }
 }

@@ -58,7 +58,6 @@ namespace UnityEngine
         private static string _persistentDataPath;
         private static string _temporaryCachePath;
         private static Func<bool> _wantsToQuit;
-        private static Action _quitting;
         private static readonly StackTraceLogType[] _stackTraceLogTypes = { StackTraceLogType.ScriptOnly, StackTraceLogType.ScriptOnly, StackTraceLogType.ScriptOnly, StackTraceLogType.ScriptOnly, StackTraceLogType.ScriptOnly };
 
         /// <summary>
@@ -157,15 +156,6 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Raised when the program quits.
-        /// </summary>
-        public static event Action quitting
-        {
-            add => _quitting += value;
-            remove => _quitting -= value;
-        }
-
-        /// <summary>
         /// Quits at the end of the current frame unless a wantsToQuit handler refuses; asked for by the
         /// host between frames it quits at once, asked for from an engine message outside a frame it
         /// quits before the next frame.
@@ -217,18 +207,6 @@ namespace UnityEngine
             return allowed;
         }
 
-        internal static void RaiseQuitting()
-        {
-            try
-            {
-                _quitting?.Invoke();
-            }
-            catch (Exception e)
-            {
-                Debug.LogException(e);
-            }
-        }
-
         internal static void RaiseLogMessage(string condition, string stackTrace, LogType type)
         {
             logMessageReceived?.Invoke(condition, stackTrace, type);
@@ -237,7 +215,6 @@ namespace UnityEngine
         internal static void ResetEvents()
         {
             _wantsToQuit = null;
-            _quitting = null;
         }
     }
 }

@@ -88,19 +88,8 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         private bool _isDone;
-        private float _progress;
 
         public virtual bool isDone => _isDone;
-
-        public bool allowSceneActivation { get; set; } = true;
-
-        /// <summary>
-        /// Sets the progress (0 to 1) shown while the operation runs.
-        /// </summary>
-        protected internal void SetProgress(float value)
-        {
-            _progress = value;
-        }
 
         /// <summary>
         /// Ends the operation.
@@ -112,7 +101,6 @@ namespace UnityEngine
                 return;
             }
             _isDone = true;
-            _progress = 1f;
         }
     }
 }

@@ -28,13 +28,6 @@ namespace UnityEngine
             public float Time;
         }
 
-        private sealed class SceneLoad
-        {
-            public string Name;
-            public LoadSceneMode Mode;
-            public SceneLoadOperation Operation;
-        }
-
         private static readonly List<GameObject> _gameObjects = new List<GameObject>();
         private static int _destroyedGameObjects;
         private static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
@@ -42,7 +35,7 @@ namespace UnityEngine
         private static readonly List<Coroutine> _coroutines = new List<Coroutine>();
         private static readonly List<DelayedCall> _delayedCalls = new List<DelayedCall>();
         private static readonly List<PendingDestroy> _pendingDestroys = new List<PendingDestroy>();
-        private static readonly List<SceneLoad> _sceneLoads = new List<SceneLoad>();
+        private static readonly List<string> _sceneLoads = new List<string>();
         private static bool _inFrame;
         private static bool _quitRequested;
         private static bool _waitingForOperation;
@@ -397,11 +390,6 @@ namespace UnityEngine
             _delayedCalls.RemoveAll(call => ReferenceEquals(call.Owner, owner) && (methodName == null || call.MethodName == methodName));
         }
 
-        internal static bool IsInvoking(MonoBehaviour owner, string methodName)
-        {
-            return _delayedCalls.Exists(call => ReferenceEquals(call.Owner, owner) && (methodName == null || call.MethodName == methodName));
-        }
-
         private static void RunDelayedCalls()
         {
             foreach (var call in _delayedCalls.ToArray())
@@ -722,33 +710,25 @@ namespace UnityEngine
             }
         }
 
-        internal static void RequestSceneLoad(string name, LoadSceneMode mode, SceneLoadOperation operation)
+        internal static void RequestSceneLoad(string name)
         {
-            _sceneLoads.Add(new SceneLoad { Name = name, Mode = mode, Operation = operation });
+            _sceneLoads.Add(name);
         }
 
         private static void RunSceneLoads()
         {
             while (_sceneLoads.Count > 0)
             {
-                var load = _sceneLoads[0];
-                if (load.Operation != null && !load.Operation.allowSceneActivation)
-                {
-                    return;
-                }
+                var name = _sceneLoads[0];
                 _sceneLoads.RemoveAt(0);
-                if (load.Mode == LoadSceneMode.Single)
+                foreach (var gameObject in _gameObjects.ToArray())
                 {
-                    foreach (var gameObject in _gameObjects.ToArray())
+                    if (!gameObject._destroyed && gameObject.transform._parent == null && !gameObject._dontDestroyOnLoad)
                     {
-                        if (!gameObject._destroyed && gameObject.transform._parent == null && !gameObject._dontDestroyOnLoad)
-                        {
-                            DestroyGameObjectNow(gameObject);
-                        }
+                        DestroyGameObjectNow(gameObject);
                     }
                 }
-                SceneManager.SceneLoaded(load.Name, load.Mode);
-                load.Operation?.Finish();
+                SceneManager.SceneLoaded(name);
             }
         }
 
@@ -766,7 +746,7 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Asks wantsToQuit; if no handler refuses, sends OnApplicationQuit, raises quitting, saves the
+        /// Asks wantsToQuit; if no handler refuses, sends OnApplicationQuit, saves the
         /// player preferences and destroys every object.
         /// </summary>
         private static void RunQuit()
@@ -783,7 +763,6 @@ namespace UnityEngine
                     MessageTable.Send(behaviour, MessageTable.Kind.OnApplicationQuit);
                 }
             }
-            Application.RaiseQuitting();
             PlayerPrefs.Save();
             HasQuit = true;
             foreach (var gameObject in _gameObjects.ToArray())

@@ -1,37 +1,27 @@
 // Stand-in for the Unity engine: scenes and the scene manager. Scenes are engine assets: a loaded scene is empty.
-using System;
 using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
 {
     /// <summary>
-    /// Whether a load replaces the loaded scenes or adds to them.
+    /// How a load treats the loaded scenes: it replaces them.
     /// </summary>
     public enum LoadSceneMode
     {
-        Single = 0,
-        Additive = 1
+        Single = 0
     }
 
     /// <summary>
     /// A loaded scene, known by its name.
     /// </summary>
-    public struct Scene : IEquatable<Scene>
+    public struct Scene
     {
-        internal Scene(int handle, string name)
+        internal Scene(string name)
         {
-            this.handle = handle;
             this.name = name;
         }
 
-        public int handle { get; }
         public string name { get; }
-
-        public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
-        public static bool operator !=(Scene a, Scene b) => a.handle != b.handle;
-        public bool Equals(Scene other) => handle == other.handle;
-        public override bool Equals(object other) => other is Scene scene && Equals(scene);
-        public override int GetHashCode() => handle;
     }
 
     /// <summary>
@@ -40,64 +30,27 @@ namespace UnityEngine.SceneManagement
     /// </summary>
     public static class SceneManager
     {
-        private static int _lastHandle = 1;
-        private static Scene _activeScene = new Scene(1, "");
+        private static Scene _activeScene = new Scene("");
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
-        internal static Scene DontDestroyOnLoadScene { get; } = new Scene(-1, "DontDestroyOnLoad");
-
         public static Scene GetActiveScene() => _activeScene;
 
-        public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
-
-        public static void LoadScene(string sceneName, LoadSceneMode mode)
+        public static void LoadScene(string sceneName)
         {
-            FrameLoop.RequestSceneLoad(sceneName, mode, null);
+            FrameLoop.RequestSceneLoad(sceneName);
         }
 
-        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-
-        /// <summary>
-        /// Loads at the end of a frame; the operation stays at 0.9 while allowSceneActivation is false.
-        /// </summary>
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
+        internal static void SceneLoaded(string name)
         {
-            var operation = new SceneLoadOperation();
-            FrameLoop.RequestSceneLoad(sceneName, mode, operation);
-            return operation;
-        }
-
-        internal static void SceneLoaded(string name, LoadSceneMode mode)
-        {
-            var scene = new Scene(++_lastHandle, name);
-            if (mode == LoadSceneMode.Single)
-            {
-                _activeScene = scene;
-            }
-            sceneLoaded?.Invoke(scene, mode);
+            _activeScene = new Scene(name);
+            sceneLoaded?.Invoke(_activeScene, LoadSceneMode.Single);
         }
 
         internal static void ResetScenes()
         {
-            _activeScene = new Scene(++_lastHandle, "");
+            _activeScene = new Scene("");
             sceneLoaded = null;
-        }
-    }
-
-    /// <summary>
-    /// The load of a scene, done when the scene is loaded.
-    /// </summary>
-    internal sealed class SceneLoadOperation : AsyncOperation
-    {
-        internal SceneLoadOperation()
-        {
-            SetProgress(0.9f);
-        }
-
-        internal void Finish()
-        {
-            SetDone();
         }
     }
 }
