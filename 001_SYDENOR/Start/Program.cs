@@ -40,6 +40,9 @@ namespace SYDENOR.Start
             Debug.Log("Start: data " + Application.dataPath + ", streaming assets " + Application.streamingAssetsPath + ", persistent data " + Application.persistentDataPath);
             SceneManager.sceneLoaded += (scene, mode) => Debug.Log("Start: scene " + scene.name + " loaded");
             WireTransitionDisplay();
+            // The UnknownBlockInfo prefab is the library's default block (a value the asset holds), so a block type
+            // the library does not know is built as an UnknownBlock.
+            Resources.Load<GameObject>("BlockInfo/UnknownBlockInfo").GetComponent<SYDENOR.VTS.Graphs.UnknownBlockInfo>().isDefaultBlock = true;
 
             new GameObject("InitializationMain").AddComponent<InitializationMain>();
             Debug.Log("Start: InitializationMain created, running frames");
