@@ -1,28 +1,29 @@
 // The start: does the engine's part and no more. It sets Application's folders, creates the GameObject that the
-// first scene holds with InitializationMain, and runs frames until the application quits or the frame count given
-// on the command line (first argument, default 3000) is reached. Other arguments go to Environment's command line,
-// as the engine hands them on.
+// first scene holds with InitializationMain (and, as scenes load, what they hold for the code), and runs frames at
+// real-time pace until the application quits or the frame count given on the command line (first argument, default
+// 3000) is reached; then it closes the window and answers the quit dialog as its user does. Other arguments go to
+// Environment's command line, as the engine hands them on.
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 using SYDENOR.Localization;
-using SYDENOR.UIStyle;
 using SYDENOR.VTS;
 using SYDENOR.VTS.Main.SceneInitialization;
+using SYDENOR.VTS.Page;
 using SYDENOR.VTS.PL;
+using SYDENOR.VTS.PLM;
+using SYDENOR.VTS.PLM.PageHome;
 using UnityEngine;
-using TMPro;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 
 namespace SYDENOR.Start
 {
     public static class Program
     {
         /// <summary>
-        /// Frames run after each request to close the window, so the application can answer it.
+        /// Frames run after closing the window and after answering the quit dialog.
         /// </summary>
         private const int QUIT_FRAMES = 50;
 
@@ -38,67 +39,57 @@ namespace SYDENOR.Start
             Directory.CreateDirectory(Application.persistentDataPath);
             Directory.CreateDirectory(Application.temporaryCachePath);
             Debug.Log("Start: data " + Application.dataPath + ", streaming assets " + Application.streamingAssetsPath + ", persistent data " + Application.persistentDataPath);
-            SceneManager.sceneLoaded += (scene, mode) => Debug.Log("Start: scene " + scene.name + " loaded");
-            WireTransitionDisplay();
-            // The UnknownBlockInfo prefab is the library's default block (a value the asset holds), so a block type
-            // the library does not know is built as an UnknownBlock.
-            Resources.Load<GameObject>("BlockInfo/UnknownBlockInfo").GetComponent<SYDENOR.VTS.Graphs.UnknownBlockInfo>().isDefaultBlock = true;
+            // Frames last as long as the engine's do, so web replies arrive as they would.
+            FrameLoop.PaceToRealTime = true;
+            return Run(maxFrames);
+        }
 
+        /// <summary>
+        /// Runs the first scene's InitializationMain for at most maxFrames frames, then closes the window as its
+        /// user does: the application asks first (its quit dialog), the user answers Yes. 0 if the application quit.
+        /// </summary>
+        private static int Run(int maxFrames)
+        {
+            SceneManager.sceneLoaded += OnSceneLoaded;
             new GameObject("InitializationMain").AddComponent<InitializationMain>();
             Debug.Log("Start: InitializationMain created, running frames");
             List<StartStep> steps = CreateSteps();
             FrameLoop.RunUntil(() => ReportSteps(steps), maxFrames);
             Debug.Log("Start: " + Time.frameCount + " frames run" + (FrameLoop.HasQuit ? " (application quit)" : ""));
 
-            // At the end the window is closed, as its user does: the application may ask first (its quit
-            // dialog), then a second close goes through.
-            for (int i = 0; i < 2 && !FrameLoop.HasQuit; i++)
+            if (!FrameLoop.HasQuit)
             {
                 Debug.Log("Start: closing the window");
                 Application.Quit();
                 FrameLoop.RunFrames(QUIT_FRAMES);
             }
+            UIDialog dialog = UnityEngine.Object.FindObjectOfType<UIDialog>();
+            if (!FrameLoop.HasQuit && dialog != null)
+            {
+                Debug.Log("Start: quit dialog shown, answering " + dialog.ValidateButton.name);
+                dialog.ValidateButton.OnPointerClick(new PointerEventData(EventSystem.current));
+                FrameLoop.RunFrames(QUIT_FRAMES);
+            }
+            SceneManager.sceneLoaded -= OnSceneLoaded;
             Debug.Log("Start: stopped after " + Time.frameCount + " frames" + (FrameLoop.HasQuit ? " (application quit)" : " (application did not quit)"));
             return FrameLoop.HasQuit ? 0 : 1;
         }
 
         /// <summary>
-        /// The transition overlay's prefab (UITransitionDisplay, which TransitionManager instantiates), wired as
-        /// the editor would have it: prefabs are engine assets and the repository holds none, so the engine's
-        /// stand-in gives its references unset. Each serialized reference of its script points at a child
-        /// carrying that component; its scripts also ask the root for a Canvas, the panel for a RawImage, the
-        /// spinner and the progress bar for their style.
+        /// What a loaded scene holds for the code (scenes are engine assets, not written): each of the player's
+        /// scenes a canvas for its popups; PlayerStartScene also the page container and the object that shows
+        /// the first page.
         /// </summary>
-        private static void WireTransitionDisplay()
+        private static void OnSceneLoaded(UnityEngine.SceneManagement.Scene scene, LoadSceneMode mode)
         {
-            GameObject prefab = (GameObject)Resources.Load("UITransitionDisplay");
-            UITransitionDisplay display = prefab.GetComponent<UITransitionDisplay>();
-            foreach (FieldInfo field in typeof(UITransitionDisplay).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+            Debug.Log("Start: scene " + scene.name + " loaded");
+            new GameObject("Popups").AddComponent<Canvas>().gameObject.AddComponent<UIPopupContainer>();
+            if (scene.name == UIPlayerFirstPage.PLAYER_START_SCENE_NAME)
             {
-                if (!field.IsDefined(typeof(SerializeField), false) || !typeof(Component).IsAssignableFrom(field.FieldType) || field.GetValue(display) as UnityEngine.Object != null)
-                {
-                    continue;
-                }
-                // The loading text's localizer sits on that text.
-                GameObject part = field.FieldType == typeof(UILocalizer) && display.LoadingText != null ? display.LoadingText.gameObject : CreatePrefabPart(field.Name, prefab.transform);
-                Type partType = field.FieldType == typeof(TMP_Text) ? typeof(TextMeshProUGUI) : field.FieldType;
-                field.SetValue(display, partType == typeof(Transform) ? part.transform : part.AddComponent(partType));
+                UIPageContainer pages = new GameObject("Pages").AddComponent<Canvas>().gameObject.AddComponent<UIPageContainer>();
+                pages.onPageSwitch += page => Debug.Log("Start: page " + page.GetType().Name + " shown");
+                new GameObject("PlayerStartSceneInitialization").AddComponent<PlayerStartSceneInitialization>();
             }
-            prefab.AddComponent<Canvas>();
-            prefab.transform.Find("_transitionPanel").gameObject.AddComponent<RawImage>();
-            prefab.transform.Find("_spinner").gameObject.AddComponent<UIGraphicStyle>();
-            prefab.transform.Find("_progressFill").gameObject.AddComponent<UIGraphicStyle>();
-        }
-
-        /// <summary>
-        /// A child object of a prefab, itself an asset (no messages, not in the scene).
-        /// </summary>
-        private static GameObject CreatePrefabPart(string name, Transform parent)
-        {
-            ConstructorInfo assetConstructor = typeof(GameObject).GetConstructor(BindingFlags.Instance | BindingFlags.NonPublic, new[] { typeof(string), typeof(bool) });
-            GameObject part = (GameObject)assetConstructor.Invoke(new object[] { name, true });
-            part.transform.SetParent(parent, false);
-            return part;
         }
 
         /// <summary>

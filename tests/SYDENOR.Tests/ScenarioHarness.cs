@@ -52,11 +52,6 @@ namespace SYDENOR.Tests
         /// </summary>
         public int SceneSwitches { get; private set; }
 
-        /// <summary>
-        /// The prefabs that ScenarioScene instantiates, wired as the editor would have.
-        /// </summary>
-        private static readonly string[] ScenarioScenePrefabs = { "UIInGamePlayerMenu", "UIScenarioScore", "UIScenarioTime", "UIScorePopup", "Popups/UIPlayerDialog", "UITeleportMenu", "UITimerDisplay", "ProjectScenery_Scenery2D" };
-
         public ScenarioHarness()
         {
             FrameLoop.Reset();
@@ -89,32 +84,17 @@ namespace SYDENOR.Tests
         /// </summary>
         private void Initialize()
         {
-            // The product's encryption credentials are an engine asset that is not in the
-            // repository: the tests use their own, read again by Cryptography whenever it was first used.
-            var credentials = PersistentSingleton<Cryptography_Credentials>.Instance;
-            Set(credentials, "_password", "test password");
-            Set(credentials, "_salt", "test salt");
-            Set(credentials, "_iv", "0123456789abcdef");
+            // The encryption credentials are this installation's own (its Cryptography_Credentials prefab),
+            // read again by Cryptography whenever it was first used.
+            PersistentSingleton<Cryptography_Credentials>.CreateFromPrefab();
             typeof(Cryptography).TypeInitializer.Invoke(null, null);
             Utils.ForceCultureToUS();
-            foreach (var prefab in ScenarioScenePrefabs)
-            {
-                WirePrefab(prefab);
-            }
-            var transitionDisplay = WirePrefab("UITransitionDisplay");
-            transitionDisplay.AddComponent<Canvas>();
-            transitionDisplay.transform.Find("_transitionPanel").gameObject.AddComponent<RawImage>();
-            transitionDisplay.transform.Find("_spinner").gameObject.AddComponent<UIStyle.UIGraphicStyle>();
-            transitionDisplay.transform.Find("_progressFill").gameObject.AddComponent<UIStyle.UIGraphicStyle>();
             VTSPaths.Init();
             VTSPaths.VtsDirectory = Path.Combine(Folder, "VTS_DATA");
             VTSLanguages.Init();
             PersistentSingleton<EngineAssets>.CreateFromPrefab();
             PersistentSingleton<TransitionManager>.CreateIfDoNotExist();
             VTSInfos.App = EVTSApp.DedicatedPlayer;
-            // The UnknownBlockInfo prefab is marked as the library's default block, so a block
-            // type the library does not know is built as an UnknownBlock.
-            Resources.Load<GameObject>("BlockInfo/UnknownBlockInfo").GetComponent<UnknownBlockInfo>().isDefaultBlock = true;
             Run(VTSEngine.Instance.Init());
             VTSPlayerMulti.Instance.Init();
             VTSEngine.Instance.CreateBlockFactories(null);
@@ -284,80 +264,6 @@ namespace SYDENOR.Tests
         }
 
         /// <summary>
-        /// Wires a prefab as the editor would have: each unset serialized reference of its scripts
-        /// (and of the children made for them) points at a child object carrying that component.
-        /// Prefabs are engine assets and are not written; the engine's stand-in gives them unset.
-        /// </summary>
-        public static GameObject WirePrefab(string path)
-        {
-            GameObject prefab = null;
-            foreach (var type in new[] { typeof(UnityEngine.Object), typeof(GameObject) })
-            {
-                var asset = (GameObject)Resources.Load(path, type);
-                foreach (var component in asset.GetComponents<Component>())
-                {
-                    Wire(component, 0);
-                }
-                prefab = prefab ?? asset;
-            }
-            return prefab;
-        }
-
-        private static void Wire(Component component, int depth)
-        {
-            if (depth > 1 || component is Transform)
-            {
-                return;
-            }
-            for (var type = component.GetType(); type != null && type.Assembly != typeof(MonoBehaviour).Assembly; type = type.BaseType)
-            {
-                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if ((!field.IsPublic && !field.IsDefined(typeof(SerializeField), true)) || !typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType) || field.GetValue(component) as UnityEngine.Object != null)
-                    {
-                        continue;
-                    }
-                    var fieldType = field.FieldType == typeof(TMP_Text) ? typeof(TextMeshProUGUI)
-                        : field.FieldType == typeof(Graphic) || field.FieldType == typeof(MaskableGraphic) ? typeof(Image)
-                        : field.FieldType == typeof(Renderer) ? typeof(MeshRenderer)
-                        : field.FieldType;
-                    if (fieldType != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(fieldType) || fieldType.IsAbstract))
-                    {
-                        continue;
-                    }
-                    var child = Asset(field.Name, component.transform);
-                    if (fieldType == typeof(GameObject))
-                    {
-                        field.SetValue(component, child);
-                        continue;
-                    }
-                    var value = child.GetComponent(fieldType) ?? child.AddComponent(fieldType);
-                    if (value is Renderer renderer)
-                    {
-                        renderer.sharedMaterial = new Material(Shader.Find("Unlit/Texture"));
-                    }
-                    if (value is Selectable)
-                    {
-                        child.AddComponent<UIStyle.UISelectableStyle>();
-                    }
-                    field.SetValue(component, value);
-                    Wire(value, depth + 1);
-                }
-            }
-        }
-
-        /// <summary>
-        /// A child object of a prefab, itself an asset (no messages, no scene).
-        /// </summary>
-        private static GameObject Asset(string name, Transform parent)
-        {
-            var constructor = typeof(GameObject).GetConstructor(BindingFlags.Instance | BindingFlags.NonPublic, new[] { typeof(string), typeof(bool) });
-            var asset = (GameObject)constructor.Invoke(new object[] { name, true });
-            asset.transform.SetParent(parent, false);
-            return asset;
-        }
-
-        /// <summary>
         /// Points the engine at the data shipped in 001_SYDENOR (as the start does) and at a persistent-data
         /// and cache folder under the given test folder.
         /// </summary>
@@ -388,29 +294,5 @@ namespace SYDENOR.Tests
         private sealed class CoroutineHost : MonoBehaviour
         {
         }
-    }
-
-    /// <summary>
-    /// The prefab of the default font, Fonts/OpenSans (an engine asset, not written).
-    /// </summary>
-    [RequireComponent(typeof(ProjectFont))]
-    public class OpenSans : MonoBehaviour
-    {
-    }
-
-    /// <summary>
-    /// The prefab of a project's own 2D scenery (an engine asset, not written).
-    /// </summary>
-    [RequireComponent(typeof(VTS.Sceneries.ProjectSceneryContainer))]
-    public class ProjectScenery_Scenery2D : MonoBehaviour
-    {
-    }
-
-    /// <summary>
-    /// ScenarioScene's camera prefab (an engine asset, not written): an object with a Camera.
-    /// </summary>
-    [RequireComponent(typeof(Camera))]
-    public class ScenarioCamera_Normal : MonoBehaviour
-    {
     }
 }

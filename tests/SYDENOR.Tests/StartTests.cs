@@ -1,14 +1,6 @@
 using System;
-using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
-using System.Linq;
-using SYDENOR.UIStyle;
-using SYDENOR.VTS;
-using SYDENOR.VTS.Graphs;
-using SYDENOR.VTS.Main.SceneInitialization;
-using UnityEngine;
-using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 
 namespace SYDENOR.Tests
@@ -23,54 +15,39 @@ namespace SYDENOR.Tests
     }
 
     /// <summary>
-    /// The start as the engine runs it: InitializationMain from the first scene, through the frame
-    /// loop, with the data files shipped in 001_SYDENOR (StreamingAssets and Resources).
+    /// The start as the README runs it, in its own process (the engine's statics live as long as the
+    /// application): InitializationMain from the first scene, with the data files shipped in 001_SYDENOR.
     /// </summary>
-    [Collection(StartCollection.NAME)]
     public class StartTests : IDisposable
     {
-        private readonly string _folder;
-
-        public StartTests()
-        {
-            _folder = Path.Combine(Path.GetTempPath(), "StartTests_" + Guid.NewGuid().ToString("N"));
-            FrameLoop.Reset();
-            ScenarioHarness.SetEngineFolders(_folder);
-
-            // The transition overlay's prefab, wired as the editor would have it (prefabs are engine
-            // assets, not in the repository): its scripts ask the root for a Canvas, the panel for a
-            // RawImage, the spinner and the progress bar for their style.
-            var transitionDisplay = ScenarioHarness.WirePrefab("UITransitionDisplay");
-            transitionDisplay.AddComponent<Canvas>();
-            transitionDisplay.transform.Find("_transitionPanel").gameObject.AddComponent<RawImage>();
-            transitionDisplay.transform.Find("_spinner").gameObject.AddComponent<UIGraphicStyle>();
-            transitionDisplay.transform.Find("_progressFill").gameObject.AddComponent<UIGraphicStyle>();
-        }
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "StartTests_" + Guid.NewGuid().ToString("N"));
 
         public void Dispose()
         {
-            FrameLoop.Reset();
             Directory.Delete(_folder, true);
         }
 
         [Fact]
-        public void InitializationMain_LoadsTheBlockLibraryAndOpensPlayerStartScene()
+        public void Start_ShowsTheFirstPage_AndQuitsThroughItsDialog()
         {
-            var loadedScenes = new List<string>();
-            SceneManager.sceneLoaded += (scene, mode) => loadedScenes.Add(scene.name);
+            var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
+            start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "VTS_Player.dll"));
+            start.ArgumentList.Add("240");
+            start.Environment["VTS_PERSISTENT_DATA"] = _folder;
+            using var process = Process.Start(start);
+            var errors = process.StandardError.ReadToEndAsync();
+            string output = process.StandardOutput.ReadToEnd();
+            process.WaitForExit();
 
-            new GameObject("InitializationMain").AddComponent<InitializationMain>();
-            bool reached = FrameLoop.RunUntil(() => loadedScenes.Contains("PlayerStartScene"), 2000);
-
-            Assert.True(reached, "PlayerStartScene was not loaded");
-            var libraryTypes = typeof(BlockInfoContainer).Assembly.GetTypes()
-                .Where(t => !t.IsAbstract && typeof(BlockInfoContainer).IsAssignableFrom(t))
-                .Select(t => t.Name.Substring(0, t.Name.Length - nameof(BlockInfo).Length))
-                .OrderBy(n => n, StringComparer.Ordinal);
-            Assert.Equal(libraryTypes, VTSEngine.Instance.BlocksInfoByType.Keys.OrderBy(n => n, StringComparer.Ordinal));
-            Assert.NotNull(VTSEngine.Instance.ScenarioBlocksFactory);
-            Assert.NotNull(VTSEngine.Instance.SceneBlocksFactory);
-            Assert.Equal("PlayerStartScene", SceneManager.GetActiveScene().name);
+            Assert.Contains("Start: block factories built", output);
+            Assert.Contains("Start: scene PlayerStartScene loaded", output);
+            // No stored token: UIPlayerFirstPage's rules pick the sign-in page.
+            Assert.Contains("Start: page UIPlayerConnexionPage shown", output);
+            Assert.Contains("Start: quit dialog shown, answering _validateButton", output);
+            Assert.Contains("(application quit)", output);
+            Assert.Equal(0, process.ExitCode);
+            Assert.DoesNotContain("Exception", errors.Result);
+            Assert.Contains("Start: page UIPlayerConnexionPage shown", File.ReadAllText(Path.Combine(_folder, "Player.log")));
         }
     }
 }

@@ -93,7 +93,10 @@ namespace SYDENOR.Tests
             PlayerPrefs.SetString("VTS_LOCALIZATION", "EN");
             VTSPaths.Init();
             VTSLanguages.Init();
-            SetCredentials(PersistentSingleton<Cryptography_Credentials>.CreateFromPrefab());
+            // This installation's own credentials (its Cryptography_Credentials prefab), read again by
+            // Cryptography whenever it was first used.
+            PersistentSingleton<Cryptography_Credentials>.CreateFromPrefab();
+            typeof(Cryptography).TypeInitializer.Invoke(null, null);
             PersistentSingleton<EngineAssets>.CreateFromPrefab();
             Dictionary<string, string> urls = Server.GetConfigUrls();
             SetConfigUrl(nameof(VTSEngineWebApi.ConfigFileWebAPI), urls["WebAPI"]);
@@ -129,19 +132,6 @@ namespace SYDENOR.Tests
                 var version = DataObject.Create<VTSMainVersion>(DataFactory.CreateFromJson(File.ReadAllText(path)));
                 return version.Version.Value;
             }
-        }
-
-        /// <summary>
-        /// The product's credentials are in its prefab, not in the repository: the tests use their
-        /// own, read again by Cryptography whenever it was first used.
-        /// </summary>
-        private static void SetCredentials(Cryptography_Credentials credentials)
-        {
-            const BindingFlags INSTANCE = BindingFlags.Instance | BindingFlags.NonPublic;
-            typeof(Cryptography_Credentials).GetField("_password", INSTANCE).SetValue(credentials, "test password");
-            typeof(Cryptography_Credentials).GetField("_salt", INSTANCE).SetValue(credentials, "test salt");
-            typeof(Cryptography_Credentials).GetField("_iv", INSTANCE).SetValue(credentials, "0123456789abcdef");
-            typeof(Cryptography).TypeInitializer.Invoke(null, null);
         }
 
         /// <summary>

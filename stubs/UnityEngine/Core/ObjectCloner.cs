@@ -143,7 +143,7 @@ namespace UnityEngine
             {
                 return true;
             }
-            if (type == typeof(string) || type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)))
+            if (type == typeof(string) || typeof(Object).IsAssignableFrom(type) || type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)))
             {
                 return false;
             }
