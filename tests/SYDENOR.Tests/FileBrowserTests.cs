@@ -83,6 +83,19 @@ namespace SYDENOR.Tests
             Assert.Equal(new[] { "sa", arguments[1], "", "(*.txt,*.csv)|*.txt;*.csv", "1" }, arguments);
         }
 
+        [Fact]
+        public void HelperNotStarted_EndsTheCallAndKeepsTheRememberedFolders()
+        {
+            var history = new DictionaryData();
+            history.Add("images", _folder);
+            Directory.CreateDirectory(Path.GetDirectoryName(DataFile));
+            File.WriteAllText(DataFile, history.Serialize(), Encoding.UTF8);
+            _browser.FileBrowserPath = Path.Combine(_folder, "missing.exe");
+
+            Assert.Empty(Select(FileBrowser.Create("images"), (browser, callback) => browser.SelectFiles(callback, null), null));
+            Assert.Equal(_folder, ReadRemembered("images"));
+        }
+
         /// <summary>
         /// Starts a selection and runs frames until its callback ran. A history write is waited for
         /// before the first frame, since Update hands the result over as soon as the worker sets it.
@@ -114,13 +127,16 @@ namespace SYDENOR.Tests
             return File.ReadAllText(_argumentsFile).TrimEnd('\n').Split('\n');
         }
 
+        private static string DataFile
+        {
+            get { return Path.Combine(Application.persistentDataPath, "FileBrowserData", "FileBrowser.data"); }
+        }
+
         private static string ReadRemembered(string instanceKey)
         {
-            var dataFile = Path.Combine(Application.persistentDataPath, "FileBrowserData", "FileBrowser.data");
-
             try
             {
-                var history = (DictionaryData)DataFactory.CreateFromJson(File.ReadAllText(dataFile, Encoding.UTF8));
+                var history = (DictionaryData)DataFactory.CreateFromJson(File.ReadAllText(DataFile, Encoding.UTF8));
                 return history.ContainsKey(instanceKey) ? ((StringData)history[instanceKey]).Value : null;
             }
             catch (Exception)

@@ -195,7 +195,7 @@ namespace SYDENOR.InAppFileBrowser
 
         /// <summary>
         /// Returns at once. The callback runs later from Update, once the worker thread has set
-        /// _result.
+        /// _result, or _error when the helper failed.
         /// </summary>
         public IFileBrowser InvokeSelectFilePath(Action<List<string>> callback, GameObject container, EFileBrowserType fileBrowserType, string initialDirectory = null, IEnumerable<string> extensions = null, bool multiselection = false, string initialfileName = null)
         {
@@ -264,8 +264,7 @@ namespace SYDENOR.InAppFileBrowser
                 }
                 catch (Exception e)
                 {
-                    FileUtils.DeleteFileIfExists(_dataFile);
-                    Utils.LogError(e.ToString());
+                    _error = e.ToString();
                 }
             }).Start();
 
