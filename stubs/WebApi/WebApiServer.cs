@@ -818,7 +818,7 @@ namespace WebApi
         public NameValueCollection Fields { get; private set; }
 
         /// <summary>
-        /// Access token: the "token" field the player adds, or a bearer header (file downloads).
+        /// Access token: the last "token" field the player adds, or a bearer header (file downloads).
         /// </summary>
         public string Token { get; private set; }
 
@@ -838,7 +838,7 @@ namespace WebApi
                 }
             }
 
-            string token = fields["token"];
+            string token = fields.GetValues("token")?[^1];
             string authorization = request.Headers["Authorization"];
             if (string.IsNullOrEmpty(token) && authorization != null && authorization.StartsWith("Bearer "))
             {
@@ -856,9 +856,9 @@ namespace WebApi
 
         public string Get(string name)
         {
-            // A field sent twice (GET and POST) keeps its first value.
+            // A field given twice counts with its last value, as a form parser reads it.
             string[] values = Fields.GetValues(name);
-            return values == null || values.Length == 0 ? null : values[0];
+            return values == null || values.Length == 0 ? null : values[^1];
         }
 
         public int GetInt(string name, int defaultValue)
