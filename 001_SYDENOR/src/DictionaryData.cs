@@ -512,13 +512,6 @@ namespace SYDENOR
 
             foreach (var kvp in _dictionary)
             {
-                // With DontSerializeDefaultValues, entries still at their default are left out;
-                // GetOrCreate gives them back with that default when the data is read again.
-                if (DontSerializeDefaultValues && kvp.Value.IsAtDefaultValue())
-                {
-                    continue;
-                }
-
                 dict.Add(kvp.Key, kvp.Value.Write());
             }
 

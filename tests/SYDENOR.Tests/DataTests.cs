@@ -132,18 +132,16 @@ namespace SYDENOR.Tests
         }
 
         [Fact]
-        public void DontSerializeDefaultValues_LeavesOutEntriesAtTheirDefault()
+        public void ValueSetToItsDefault_SurvivesWriteAndRead_WhenItsInitValueDiffers()
         {
             var data = new DictionaryData();
             data.DontSerializeDefaultValues = true;
-            data.GetOrCreate("c", -1);
-            data.GetOrCreate("o", 0).Value = 2;
-            data.GetOrCreateList("l");
+            data.GetOrCreateWithInitValue("r", false, true).Value = false;
 
-            Assert.Equal("{\"o\":2}", data.Serialize());
+            var reloaded = new DictionaryData();
+            reloaded.Read(Json.Deserialize(data.Serialize()));
 
-            data.DontSerializeDefaultValues = false;
-            Assert.Equal("{\"c\":-1,\"o\":2,\"l\":[]}", data.Serialize());
+            Assert.False(reloaded.GetOrCreateWithInitValue("r", false, true).Value);
         }
 
         [Fact]

@@ -31,9 +31,7 @@ namespace SYDENOR.VTS.Graphs
 			ColorIndex.Value = colorIndex;
 		}
 		/// <summary>
-		/// Default values are not serialized, so a link with output 0, input 0 and colour -1 only
-		/// stores its ends. The two constructors that take ids pass null and fill the fields in
-		/// afterwards.
+		/// The two constructors that take ids pass null and fill the fields in afterwards.
 		/// </summary>
 		public Link(AbstractData data = null)
 		{
