@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
 using SYDENOR.VTS;
 using SYDENOR.VTS.Graphs;
@@ -102,11 +101,9 @@ namespace SYDENOR.Tests
             graph.AddLink(setB, end);
             _harness.Write(project);
 
-            // First session: stopped while the second scene waits, its state saved as a scene
-            // switch saves it (nothing in the first commit calls SaveGameState: the test does).
+            // First session: stopped while the second scene waits; entering it saved the game.
             _harness.Launch();
             Assert.True(_harness.RunUntil(() => _harness.Main?.GraphManager?.Current is VTS.PL.SP.GraphPlayer.PlayerWaitBlock));
-            typeof(VTS.PL.SP.ScenarioMain).GetMethod("SaveGameState", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(_harness.Main, new object[] { 0 });
             _harness.Main.ForceEndScenario();
             Assert.True(_harness.RunUntil(() => _harness.Ended));
 

@@ -1311,6 +1311,8 @@ namespace SYDENOR.VTS.PL.SP
 
 			yield return new WaitForEndOfFrame();
 			yield return transitionMngr.FadeToClear(transitionType == ESceneTransitionType.Fade ? TransitionManager.DEFAULT_FADE_DURATION : 0f);
+			if (Project.EnableGameSaves.Value)
+				SaveGameState(inputIndex);
 			OnAfterSwitchLevel(EventArgs.Empty);
 		}
 
