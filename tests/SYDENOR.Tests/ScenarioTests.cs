@@ -6,6 +6,7 @@ using System.Text;
 using SYDENOR.VTS;
 using SYDENOR.VTS.Graphs;
 using SYDENOR.VTS.PL;
+using SYDENOR.VTS.PLM.PageHome;
 using SYDENOR.VTS.Retrocompatibility;
 using UnityEngine;
 using Xunit;
@@ -147,22 +148,26 @@ namespace SYDENOR.Tests
                 project.RetrocompatibilitySteps.Add(new StringData(step.ToString()));
             }
             scenario.Options.GetOrCreate("DifficultyLevel", 2);
+            scenario.Name.GetText(true).Value = "Fire\r\ndrill";
             var info = DataObject.Create<ProjectInfo>();
             info.UpgradeStepsCount.Value = (int)EUpgradeSteps.FlagNames;
             _harness.Write(project, info);
 
-            // As the player's project list opens a project of an older version: load, upgrade
-            // (files written again), then play from the files.
-            ScenarioHarness.Run(VTSPlayer.Instance.LoadProject(_harness.ProjectFolder));
-            Assert.True(VTSPlayer.Instance.UpgradeProject(VTSEngine.Instance.ProjectInfo));
-            _harness.Play();
+            // The player's project list opens a project of an older version: it loads it,
+            // upgrades it (files written again), then plays it.
+            var manager = PlayerProjectManager.Instance;
+            FrameLoop.RunFrame();
+            info.Directory = _harness.ProjectFolder;
+            manager.OpenProject(new ProjectInfoController(info));
+            Assert.True(_harness.RunUntil(() => _harness.Ended));
 
-            Assert.True(_harness.Ended);
-            Assert.Equal(ProjectUpgrader.GetStepCount(), VTSEngine.Instance.ProjectInfo.UpgradeStepsCount.Value);
-            Assert.Equal(ProjectUpgrader.GetStepCount(), _harness.Main.Project.RetrocompatibilitySteps.Count);
+            Assert.Equal("Fire\ndrill", _harness.Main.Scenario.Name.GetText(true).Value);
             Assert.False(_harness.Main.Scenario.Options.ContainsKey("DifficultyLevel"));
             Assert.Equal(true, _harness.Main.VariablesManager.TryGetValue("F_done", out object done) ? done : null);
             Assert.False(_harness.Main.VariablesManager.TryGetValue("wrong", out _));
+            ScenarioHarness.Run(VTSPlayer.Instance.LoadProject(_harness.ProjectFolder));
+            Assert.Equal(ProjectUpgrader.GetStepCount(), VTSEngine.Instance.ProjectInfo.UpgradeStepsCount.Value);
+            Assert.Equal(ProjectUpgrader.GetStepCount(), VTSEngine.Instance.Project.RetrocompatibilitySteps.Count);
         }
 
         [Fact]

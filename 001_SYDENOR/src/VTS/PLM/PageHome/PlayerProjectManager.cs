@@ -590,6 +590,7 @@ namespace SYDENOR.VTS.PLM.PageHome
             yield return StartCoroutine(_vtsPlayer.LoadProject(projectInfo.Directory));
             VTSEngine.Instance.ProjectInfo.ProjectInfoController = projectInfo.ProjectInfoController;
             if (update) {
+                yield return StartCoroutine(MediaManager.Instance.SetProject(VTSEngine.Instance.Project));
                 if (!_vtsPlayer.UpgradeProject(projectInfo)) {
                     UIDialog.Show("GenericError_Message").SetErrorIcon().SetOk("Close");
                     yield break;
