@@ -171,6 +171,30 @@ namespace SYDENOR.Tests
         }
 
         [Fact]
+        public void Foreach_OverAnUnknownVariable_ReportsItsError()
+        {
+            var scenario = _harness.NewScenario(out var project);
+            var graph = scenario.Graph;
+            var start = graph.AddBlock<ScenarioStartBlock>(Vector2.zero);
+            var scene = _harness.AddScene(graph);
+            var foreachBlock = graph.AddBlock<ForeachBlock>(Vector2.zero);
+            foreachBlock.Collection.Value = "missing";
+            var end = graph.AddBlock<ScenarioEndBlock>(Vector2.zero);
+            graph.AddLink(start, scene);
+            graph.AddLink(scene, foreachBlock);
+            graph.AddLink(foreachBlock, foreachBlock.Outputs[0].ID.Value, end, end.FirstInputID);
+            _harness.Write(project);
+            string error = null;
+
+            _harness.Launch();
+            Assert.True(_harness.RunUntil(() => _harness.Main != null));
+            _harness.Main.OnLocalizedVarError += (sender, data, textKey) => error = textKey;
+            Assert.True(_harness.RunUntil(() => _harness.Ended));
+
+            Assert.Equal("Collection_NotFound", error);
+        }
+
+        [Fact]
         public void WebRequest_SendsItsDataAndKeepsTheAnswerThenTheGraphGoesOn()
         {
             using var listener = new HttpListener();

@@ -1932,6 +1932,7 @@ namespace SYDENOR.VTS.PL.SP
 
 		public void AddLocalizedVarError(PlayerBlock sender, StringData data, string textKey)
 		{
+			OnLocalizedVarError(sender, data, textKey);
 		}
 
 		public bool UseVariableErrors { get; set; }
