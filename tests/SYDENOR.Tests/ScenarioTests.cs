@@ -2,11 +2,11 @@ using System;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
 using SYDENOR.VTS;
 using SYDENOR.VTS.Graphs;
 using SYDENOR.VTS.PL;
+using SYDENOR.VTS.PLM.PageHome;
 using SYDENOR.VTS.Retrocompatibility;
 using UnityEngine;
 using Xunit;
@@ -102,11 +102,9 @@ namespace SYDENOR.Tests
             graph.AddLink(setB, end);
             _harness.Write(project);
 
-            // First session: stopped while the second scene waits, its state saved as a scene
-            // switch saves it (nothing in the first commit calls SaveGameState: the test does).
+            // First session: stopped while the second scene waits; entering it saved the game.
             _harness.Launch();
             Assert.True(_harness.RunUntil(() => _harness.Main?.GraphManager?.Current is VTS.PL.SP.GraphPlayer.PlayerWaitBlock));
-            typeof(VTS.PL.SP.ScenarioMain).GetMethod("SaveGameState", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(_harness.Main, new object[] { 0 });
             _harness.Main.ForceEndScenario();
             Assert.True(_harness.RunUntil(() => _harness.Ended));
 
@@ -150,22 +148,50 @@ namespace SYDENOR.Tests
                 project.RetrocompatibilitySteps.Add(new StringData(step.ToString()));
             }
             scenario.Options.GetOrCreate("DifficultyLevel", 2);
+            scenario.Name.GetText(true).Value = "Fire\r\ndrill";
             var info = DataObject.Create<ProjectInfo>();
             info.UpgradeStepsCount.Value = (int)EUpgradeSteps.FlagNames;
             _harness.Write(project, info);
 
-            // As the player's project list opens a project of an older version: load, upgrade
-            // (files written again), then play from the files.
-            ScenarioHarness.Run(VTSPlayer.Instance.LoadProject(_harness.ProjectFolder));
-            Assert.True(VTSPlayer.Instance.UpgradeProject(VTSEngine.Instance.ProjectInfo));
-            _harness.Play();
+            // The player's project list opens a project of an older version: it loads it,
+            // upgrades it (files written again), then plays it.
+            var manager = PlayerProjectManager.Instance;
+            FrameLoop.RunFrame();
+            info.Directory = _harness.ProjectFolder;
+            manager.OpenProject(new ProjectInfoController(info));
+            Assert.True(_harness.RunUntil(() => _harness.Ended));
 
-            Assert.True(_harness.Ended);
-            Assert.Equal(ProjectUpgrader.GetStepCount(), VTSEngine.Instance.ProjectInfo.UpgradeStepsCount.Value);
-            Assert.Equal(ProjectUpgrader.GetStepCount(), _harness.Main.Project.RetrocompatibilitySteps.Count);
+            Assert.Equal("Fire\ndrill", _harness.Main.Scenario.Name.GetText(true).Value);
             Assert.False(_harness.Main.Scenario.Options.ContainsKey("DifficultyLevel"));
             Assert.Equal(true, _harness.Main.VariablesManager.TryGetValue("F_done", out object done) ? done : null);
             Assert.False(_harness.Main.VariablesManager.TryGetValue("wrong", out _));
+            ScenarioHarness.Run(VTSPlayer.Instance.LoadProject(_harness.ProjectFolder));
+            Assert.Equal(ProjectUpgrader.GetStepCount(), VTSEngine.Instance.ProjectInfo.UpgradeStepsCount.Value);
+            Assert.Equal(ProjectUpgrader.GetStepCount(), VTSEngine.Instance.Project.RetrocompatibilitySteps.Count);
+        }
+
+        [Fact]
+        public void Foreach_OverAnUnknownVariable_ReportsItsError()
+        {
+            var scenario = _harness.NewScenario(out var project);
+            var graph = scenario.Graph;
+            var start = graph.AddBlock<ScenarioStartBlock>(Vector2.zero);
+            var scene = _harness.AddScene(graph);
+            var foreachBlock = graph.AddBlock<ForeachBlock>(Vector2.zero);
+            foreachBlock.Collection.Value = "missing";
+            var end = graph.AddBlock<ScenarioEndBlock>(Vector2.zero);
+            graph.AddLink(start, scene);
+            graph.AddLink(scene, foreachBlock);
+            graph.AddLink(foreachBlock, foreachBlock.Outputs[0].ID.Value, end, end.FirstInputID);
+            _harness.Write(project);
+            string error = null;
+
+            _harness.Launch();
+            Assert.True(_harness.RunUntil(() => _harness.Main != null));
+            _harness.Main.OnLocalizedVarError += (sender, data, textKey) => error = textKey;
+            Assert.True(_harness.RunUntil(() => _harness.Ended));
+
+            Assert.Equal("Collection_NotFound", error);
         }
 
         [Fact]

@@ -1311,6 +1311,8 @@ namespace SYDENOR.VTS.PL.SP
 
 			yield return new WaitForEndOfFrame();
 			yield return transitionMngr.FadeToClear(transitionType == ESceneTransitionType.Fade ? TransitionManager.DEFAULT_FADE_DURATION : 0f);
+			if (Project.EnableGameSaves.Value)
+				SaveGameState(inputIndex);
 			OnAfterSwitchLevel(EventArgs.Empty);
 		}
 
@@ -1930,6 +1932,7 @@ namespace SYDENOR.VTS.PL.SP
 
 		public void AddLocalizedVarError(PlayerBlock sender, StringData data, string textKey)
 		{
+			OnLocalizedVarError(sender, data, textKey);
 		}
 
 		public bool UseVariableErrors { get; set; }
