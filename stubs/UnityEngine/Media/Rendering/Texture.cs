@@ -1,5 +1,8 @@
 // Stand-in for the Unity engine: textures (Texture, Texture2D, RenderTexture), held as plain pixel data.
 using System;
+using System.IO;
+using StbImageSharp;
+using StbImageWriteSharp;
 
 namespace UnityEngine
 {
@@ -76,20 +79,31 @@ namespace UnityEngine
         public TextureFormat format { get; private set; }
 
         /// <summary>
-        /// Reads the size of a PNG or JPEG image and takes it on; false when the data is neither.
-        /// The image itself is not decoded: its pixels read as opaque white.
+        /// Reads a PNG or JPEG image (or another format StbImageSharp knows) and takes on its size
+        /// and pixels; false when the data is no image.
         /// </summary>
         public bool LoadImage(byte[] data)
         {
-            int imageWidth;
-            int imageHeight;
-            bool hasAlpha;
-            if (!ImageCodec.ReadSize(data, out imageWidth, out imageHeight, out hasAlpha))
+            ImageResult image;
+            try
+            {
+                image = ImageResult.FromMemory(data, StbImageSharp.ColorComponents.RedGreenBlueAlpha);
+            }
+            catch (Exception)
             {
                 return false;
             }
+            bool hasAlpha = image.SourceComp == StbImageSharp.ColorComponents.GreyAlpha || image.SourceComp == StbImageSharp.ColorComponents.RedGreenBlueAlpha;
             format = hasAlpha ? TextureFormat.RGBA32 : TextureFormat.RGB24;
-            SetSize(imageWidth, imageHeight, new Color(1f, 1f, 1f, 1f));
+            SetSize(image.Width, image.Height, new Color(0f, 0f, 0f, 0f));
+            for (int y = 0; y < _height; y++)
+            {
+                for (int x = 0; x < _width; x++)
+                {
+                    int i = ((_height - 1 - y) * _width + x) * 4;
+                    _pixels[y * _width + x] = new Color(image.Data[i] / 255f, image.Data[i + 1] / 255f, image.Data[i + 2] / 255f, image.Data[i + 3] / 255f);
+                }
+            }
             return true;
         }
 
@@ -157,15 +171,45 @@ namespace UnityEngine
         /// </summary>
         public byte[] EncodeToPNG()
         {
-            return ImageCodec.EncodePng(_width, _height, _pixels);
+            MemoryStream file = new MemoryStream();
+            new ImageWriter().WritePng(GetBytes(), _width, _height, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, file);
+            return file.ToArray();
         }
 
         /// <summary>
-        /// The pixels as a baseline JPEG file of quality 75.
+        /// The pixels as a JPEG file of quality 75.
         /// </summary>
         public byte[] EncodeToJPG()
         {
-            return ImageCodec.EncodeJpeg(_width, _height, _pixels, 75);
+            MemoryStream file = new MemoryStream();
+            new ImageWriter().WriteJpg(GetBytes(), _width, _height, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, file, 75);
+            return file.ToArray();
+        }
+
+        /// <summary>
+        /// The pixels as 8-bit RGBA, top row first, as image files hold them.
+        /// </summary>
+        private byte[] GetBytes()
+        {
+            byte[] bytes = new byte[_pixels.Length * 4];
+            for (int y = 0; y < _height; y++)
+            {
+                for (int x = 0; x < _width; x++)
+                {
+                    Color colour = _pixels[y * _width + x];
+                    int i = ((_height - 1 - y) * _width + x) * 4;
+                    bytes[i] = ToByte(colour.r);
+                    bytes[i + 1] = ToByte(colour.g);
+                    bytes[i + 2] = ToByte(colour.b);
+                    bytes[i + 3] = ToByte(colour.a);
+                }
+            }
+            return bytes;
+        }
+
+        private static byte ToByte(float value)
+        {
+            return (byte)Math.Round(Math.Max(0f, Math.Min(1f, value)) * 255f);
         }
 
         private void SetSize(int newWidth, int newHeight, Color fill)
