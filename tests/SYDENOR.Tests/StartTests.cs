@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace SYDENOR.Tests
@@ -28,7 +29,7 @@ namespace SYDENOR.Tests
         }
 
         [Fact]
-        public void Start_ShowsTheFirstPage_AndQuitsThroughItsDialog()
+        public async Task Start_ShowsTheFirstPage_AndQuitsThroughItsDialog()
         {
             var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
             start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "VTS_Player.dll"));
@@ -46,7 +47,7 @@ namespace SYDENOR.Tests
             Assert.Contains("Start: quit dialog shown, answering _validateButton", output);
             Assert.Contains("(application quit)", output);
             Assert.Equal(0, process.ExitCode);
-            Assert.DoesNotContain("Exception", errors.Result);
+            Assert.DoesNotContain("Exception", await errors);
             Assert.Contains("Start: page UIPlayerConnexionPage shown", File.ReadAllText(Path.Combine(_folder, "Player.log")));
         }
     }
