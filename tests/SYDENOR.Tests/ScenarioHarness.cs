@@ -231,6 +231,7 @@ namespace SYDENOR.Tests
         {
             var canvas = new GameObject("Canvas").AddComponent<Canvas>();
             canvas.gameObject.AddComponent<GraphicRaycaster>();
+            canvas.gameObject.AddComponent<CanvasScaler>();
             var sceneryConfig = new GameObject("SceneryConfigManager").AddComponent<VTS.Sceneries.SceneryConfigManager>();
             Set(sceneryConfig, "_dirLight", sceneryConfig.gameObject.AddComponent<Light>());
             var main = new GameObject("ScenarioMain").AddComponent<ScenarioMain>();

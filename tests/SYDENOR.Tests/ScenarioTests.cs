@@ -6,9 +6,12 @@ using System.Text;
 using SYDENOR.VTS;
 using SYDENOR.VTS.Graphs;
 using SYDENOR.VTS.PL;
+using SYDENOR.VTS.PL.SP.GraphPlayer;
 using SYDENOR.VTS.PLM.PageHome;
 using SYDENOR.VTS.Retrocompatibility;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 namespace SYDENOR.Tests
@@ -72,6 +75,57 @@ namespace SYDENOR.Tests
             Assert.Equal(new object[] { 7 }, Assert.IsAssignableFrom<System.Collections.IEnumerable>(scores).Cast<object>());
             Assert.True(_harness.Main.CurrentGame.HasFinished.Value);
             Assert.True(VTSPlayer.Instance.LastGameSaved);
+        }
+
+        [Theory]
+        [InlineData(0, 4)]
+        [InlineData(1, -2)]
+        public void MessageThenMcq_AnsweredThroughTheirButtons_TakeTheBranchAndScoreOfTheAnswer(int picked, int expectedScore)
+        {
+            var scenario = _harness.NewScenario(out var project);
+            var skill = project.CreateProjectElement<Skill>();
+            project.Skills.Add(skill);
+            ScoreData.CheckScenarioSkills(scenario);
+
+            var graph = scenario.Graph;
+            var start = graph.AddBlock<ScenarioStartBlock>(Vector2.zero);
+            var scene = _harness.AddScene(graph);
+            var end = graph.AddBlock<ScenarioEndBlock>(Vector2.zero);
+            graph.AddLink(start, scene);
+            graph.AddLink(scene, end);
+            var sceneGraph = scene.Scene.Graph;
+            var message = sceneGraph.AddBlock<MessageBlock>(Vector2.zero);
+            var mcq = sceneGraph.AddBlock<McqBlock>(Vector2.zero);
+            mcq.Answers.Add(DataObject.Create<McqAnswer>());
+            mcq.ForceConnectorsCount(1, 2);
+            ((DictionaryData)mcq.Answers[0].Scores[0]).GetOrCreate("Score", 0).Value = 4;
+            ((DictionaryData)mcq.Answers[1].Scores[0]).GetOrCreate("Score", 0).Value = -2;
+            sceneGraph.Links.Clear();
+            sceneGraph.AddLink(scene.Scene.StartBlock, message);
+            sceneGraph.AddLink(message, mcq);
+            for (var i = 0; i < 2; i++)
+            {
+                var branch = sceneGraph.AddBlock<SetVarBlock>(Vector2.zero);
+                Set(branch, "branch", i.ToString());
+                sceneGraph.AddLink(mcq, mcq.Outputs[i].ID.Value, branch, branch.FirstInputID);
+                sceneGraph.AddLink(branch, sceneGraph.GetRootBlock<SceneEndBlock>());
+            }
+            _harness.Write(project);
+
+            // The user reads the message and continues, then checks an answer and validates.
+            _harness.Launch();
+            Assert.True(_harness.RunUntil(() => UnityEngine.Object.FindObjectOfType<UIMessagePlayer>()?.GetComponent<CanvasGroup>().blocksRaycasts == true));
+            Click(UnityEngine.Object.FindObjectOfType<UIMessagePlayer>(), "_validateButton");
+            Assert.True(_harness.RunUntil(() => UnityEngine.Object.FindObjectOfType<UIMcqPlayer>() != null));
+            var ui = UnityEngine.Object.FindObjectOfType<UIMcqPlayer>();
+            var answer = ui.GetComponentsInChildren<UIPlayerMcqAnswer>().Single(a => a.ModelIndex == picked);
+            answer.Toggle.OnPointerClick(new PointerEventData(EventSystem.current));
+            Click(ui, "_validateButton");
+            Assert.True(_harness.RunUntil(() => _harness.Ended));
+
+            Assert.True(_harness.Main.VariablesManager.TryGetValue("branch", out object branchTaken));
+            Assert.Equal(picked, Convert.ToInt32(branchTaken));
+            Assert.Equal(expectedScore, _harness.Main.CurrentGame.GetSkillScore(skill.ID.Value));
         }
 
         [Theory]
@@ -276,6 +330,14 @@ namespace SYDENOR.Tests
             int port = ((IPEndPoint)socket.LocalEndpoint).Port;
             socket.Stop();
             return port;
+        }
+
+        /// <summary>
+        /// Clicks the button a block UI holds in the serialized field of that name, as its user does.
+        /// </summary>
+        private static void Click(Component ui, string buttonField)
+        {
+            ui.transform.Find(buttonField).GetComponent<Button>().OnPointerClick(new PointerEventData(EventSystem.current));
         }
 
         /// <summary>
