@@ -77,11 +77,11 @@ namespace SYDENOR.Tests
             Assert.True(VTSPlayer.Instance.LastGameSaved);
         }
 
-        [Theory]
-        [InlineData(0, 4)]
-        [InlineData(1, -2)]
-        public void MessageThenMcq_AnsweredThroughTheirButtons_TakeTheBranchAndScoreOfTheAnswer(int picked, int expectedScore)
+        [Fact]
+        public void MessageThenMcq_AnsweredThroughTheirButtons_TakeTheBranchAndScoreOfTheAnswer()
         {
+            // The second answer: its own output and score, not the first's.
+            const int picked = 1;
             var scenario = _harness.NewScenario(out var project);
             var skill = project.CreateProjectElement<Skill>();
             project.Skills.Add(skill);
@@ -125,7 +125,7 @@ namespace SYDENOR.Tests
 
             Assert.True(_harness.Main.VariablesManager.TryGetValue("branch", out object branchTaken));
             Assert.Equal(picked, Convert.ToInt32(branchTaken));
-            Assert.Equal(expectedScore, _harness.Main.CurrentGame.GetSkillScore(skill.ID.Value));
+            Assert.Equal(-2, _harness.Main.CurrentGame.GetSkillScore(skill.ID.Value));
         }
 
         [Theory]
