@@ -65,11 +65,10 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Applies the layouts asked for since the last update.
+        /// Nothing is laid out or drawn here, so there is nothing to update.
         /// </summary>
         public static void ForceUpdateCanvases()
         {
-            UI.LayoutRebuilder.RebuildPending();
         }
     }
 

@@ -74,14 +74,10 @@ namespace UnityEngine.UI
         }
 
         /// <summary>
-        /// Asks for a layout rebuild of this rect.
+        /// Asks for a layout rebuild of this rect. Nothing is laid out here, so there is nothing to rebuild.
         /// </summary>
         public virtual void SetLayoutDirty()
         {
-            if (IsActive())
-            {
-                LayoutRebuilder.MarkLayoutForRebuild(rectTransform);
-            }
         }
 
         /// <summary>
