@@ -31,7 +31,6 @@ namespace UnityEngine.EventSystems
 
         public InputButton button { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
         public Vector2 scrollDelta { get; set; }
         public RaycastResult pointerCurrentRaycast { get; set; }
 
