@@ -51,6 +51,7 @@ namespace SYDENOR.Start
         private static int Run(int maxFrames)
         {
             SceneManager.sceneLoaded += OnSceneLoaded;
+            CreatePopupCanvas();
             new GameObject("InitializationMain").AddComponent<InitializationMain>();
             Debug.Log("Start: InitializationMain created, running frames");
             List<StartStep> steps = CreateSteps();
@@ -76,20 +77,27 @@ namespace SYDENOR.Start
         }
 
         /// <summary>
-        /// What a loaded scene holds for the code (scenes are engine assets, not written): each of the player's
-        /// scenes a canvas for its popups; PlayerStartScene also the page container and the object that shows
-        /// the first page.
+        /// What a loaded scene holds for the code (scenes are engine assets, not written): its popup canvas;
+        /// PlayerStartScene also the page container and the object that shows the first page.
         /// </summary>
         private static void OnSceneLoaded(UnityEngine.SceneManagement.Scene scene, LoadSceneMode mode)
         {
             Debug.Log("Start: scene " + scene.name + " loaded");
-            new GameObject("Popups").AddComponent<Canvas>().gameObject.AddComponent<UIPopupContainer>();
+            CreatePopupCanvas();
             if (scene.name == UIPlayerFirstPage.PLAYER_START_SCENE_NAME)
             {
                 UIPageContainer pages = new GameObject("Pages").AddComponent<Canvas>().gameObject.AddComponent<UIPageContainer>();
                 pages.onPageSwitch += page => Debug.Log("Start: page " + page.GetType().Name + " shown");
                 new GameObject("PlayerStartSceneInitialization").AddComponent<PlayerStartSceneInitialization>();
             }
+        }
+
+        /// <summary>
+        /// The canvas each of the player's scenes, the first one too, holds for its popups.
+        /// </summary>
+        private static void CreatePopupCanvas()
+        {
+            new GameObject("Popups").AddComponent<Canvas>().gameObject.AddComponent<UIPopupContainer>();
         }
 
         /// <summary>
