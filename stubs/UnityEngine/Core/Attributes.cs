@@ -40,19 +40,12 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0;
-        public Type m_Type1;
-
-        public RequireComponent(Type requiredComponent)
+        public RequireComponent(params Type[] requiredComponents)
         {
-            m_Type0 = requiredComponent;
+            Types = requiredComponents;
         }
 
-        public RequireComponent(Type requiredComponent, Type requiredComponent2)
-        {
-            m_Type0 = requiredComponent;
-            m_Type1 = requiredComponent2;
-        }
+        internal Type[] Types { get; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]

@@ -131,7 +131,7 @@ namespace UnityEngine
             }
             foreach (RequireComponent required in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (var requiredType in new[] { required.m_Type0, required.m_Type1 })
+                foreach (var requiredType in required.Types)
                 {
                     if (requiredType != null && GetComponent(requiredType) == null && !requiredType.IsAbstract)
                     {

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: Animator and its controllers, clips and state information, kept as data.
 using System.Collections.Generic;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -155,9 +154,13 @@ namespace UnityEngine
         /// <summary>
         /// A stable id for a state or parameter name.
         /// </summary>
-        public static int StringToHash(string name)
+        private static int StringToHash(string name)
         {
-            int hash = (int)Crc32(Encoding.UTF8.GetBytes(name));
+            int hash = 0;
+            foreach (char c in name)
+            {
+                hash = hash * 31 + c;
+            }
             NamesByHash[hash] = name;
             return hash;
         }
@@ -234,20 +237,6 @@ namespace UnityEngine
             AnimatorOverrideController overrides = runtimeAnimatorController as AnimatorOverrideController;
             AnimationClip clip = overrides != null ? overrides[stateName] : null;
             return clip != null && clip.length > 0f ? clip.length : 1f;
-        }
-
-        private static uint Crc32(byte[] data)
-        {
-            uint crc = 0xFFFFFFFF;
-            foreach (byte value in data)
-            {
-                crc ^= value;
-                for (int k = 0; k < 8; k++)
-                {
-                    crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
-                }
-            }
-            return crc ^ 0xFFFFFFFF;
         }
     }
 }
