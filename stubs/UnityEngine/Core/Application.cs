@@ -39,7 +39,6 @@ namespace UnityEngine
     /// </summary>
     public enum StackTraceLogType
     {
-        None = 0,
         ScriptOnly = 1,
         Full = 2
     }

@@ -14,7 +14,7 @@ namespace UnityEngine
 
         internal GameObject _gameObject;
 
-        public Component()
+        protected Component()
         {
             _gameObject = _owner;
             _owner = null;

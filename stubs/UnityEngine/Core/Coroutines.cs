@@ -56,7 +56,7 @@ namespace UnityEngine
     /// </summary>
     public abstract class CustomYieldInstruction : IEnumerator
     {
-        public abstract bool keepWaiting { get; }
+        internal abstract bool keepWaiting { get; }
 
         public object Current => null;
 
@@ -79,7 +79,7 @@ namespace UnityEngine
             _predicate = predicate;
         }
 
-        public override bool keepWaiting => !_predicate();
+        internal override bool keepWaiting => !_predicate();
     }
 
     /// <summary>
@@ -89,12 +89,12 @@ namespace UnityEngine
     {
         private bool _isDone;
 
-        public virtual bool isDone => _isDone;
+        internal virtual bool isDone => _isDone;
 
         /// <summary>
         /// Ends the operation.
         /// </summary>
-        protected internal void SetDone()
+        internal void SetDone()
         {
             if (_isDone)
             {

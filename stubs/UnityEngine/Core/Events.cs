@@ -18,7 +18,7 @@ namespace UnityEngine.Events
     {
         private readonly List<Delegate> _listeners = new List<Delegate>();
 
-        protected void AddCall(Delegate call)
+        internal void AddCall(Delegate call)
         {
             if (call != null)
             {
@@ -29,7 +29,7 @@ namespace UnityEngine.Events
         /// <summary>
         /// Removes every registration of the listener.
         /// </summary>
-        protected void RemoveCall(Delegate call)
+        internal void RemoveCall(Delegate call)
         {
             _listeners.RemoveAll(listener => Equals(listener, call));
         }
@@ -37,7 +37,7 @@ namespace UnityEngine.Events
         /// <summary>
         /// The listeners at the time of the call, so a listener may add or remove others.
         /// </summary>
-        protected Delegate[] Calls() => _listeners.ToArray();
+        internal Delegate[] Calls() => _listeners.ToArray();
 
         public void RemoveAllListeners()
         {

@@ -42,9 +42,9 @@ namespace UnityEngine
         private static readonly System.Diagnostics.Stopwatch _frameClock = System.Diagnostics.Stopwatch.StartNew();
 
         /// <summary>
-        /// Seconds of unscaled time each frame lasts (1/60 by default), so runs are repeatable.
+        /// Seconds of unscaled time each frame lasts, so runs are repeatable.
         /// </summary>
-        public static float FrameDuration { get; set; } = 1f / 60f;
+        internal const float FrameDuration = 1f / 60f;
 
         /// <summary>
         /// When true, each frame also lasts FrameDuration seconds of real time (the loop waits out the

@@ -10,11 +10,6 @@ namespace UnityEngine
     /// </summary>
     public enum PrimitiveType
     {
-        Sphere = 0,
-        Capsule = 1,
-        Cylinder = 2,
-        Cube = 3,
-        Plane = 4,
         Quad = 5
     }
 
@@ -96,9 +91,7 @@ namespace UnityEngine
 
         public int layer { get; set; }
 
-        public string tag { get; set; } = "Untagged";
-
-        public bool CompareTag(string tag) => this.tag == tag;
+        internal string tag { get; set; } = "Untagged";
 
         /// <summary>
         /// Activates or deactivates the object; components of the objects that change state get OnEnable or OnDisable.
@@ -179,19 +172,6 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        public Component[] GetComponents(Type type)
-        {
-            var found = new List<Component>();
-            foreach (var component in _components)
-            {
-                if (type.IsInstanceOfType(component) && !component._destroyed)
-                {
-                    found.Add(component);
-                }
-            }
-            return found.ToArray();
-        }
-
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 
         public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
@@ -200,7 +180,7 @@ namespace UnityEngine
         /// First component of the type on this object or below it, depth first; the object's own components come first,
         /// inactive children are skipped unless asked for.
         /// </summary>
-        public Component GetComponentInChildren(Type type, bool includeInactive)
+        internal Component GetComponentInChildren(Type type, bool includeInactive)
         {
             var own = GetComponent(type);
             if (own != null)
@@ -236,13 +216,6 @@ namespace UnityEngine
             return results;
         }
 
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            var found = new List<Component>();
-            CollectInChildren(type, includeInactive, found);
-            return found.ToArray();
-        }
-
         private void CollectInChildren(Type type, bool includeInactive, List<Component> found)
         {
             if (!includeInactive && !activeInHierarchy && !_isAsset)
@@ -262,42 +235,34 @@ namespace UnityEngine
             }
         }
 
-        public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
-
-        public T GetComponentInParent<T>(bool includeInactive) => (T)(object)GetComponentInParent(typeof(T), includeInactive);
-
-        public Component GetComponentInParent(Type type) => GetComponentInParent(type, false);
-
         /// <summary>
-        /// First component of the type on this object or above it; inactive objects are skipped unless asked for.
+        /// First component of the type on this object or above it; inactive objects are skipped.
         /// </summary>
-        public Component GetComponentInParent(Type type, bool includeInactive)
+        internal T GetComponentInParent<T>()
         {
             for (var current = transform; current != null; current = current._parent)
             {
                 var gameObject = current.gameObject;
-                if (!includeInactive && !gameObject.activeInHierarchy && !gameObject._isAsset)
+                if (!gameObject.activeInHierarchy && !gameObject._isAsset)
                 {
                     continue;
                 }
-                var found = gameObject.GetComponent(type);
+                var found = gameObject.GetComponent<T>();
                 if (found != null)
                 {
                     return found;
                 }
             }
-            return null;
+            return default;
         }
 
-        public T[] GetComponentsInParent<T>() => GetComponentsInParent<T>(false);
-
-        public T[] GetComponentsInParent<T>(bool includeInactive)
+        internal T[] GetComponentsInParent<T>()
         {
             var found = new List<T>();
             for (var current = transform; current != null; current = current._parent)
             {
                 var gameObject = current.gameObject;
-                if (!includeInactive && !gameObject.activeInHierarchy && !gameObject._isAsset)
+                if (!gameObject.activeInHierarchy && !gameObject._isAsset)
                 {
                     continue;
                 }
@@ -344,9 +309,7 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
-
-        public static GameObject FindWithTag(string tag)
+        public static GameObject FindGameObjectWithTag(string tag)
         {
             foreach (var gameObject in FrameLoop.AllGameObjects())
             {

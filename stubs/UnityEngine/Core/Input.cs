@@ -8,8 +8,6 @@ namespace UnityEngine
     /// </summary>
     public enum KeyCode
     {
-        None = 0,
-        Backspace = 8,
         Tab = 9,
         Return = 13,
         Escape = 27,
@@ -27,9 +25,6 @@ namespace UnityEngine
         N = 110,
         Y = 121,
         Z = 122,
-        Delete = 127,
-        UpArrow = 273,
-        DownArrow = 274,
         RightArrow = 275,
         LeftArrow = 276,
         F1 = 282,
@@ -39,10 +34,7 @@ namespace UnityEngine
         RightControl = 305,
         LeftControl = 306,
         RightAlt = 307,
-        LeftAlt = 308,
-        Mouse0 = 323,
-        Mouse1 = 324,
-        Mouse2 = 325
+        LeftAlt = 308
     }
 
     /// <summary>

@@ -85,11 +85,7 @@ namespace UnityEngine
     /// </summary>
     public class UnityException : Exception
     {
-        public UnityException()
-        {
-        }
-
-        public UnityException(string message)
+        internal UnityException(string message)
             : base(message)
         {
         }
@@ -109,9 +105,6 @@ namespace UnityEngine
     [Flags]
     public enum DrivenTransformProperties
     {
-        None = 0,
-        AnchoredPositionX = 2,
-        AnchoredPositionY = 4,
         SizeDeltaX = 4096,
         SizeDeltaY = 8192
     }

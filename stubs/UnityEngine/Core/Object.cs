@@ -15,7 +15,7 @@ namespace UnityEngine
         private string _name;
         internal bool _destroyed;
 
-        public Object()
+        protected Object()
         {
             _instanceId = ++_lastInstanceId;
         }
@@ -63,16 +63,10 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Instantiate((Object)original, position, rotation, parent);
-
-        public static Object Instantiate(Object original) => Instantiate(original, null, false);
-
         /// <summary>
-        /// Copies the object; a GameObject or component is copied with its whole hierarchy, under the parent when given.
+        /// Copies the object; a GameObject or component is copied with its whole hierarchy.
         /// </summary>
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
+        public static Object Instantiate(Object original)
         {
             if (original == null)
             {
@@ -80,7 +74,7 @@ namespace UnityEngine
             }
             if (original is GameObject || original is Component)
             {
-                return ObjectCloner.CloneHierarchy(original, parent, instantiateInWorldSpace, null, null);
+                return ObjectCloner.CloneHierarchy(original);
             }
             var copy = original.MemberwiseClone();
             var copied = (Object)copy;
@@ -89,31 +83,11 @@ namespace UnityEngine
             return copied;
         }
 
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+        public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
+
+        public static Object FindObjectOfType(Type type)
         {
-            return Instantiate(original, position, rotation, null);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            if (original == null)
-            {
-                throw new ArgumentException("The Object you want to instantiate is null.");
-            }
-            if (original is GameObject || original is Component)
-            {
-                return ObjectCloner.CloneHierarchy(original, parent, true, position, rotation);
-            }
-            return Instantiate(original);
-        }
-
-        public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T), false);
-
-        public static Object FindObjectOfType(Type type) => FindObjectOfType(type, false);
-
-        public static Object FindObjectOfType(Type type, bool includeInactive)
-        {
-            foreach (var found in FrameLoop.FindObjects(type, includeInactive))
+            foreach (var found in FrameLoop.FindObjects(type, false))
             {
                 return found;
             }
@@ -128,11 +102,6 @@ namespace UnityEngine
                 found.Add((T)obj);
             }
             return found.ToArray();
-        }
-
-        public static Object[] FindObjectsOfType(Type type, bool includeInactive)
-        {
-            return new List<Object>(FrameLoop.FindObjects(type, includeInactive)).ToArray();
         }
 
         /// <summary>

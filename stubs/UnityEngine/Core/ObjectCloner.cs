@@ -19,7 +19,7 @@ namespace UnityEngine
         private const BindingFlags DeclaredFields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         private const int MaxDepth = 7;
 
-        internal static Object CloneHierarchy(Object original, Transform parent, bool instantiateInWorldSpace, Vector3? position, Quaternion? rotation)
+        internal static Object CloneHierarchy(Object original)
         {
             var sourceRoot = original as GameObject ?? ((Component)original).gameObject;
             var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
@@ -33,20 +33,6 @@ namespace UnityEngine
                 {
                     CopyFields(source, (Component)pair.Value, map);
                 }
-            }
-
-            var copyTransform = copyRoot.transform;
-            if (parent != null)
-            {
-                copyTransform.SetParent(parent, instantiateInWorldSpace && !position.HasValue);
-            }
-            if (position.HasValue)
-            {
-                copyTransform.position = position.Value;
-            }
-            if (rotation.HasValue)
-            {
-                copyTransform.rotation = rotation.Value;
             }
 
             foreach (var copy in copies)

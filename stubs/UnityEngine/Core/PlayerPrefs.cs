@@ -50,8 +50,6 @@ namespace UnityEngine
 
         public static void SetInt(string key, int value) => Set(key, "int", value.ToString(CultureInfo.InvariantCulture));
 
-        public static void SetFloat(string key, float value) => Set(key, "float", value.ToString("R", CultureInfo.InvariantCulture));
-
         public static void SetString(string key, string value) => Set(key, "string", value ?? "");
 
         public static int GetInt(string key, int defaultValue)

@@ -8,14 +8,14 @@ namespace UnityEngine
     /// A rotation, stored as a unit quaternion. Euler angles are applied Z, then X, then Y.
     /// </summary>
     [Serializable]
-    public struct Quaternion : IEquatable<Quaternion>
+    public struct Quaternion
     {
-        public float x;
-        public float y;
-        public float z;
-        public float w;
+        internal float x;
+        internal float y;
+        internal float z;
+        internal float w;
 
-        public Quaternion(float x, float y, float z, float w)
+        internal Quaternion(float x, float y, float z, float w)
         {
             this.x = x;
             this.y = y;
@@ -31,7 +31,7 @@ namespace UnityEngine
             set => this = Euler(value);
         }
 
-        public Quaternion normalized
+        internal Quaternion normalized
         {
             get
             {
@@ -40,9 +40,9 @@ namespace UnityEngine
             }
         }
 
-        public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
+        internal static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 
-        public static Quaternion AngleAxis(float angle, Vector3 axis)
+        internal static Quaternion AngleAxis(float angle, Vector3 axis)
         {
             axis = axis.normalized;
             var half = angle * Mathf.Deg2Rad * 0.5f;
@@ -82,16 +82,14 @@ namespace UnityEngine
             return new Quaternion(cross.x, cross.y, cross.z, 1f + dot).normalized;
         }
 
-        public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
-
-        public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
+        public static Quaternion LookRotation(Vector3 forward)
         {
             forward = forward.normalized;
             if (forward.sqrMagnitude < Mathf.Epsilon)
             {
                 return identity;
             }
-            var right = Vector3.Cross(upwards, forward).normalized;
+            var right = Vector3.Cross(Vector3.up, forward).normalized;
             if (right.sqrMagnitude < Mathf.Epsilon)
             {
                 return FromToRotation(Vector3.forward, forward);
@@ -126,10 +124,9 @@ namespace UnityEngine
             return q.normalized;
         }
 
-        public static Quaternion Lerp(Quaternion a, Quaternion b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
-
-        public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
+        public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
         {
+            t = Mathf.Clamp01(t);
             if (Dot(a, b) < 0f)
             {
                 b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
@@ -180,9 +177,6 @@ namespace UnityEngine
             return angle < 0f ? angle + 360f : angle;
         }
 
-        public bool Equals(Quaternion other) => x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w);
-        public override bool Equals(object other) => other is Quaternion q && Equals(q);
-        public override int GetHashCode() => HashCode.Combine(x, y, z, w);
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F5}, {1:F5}, {2:F5}, {3:F5})", x, y, z, w);
     }
 
@@ -192,12 +186,12 @@ namespace UnityEngine
     [Serializable]
     public struct Matrix4x4
     {
-        public float m00, m10, m20, m30;
-        public float m01, m11, m21, m31;
-        public float m02, m12, m22, m32;
-        public float m03, m13, m23, m33;
+        internal float m00, m10, m20, m30;
+        internal float m01, m11, m21, m31;
+        internal float m02, m12, m22, m32;
+        internal float m03, m13, m23, m33;
 
-        public static Matrix4x4 identity => new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f };
+        internal static Matrix4x4 identity => new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f };
 
         public static Matrix4x4 Translate(Vector3 vector)
         {
@@ -241,7 +235,7 @@ namespace UnityEngine
             return r;
         }
 
-        public float this[int row, int column]
+        private float this[int row, int column]
         {
             get
             {

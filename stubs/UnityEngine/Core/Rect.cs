@@ -8,7 +8,7 @@ namespace UnityEngine
     /// A 2D rectangle given by its minimum corner and its size.
     /// </summary>
     [Serializable]
-    public struct Rect : IEquatable<Rect>
+    public struct Rect
     {
         private float _x;
         private float _y;
@@ -137,12 +137,6 @@ namespace UnityEngine
             return insideX && insideY;
         }
 
-        public static bool operator ==(Rect a, Rect b) => a.Equals(b);
-        public static bool operator !=(Rect a, Rect b) => !a.Equals(b);
-
-        public bool Equals(Rect other) => _x.Equals(other._x) && _y.Equals(other._y) && _width.Equals(other._width) && _height.Equals(other._height);
-        public override bool Equals(object other) => other is Rect r && Equals(r);
-        public override int GetHashCode() => HashCode.Combine(_x, _y, _width, _height);
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", _x, _y, _width, _height);
     }
 

@@ -42,36 +42,22 @@ namespace UnityEngine
 
         public int childCount => _children.Count;
 
-        public bool hasChanged { get; set; }
-
         public Vector3 localPosition
         {
             get => GetLocalPosition();
-            set
-            {
-                SetLocalPosition(value);
-                hasChanged = true;
-            }
+            set => SetLocalPosition(value);
         }
 
         public Quaternion localRotation
         {
             get => _localRotation;
-            set
-            {
-                _localRotation = value;
-                hasChanged = true;
-            }
+            set => _localRotation = value;
         }
 
         public Vector3 localScale
         {
             get => _localScale;
-            set
-            {
-                _localScale = value;
-                hasChanged = true;
-            }
+            set => _localScale = value;
         }
 
         public Vector3 position
@@ -163,7 +149,6 @@ namespace UnityEngine
                 var parentScale = parent == null ? Vector3.one : parent.lossyScale;
                 localScale = new Vector3(Divide(worldScale.x, parentScale.x), Divide(worldScale.y, parentScale.y), Divide(worldScale.z, parentScale.z));
             }
-            hasChanged = true;
             FrameLoop.RefreshActivation(gameObject);
         }
 
@@ -235,7 +220,7 @@ namespace UnityEngine
             return _parent == null ? local : _parent.TransformPoint(local);
         }
 
-        public Vector3 InverseTransformPoint(Vector3 position)
+        internal Vector3 InverseTransformPoint(Vector3 position)
         {
             var inParent = _parent == null ? position : _parent.InverseTransformPoint(position);
             var unrotated = Quaternion.Inverse(_localRotation) * (inParent - GetLocalPosition());
@@ -255,7 +240,7 @@ namespace UnityEngine
             var direction = worldPosition - position;
             if (direction.sqrMagnitude > 0f)
             {
-                rotation = Quaternion.LookRotation(direction, Vector3.up);
+                rotation = Quaternion.LookRotation(direction);
             }
         }
 

@@ -31,7 +31,7 @@ namespace UnityEngine
         /// <summary>
         /// Headers the form needs when posted.
         /// </summary>
-        public Dictionary<string, string> headers
+        internal Dictionary<string, string> headers
         {
             get
             {

@@ -1,12 +1,10 @@
 // Stand-in for the Unity engine: CertificateHandler, the server-certificate check of a web request.
-using System;
-
 namespace UnityEngine.Networking
 {
     /// <summary>
     /// Decides whether a server certificate is accepted. Without a handler the system check applies.
     /// </summary>
-    public class CertificateHandler : IDisposable
+    public class CertificateHandler
     {
         /// <summary>
         /// Returns true to accept the certificate (raw DER bytes). The base refuses.
@@ -19,10 +17,6 @@ namespace UnityEngine.Networking
         internal bool ValidateCertificateNative(byte[] certificateData)
         {
             return ValidateCertificate(certificateData);
-        }
-
-        public void Dispose()
-        {
         }
     }
 }

@@ -13,7 +13,7 @@ namespace UnityEngine.Networking
         /// <summary>
         /// True once the whole body arrived.
         /// </summary>
-        public bool isDone { get; private set; }
+        internal bool isDone { get; private set; }
 
         /// <summary>
         /// Why the body could not be received or processed, or null.
@@ -40,7 +40,7 @@ namespace UnityEngine.Networking
             }
         }
 
-        protected virtual byte[] GetData()
+        internal virtual byte[] GetData()
         {
             return null;
         }
@@ -65,7 +65,7 @@ namespace UnityEngine.Networking
             isDone = true;
         }
 
-        protected virtual void CompleteContent()
+        internal virtual void CompleteContent()
         {
         }
 
@@ -88,7 +88,7 @@ namespace UnityEngine.Networking
     {
         private MemoryStream _buffer = new MemoryStream();
 
-        protected override byte[] GetData()
+        internal override byte[] GetData()
         {
             lock (this)
             {
@@ -143,7 +143,7 @@ namespace UnityEngine.Networking
             _stream.Write(buffer, 0, count);
         }
 
-        protected override void CompleteContent()
+        internal override void CompleteContent()
         {
             CloseStream();
         }
@@ -182,10 +182,6 @@ namespace UnityEngine.Networking
     {
         private Texture2D _texture;
         private bool _decoded;
-
-        public DownloadHandlerTexture()
-        {
-        }
 
         public DownloadHandlerTexture(bool readable)
         {
@@ -231,7 +227,7 @@ namespace UnityEngine.Networking
         private AudioClip _audioClip;
         private bool _decoded;
 
-        public DownloadHandlerAudioClip(string url, AudioType audioType)
+        internal DownloadHandlerAudioClip(string url, AudioType audioType)
         {
             _url = url;
             _audioType = audioType;
@@ -241,7 +237,7 @@ namespace UnityEngine.Networking
         /// The clip read from the body, or null when the body is no known sound format. Built on
         /// the main thread at first use.
         /// </summary>
-        public AudioClip audioClip
+        internal AudioClip audioClip
         {
             get
             {
@@ -273,7 +269,7 @@ namespace UnityEngine.Networking
         private AssetBundle _assetBundle;
         private bool _decoded;
 
-        public DownloadHandlerAssetBundle(string url, uint crc)
+        internal DownloadHandlerAssetBundle(string url, uint crc)
         {
             _url = url;
         }
@@ -281,7 +277,7 @@ namespace UnityEngine.Networking
         /// <summary>
         /// The bundle read from the body, or null when the body is not an asset bundle.
         /// </summary>
-        public AssetBundle assetBundle
+        internal AssetBundle assetBundle
         {
             get
             {

@@ -19,9 +19,9 @@ namespace UnityEngine.Networking
     /// </summary>
     public class UnityWebRequest : IDisposable
     {
-        public const string kHttpVerbGET = "GET";
-        public const string kHttpVerbPOST = "POST";
-        public const string kHttpVerbDELETE = "DELETE";
+        internal const string kHttpVerbGET = "GET";
+        internal const string kHttpVerbPOST = "POST";
+        internal const string kHttpVerbDELETE = "DELETE";
 
         /// <summary>
         /// How a finished request ended.
@@ -31,8 +31,7 @@ namespace UnityEngine.Networking
             InProgress,
             Success,
             ConnectionError,
-            ProtocolError,
-            DataProcessingError
+            ProtocolError
         }
 
         private static readonly HttpClient SharedClient = CreateClient(null);
@@ -41,19 +40,14 @@ namespace UnityEngine.Networking
         private readonly object _finishLock = new object();
         private CancellationTokenSource _cancellation;
         private volatile bool _isDone;
-        private volatile bool _aborted;
         private long _downloadedBytes;
         private long _expectedBytes = -1;
         private bool _sent;
 
-        public UnityWebRequest()
-        {
-            method = kHttpVerbGET;
-        }
-
-        public UnityWebRequest(string url) : this()
+        public UnityWebRequest(string url)
         {
             this.url = url;
+            method = kHttpVerbGET;
         }
 
         public UnityWebRequest(string url, string method)
@@ -77,18 +71,13 @@ namespace UnityEngine.Networking
 
         public string url { get; set; }
 
-        public string method { get; set; }
+        internal string method { get; set; }
 
         public DownloadHandler downloadHandler { get; set; }
 
         public UploadHandler uploadHandler { get; set; }
 
         public CertificateHandler certificateHandler { get; set; }
-
-        /// <summary>
-        /// Seconds before the request gives up; 0 waits without limit.
-        /// </summary>
-        public int timeout { get; set; }
 
         public bool isDone
         {
@@ -175,10 +164,6 @@ namespace UnityEngine.Networking
             _sent = true;
             result = Result.InProgress;
             _cancellation = new CancellationTokenSource();
-            if (timeout > 0)
-            {
-                _cancellation.CancelAfter(TimeSpan.FromSeconds(timeout));
-            }
             UnityWebRequestAsyncOperation operation = new UnityWebRequestAsyncOperation(this);
             Task.Run(() => RunAsync(_cancellation.Token));
             return operation;
@@ -194,7 +179,6 @@ namespace UnityEngine.Networking
             {
                 return;
             }
-            _aborted = true;
             Finish(Result.ConnectionError, "Request aborted");
             try
             {
@@ -209,8 +193,6 @@ namespace UnityEngine.Networking
         {
             Abort();
             downloadHandler?.Dispose();
-            uploadHandler?.Dispose();
-            certificateHandler?.Dispose();
         }
 
         private async Task RunAsync(CancellationToken token)
@@ -228,7 +210,7 @@ namespace UnityEngine.Networking
             }
             catch (OperationCanceledException)
             {
-                Finish(Result.ConnectionError, _aborted ? "Request aborted" : "Request timeout");
+                Finish(Result.ConnectionError, "Request aborted");
                 downloadHandler?.Fail();
             }
             catch (HttpRequestException e)
@@ -253,8 +235,7 @@ namespace UnityEngine.Networking
                     if (uploadHandler != null && uploadHandler.data != null)
                     {
                         message.Content = new ByteArrayContent(uploadHandler.data);
-                        string contentType = uploadHandler.contentType ?? "application/octet-stream";
-                        message.Content.Headers.ContentType = MediaTypeHeaderValue.Parse(contentType);
+                        message.Content.Headers.ContentType = MediaTypeHeaderValue.Parse("application/octet-stream");
                     }
                     foreach (KeyValuePair<string, string> header in _requestHeaders)
                     {
@@ -427,9 +408,9 @@ namespace UnityEngine.Networking
             this.webRequest = webRequest;
         }
 
-        public UnityWebRequest webRequest { get; private set; }
+        internal UnityWebRequest webRequest { get; private set; }
 
-        public override bool isDone
+        internal override bool isDone
         {
             get
             {

@@ -10,9 +10,7 @@ namespace UnityEngine
     public enum CameraClearFlags
     {
         Skybox = 1,
-        SolidColor = 2,
-        Depth = 3,
-        Nothing = 4
+        SolidColor = 2
     }
 
     /// <summary>
@@ -37,26 +35,8 @@ namespace UnityEngine
         {
             get
             {
-                foreach (Camera camera in allCameras)
-                {
-                    if (camera.gameObject.CompareTag("MainCamera"))
-                    {
-                        return camera;
-                    }
-                }
-                return null;
-            }
-        }
-
-        /// <summary>
-        /// The enabled cameras of active objects.
-        /// </summary>
-        public static Camera[] allCameras
-        {
-            get
-            {
                 Cameras.RemoveAll(camera => camera == null);
-                return Cameras.FindAll(camera => camera.isActiveAndEnabled).ToArray();
+                return Cameras.Find(camera => camera.isActiveAndEnabled && camera.gameObject.tag == "MainCamera");
             }
         }
 
@@ -68,7 +48,7 @@ namespace UnityEngine
 
         public bool orthographic { get; set; }
 
-        public float orthographicSize { get; set; } = 5f;
+        internal float orthographicSize { get; set; } = 5f;
 
         public float depth { get; set; }
 
@@ -84,29 +64,27 @@ namespace UnityEngine
 
         public float stereoSeparation { get; set; } = 0.022f;
 
-        public RenderTexture targetTexture { get; set; }
-
         /// <summary>
         /// Part of the screen drawn into, from 0 to 1.
         /// </summary>
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 
         /// <summary>
-        /// Part of the screen (or target texture) drawn into, in pixels.
+        /// Part of the screen drawn into, in pixels.
         /// </summary>
         public Rect pixelRect
         {
             get
             {
-                float width = targetTexture != null ? targetTexture.width : Screen.width;
-                float height = targetTexture != null ? targetTexture.height : Screen.height;
+                float width = Screen.width;
+                float height = Screen.height;
                 Rect r = rect;
                 return new Rect(r.x * width, r.y * height, r.width * width, r.height * height);
             }
             set
             {
-                float width = targetTexture != null ? targetTexture.width : Screen.width;
-                float height = targetTexture != null ? targetTexture.height : Screen.height;
+                float width = Screen.width;
+                float height = Screen.height;
                 rect = new Rect(value.x / width, value.y / height, value.width / width, value.height / height);
             }
         }
