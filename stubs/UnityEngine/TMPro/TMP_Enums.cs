@@ -9,28 +9,16 @@ namespace TMPro
     {
         Normal = 0,
         Bold = 1,
-        Italic = 2,
-        Underline = 4,
-        LowerCase = 8,
-        UpperCase = 16,
-        SmallCaps = 32,
-        Strikethrough = 64
+        Italic = 2
     }
 
     /// <summary>
-    /// Weights by their usual numbers, 100 to 900.
+    /// Weights by their usual numbers.
     /// </summary>
     public enum FontWeight
     {
-        Thin = 100,
-        ExtraLight = 200,
         Light = 300,
-        Regular = 400,
-        Medium = 500,
-        SemiBold = 600,
-        Bold = 700,
-        Heavy = 800,
-        Black = 900
+        Regular = 400
     }
 
     public enum TextAlignmentOptions
@@ -48,12 +36,6 @@ namespace TMPro
 
     public enum TextOverflowModes
     {
-        Overflow = 0,
-        Ellipsis = 1,
-        Masking = 2,
-        Truncate = 3,
-        ScrollRect = 4,
-        Page = 5,
-        Linked = 6
+        Overflow = 0
     }
 }

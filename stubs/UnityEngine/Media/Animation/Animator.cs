@@ -8,9 +8,7 @@ namespace UnityEngine
     /// </summary>
     public enum AnimatorCullingMode
     {
-        AlwaysAnimate,
-        CullUpdateTransforms,
-        CullCompletely
+        AlwaysAnimate
     }
 
     /// <summary>

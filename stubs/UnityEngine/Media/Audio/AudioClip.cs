@@ -9,10 +9,7 @@ namespace UnityEngine
     /// </summary>
     public enum AudioType
     {
-        UNKNOWN = 0,
-        MPEG = 13,
-        OGGVORBIS = 14,
-        WAV = 20
+        UNKNOWN = 0
     }
 
     /// <summary>
@@ -21,14 +18,12 @@ namespace UnityEngine
     public enum AudioDataLoadState
     {
         Unloaded,
-        Loading,
-        Loaded,
-        Failed
+        Loaded
     }
 
     /// <summary>
-    /// A sound. The stand-in plays nothing: it keeps the length, frequency and channels read from
-    /// a WAV, Ogg (Vorbis or Opus) or MP3 file.
+    /// A sound. The stand-in plays nothing: it keeps the length read from a WAV, Ogg (Vorbis or
+    /// Opus) or MP3 file.
     /// </summary>
     public class AudioClip : Object
     {
@@ -63,14 +58,12 @@ namespace UnityEngine
         /// <summary>
         /// Sample frames per channel.
         /// </summary>
-        public int samples { get; private set; }
+        internal int samples { get; private set; }
 
         /// <summary>
         /// Sample rate in Hz.
         /// </summary>
-        public int frequency { get; private set; }
-
-        public int channels { get; private set; }
+        internal int frequency { get; private set; }
 
         public AudioDataLoadState loadState { get; private set; }
 
@@ -121,7 +114,6 @@ namespace UnityEngine
                 }
                 if (chunk == "fmt " && position + 20 <= data.Length)
                 {
-                    clip.channels = BitConverter.ToInt16(data, position + 10);
                     clip.frequency = BitConverter.ToInt32(data, position + 12);
                     blockAlign = BitConverter.ToInt16(data, position + 20);
                 }
@@ -147,12 +139,10 @@ namespace UnityEngine
             int preSkip = 0;
             if (vorbis >= 0 && vorbis + 16 <= data.Length)
             {
-                clip.channels = data[vorbis + 11];
                 clip.frequency = BitConverter.ToInt32(data, vorbis + 12);
             }
             else if (opus >= 0 && opus + 12 <= data.Length)
             {
-                clip.channels = data[opus + 9];
                 preSkip = BitConverter.ToUInt16(data, opus + 10);
                 // Opus granule positions always count at 48 kHz.
                 clip.frequency = 48000;
@@ -224,7 +214,6 @@ namespace UnityEngine
                     break;
                 }
                 clip.frequency = sampleRate;
-                clip.channels = (data[position + 3] >> 6) == 3 ? 1 : 2;
                 totalSamples += frameSamples;
                 frames++;
                 position += frameLength;

@@ -3,16 +3,13 @@ namespace UnityEngine
 {
     public enum LightType
     {
-        Spot,
         Directional,
-        Point,
-        Area
+        Point
     }
 
     public enum LightShadows
     {
         None,
-        Hard,
         Soft
     }
 

@@ -8,10 +8,8 @@ namespace UnityEngine
     /// </summary>
     public enum TextureFormat
     {
-        Alpha8 = 1,
         RGB24 = 3,
-        RGBA32 = 4,
-        ARGB32 = 5
+        RGBA32 = 4
     }
 
     /// <summary>
@@ -20,9 +18,7 @@ namespace UnityEngine
     public enum TextureWrapMode
     {
         Repeat,
-        Clamp,
-        Mirror,
-        MirrorOnce
+        Clamp
     }
 
     /// <summary>
@@ -208,10 +204,7 @@ namespace UnityEngine
         {
             this.width = width;
             this.height = height;
-            this.depth = depth;
         }
-
-        public int depth { get; set; }
 
         public static RenderTexture GetTemporary(int width, int height)
         {

@@ -10,7 +10,6 @@ namespace UnityEngine.Video
     /// </summary>
     public enum VideoSource
     {
-        VideoClip,
         Url
     }
 
@@ -19,10 +18,6 @@ namespace UnityEngine.Video
     /// </summary>
     public enum VideoRenderMode
     {
-        CameraFarPlane,
-        CameraNearPlane,
-        RenderTexture,
-        MaterialOverride,
         APIOnly
     }
 
@@ -33,8 +28,7 @@ namespace UnityEngine.Video
     {
         None,
         AudioSource,
-        Direct,
-        APIOnly
+        Direct
     }
 
     /// <summary>

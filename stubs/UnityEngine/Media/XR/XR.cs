@@ -33,31 +33,14 @@ namespace UnityEngine.XR
     [Flags]
     public enum InputDeviceCharacteristics : uint
     {
-        None = 0,
-        HeadMounted = 1,
-        Camera = 2,
-        HeldInHand = 4,
-        HandTracking = 8,
-        EyeTracking = 16,
-        TrackedDevice = 32,
-        Controller = 64,
-        TrackingReference = 128,
-        Left = 256,
-        Right = 512,
-        Simulated6DOF = 1024
+        Right = 512
     }
 
     /// <summary>
-    /// A named input of a device, of a value type.
+    /// An input of a device, of a value type.
     /// </summary>
     public struct InputFeatureUsage<T>
     {
-        public InputFeatureUsage(string usageName)
-        {
-            name = usageName;
-        }
-
-        public string name { get; }
     }
 
     /// <summary>
@@ -65,7 +48,7 @@ namespace UnityEngine.XR
     /// </summary>
     public static class CommonUsages
     {
-        public static readonly InputFeatureUsage<bool> secondaryButton = new InputFeatureUsage<bool>("SecondaryButton");
+        public static readonly InputFeatureUsage<bool> secondaryButton = new InputFeatureUsage<bool>();
     }
 
     /// <summary>
