@@ -134,23 +134,6 @@ namespace TMPro
             }
         }
 
-        public virtual float minWidth => 0f;
-        public virtual float flexibleWidth => -1f;
-        public virtual float minHeight => 0f;
-        public virtual float flexibleHeight => -1f;
-        public virtual int layoutPriority => 0;
-
-        /// <summary>
-        /// Nothing to calculate: the sizes are read from the text.
-        /// </summary>
-        public virtual void CalculateLayoutInputHorizontal()
-        {
-        }
-
-        public virtual void CalculateLayoutInputVertical()
-        {
-        }
-
         /// <summary>
         /// The lines shown, without the rich text tags.
         /// </summary>
