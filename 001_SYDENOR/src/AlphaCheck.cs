@@ -20,18 +20,19 @@ namespace SYDENOR
 		public bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera)
 		{
 			var tex = this.GetTexture2D();
-			if (tex == null)
+			if (tex == null || !tex.isReadable)
 				return true;
 
 			// The rect is temporarily unrotated to get an axis-aligned world rect. Rotation is put
 			// back before returning, so the rect must not be read in between.
-			var angle = this._targetGraphic.rectTransform.eulerAngles.z;
+			var euler = this._targetGraphic.rectTransform.eulerAngles;
+			var angle = euler.z;
 			this._targetGraphic.rectTransform.eulerAngles = new Vector3(0f, 0f, 0f);
 			var rect = this._targetGraphic.rectTransform.GetWorldRect();
 
 			// This uses InputManager.ControlPos, not sp, so the check follows the control position
 			// rather than the event's screen point.
-			Vector2 pos = eventCamera.ScreenToWorldPoint(InputManager.ControlPos);
+			Vector2 pos = eventCamera != null ? (Vector2)eventCamera.ScreenToWorldPoint(InputManager.ControlPos) : (Vector2)InputManager.ControlPos;
 
 			pos -= rect.center;
 
@@ -48,7 +49,7 @@ namespace SYDENOR
 
 			var color = tex.GetPixel((int)pos.x, (int)pos.y);
 
-			this._targetGraphic.rectTransform.eulerAngles = new Vector3(0f, 0f, angle);
+			this._targetGraphic.rectTransform.eulerAngles = euler;
 			return color.a > 0.001f;
 		}
 
@@ -60,7 +61,7 @@ namespace SYDENOR
 			}
 			else if (this._targetGraphic is Image)
 			{
-				return ((Image)this._targetGraphic).sprite.texture;
+				return ((Image)this._targetGraphic).sprite != null ? ((Image)this._targetGraphic).sprite.texture : null;
 			}
 
 			Utils.LogWarning("AlphaCheck placed on a uncompatible Graphic script yet...");

@@ -75,6 +75,11 @@ namespace UnityEngine
         public TextureFormat format { get; private set; }
 
         /// <summary>
+        /// Whether the pixels can be read; they are always held in memory.
+        /// </summary>
+        public bool isReadable => true;
+
+        /// <summary>
         /// Reads a PNG or JPEG image (or another format StbImageSharp knows) and takes on its size
         /// and pixels; false when the data is no image.
         /// </summary>
