@@ -83,8 +83,8 @@ namespace SYDENOR
 			}
 		}
 
-		public static bool IsSmartphone => _device == EDevice.Smartphone;
-		public static bool IsTablet => _device == EDevice.Tablet;
+		public static bool IsSmartphone => Device == EDevice.Smartphone;
+		public static bool IsTablet => Device == EDevice.Tablet;
 
         public static EInput InputSystem { get; set; } = EInput.Mouse;
 
