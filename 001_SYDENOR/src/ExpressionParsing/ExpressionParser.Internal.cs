@@ -338,6 +338,7 @@ namespace SYDENOR.ExpressionParsing
 				// Check operator priority
 				if
 				(
+					currentCell.BinaryOperator == null ||
 					nextCell.BinaryOperator == null ||
 					currentCell.BinaryOperator.priority <= nextCell.BinaryOperator.priority
 				)
@@ -435,9 +436,11 @@ namespace SYDENOR.ExpressionParsing
 		public override void Serialize(System.Text.StringBuilder builder)
 		{
 			builder.Append(START_CHAR);
+			builder.Append(this.LeftOperand.UnaryOperatorName);
 			this.LeftOperand.Serialize(builder);
 			if (this.BinaryOperator != null)
 				builder.Append(' ').Append(this.OperatorName).Append(' ');
+			builder.Append(this.RightOperand.UnaryOperatorName);
 			this.RightOperand.Serialize(builder);
 			builder.Append(END_CHAR);
 		}
