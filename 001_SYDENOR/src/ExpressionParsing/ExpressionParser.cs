@@ -622,6 +622,11 @@ namespace SYDENOR.ExpressionParsing
                         {
                             throw new UnknownElementException(EParserError.UnknownBinaryOperator, operatorStartIndex, binaryOperatorName);
                         }
+                        if ( c == END_CHAR || c == stopChar || c == NULL_CHAR)
+                        {
+                            int missingIndex = index < data.Length ? index : data.Length - 1;
+                            throw new ParserException(EParserError.MissingOperand, missingIndex, 1, "Missing operand at [" + missingIndex + "]");
+                        }
                     }
 
                     // assign parsed operator
