@@ -450,8 +450,19 @@ namespace SYDENOR{
                 }
             }
 
-            // The source is removed recursively even when some of its files were not moved.
-            Directory.Delete(sourceDirName, true);
+            // The source is removed recursively even when some of its files were not moved;
+            // subfolders that were not moved are kept and only the source's own files are removed.
+            if (moveSubDirs || dirs.Length == 0)
+            {
+                Directory.Delete(sourceDirName, true);
+            }
+            else
+            {
+                foreach (var file in dirInfo.GetFiles())
+                {
+                    file.Delete();
+                }
+            }
 
             return moveSuccess;
 
