@@ -97,6 +97,7 @@ namespace SYDENOR
             int rowCount = 0;
             float maxX = 0;
             float maxY = 0;
+            _lastMax = 0;
 
             float width = rectTransform.rect.size.x;
             float height = rectTransform.rect.size.y;
@@ -176,6 +177,7 @@ namespace SYDENOR
 
                     if (i < rectChildren.Count - 1 && y + rectChildren[i + 1].rect.height + space[1] > height - padding.vertical)
                     {
+                        maxY = Mathf.Max(maxY, y);
                         y = 0;
                         x += _lastMax + space[0];
                         _lastMax = 0;
@@ -186,10 +188,12 @@ namespace SYDENOR
             // The last row or column never wraps, so its largest size is added here.
             if (Horizontal)
             {
+                maxX = Mathf.Max(maxX, x);
                 maxY = y + _lastMax;
             }
             else
             {
+                maxY = Mathf.Max(maxY, y);
                 maxX = x + _lastMax;
             }
 
