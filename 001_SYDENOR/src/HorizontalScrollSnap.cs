@@ -120,7 +120,7 @@ namespace SYDENOR
                 if (_ticks >= 1)
                 {
                     // With fewer than one tick the snap step keeps its last value, and StartLerp
-                    // clamps the index to zero or below, so the target clamps to 0.
+                    // clamps the index to zero, so the target is 0.
                     _snapOffset = 1f / _ticks;
                 }
                 else if (_shadow != null)
@@ -177,7 +177,7 @@ namespace SYDENOR
         /// </summary>
         public void StartLerp(int itemIndex)
         {
-            int maximumItemIndex = _currentChildCount - _visibleCount;
+            int maximumItemIndex = Mathf.Max(0, _currentChildCount - _visibleCount);
             itemIndex = Mathf.Clamp(itemIndex, 0, maximumItemIndex);
 
             if (_currentPageLabel != null)
