@@ -94,6 +94,8 @@ namespace SYDENOR{
                 {
                     _previousZoomDistance   = -1f;
                     _previousZoomAbsAngle   = -1f;
+                    _zoomDistance           = 0f;
+                    _zoomAngle              = 0f;
                 }
 
                 // Unlock pointer if touch event on webMobile
@@ -139,7 +141,8 @@ namespace SYDENOR{
                 _dragging.RemoveAt(_dragging.Count - 1);
 
             for(int i = 0; i < TouchCount; i++)
-                _dragging[i] =  _dragging[i] || GetDeltaFromStartPos(i).sqrMagnitude > MIN_DRAG_DISTANCE;
+                _dragging[i] =  _dragging[i] || GetDeltaFromStartPos(i).sqrMagnitude > MIN_DRAG_DISTANCE * MIN_DRAG_DISTANCE;
+            m_previousCenterPos = GetCenterPos();
             // Must be set last, because the up and down checks compare against the touch count of
             // the previous frame.
             _previousTouchCount = TouchCount;
