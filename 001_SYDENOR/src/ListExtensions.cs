@@ -56,9 +56,8 @@ namespace SYDENOR
             {
                 return default(T);
             }
-            // The second argument is used as the exclusive upper index, not a count from start,
-            // and is not checked against Count.
-            return list[Random.Range(start, count)];
+            // Picks from the count items beginning at start; the range is not checked against Count.
+            return list[Random.Range(start, start + count)];
         }
         
         #endregion
