@@ -208,8 +208,10 @@ namespace SYDENOR.Localization
 
             if (type != newType)
             {
-                PersistentSingleton<LocalizationManager>.Instance.RemoveLocalizer(this, type);
+                var oldType = type;
                 type = newType;
+                if (oldType != _type && oldType != _replacementType)
+                    PersistentSingleton<LocalizationManager>.Instance.RemoveLocalizer(this, oldType);
                 PersistentSingleton<LocalizationManager>.Instance.AddLocalizer(this, newType);
             }
 
