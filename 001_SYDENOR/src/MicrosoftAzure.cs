@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.Networking;
 using System.Text;
 using System.IO;
+using System.Security;
 
 
 namespace SYDENOR
@@ -38,9 +39,10 @@ namespace SYDENOR
             string formater = "<speak version='1.0' xml:lang='{0}'><voice xml:lang='{0}' name='{0}-{1}'>{2}</voice></speak>";
             string[] splitted = voiceRef.Split('#');
 
-            // Text is inserted into XML unescaped; only quotes and control whitespace are
-            // replaced.
+            // Quotes and control whitespace are replaced, then the text is XML-escaped
+            // before insertion.
             text = text.Replace("\n", " ").Replace("\r", " ").Replace("\"", " ").Replace("\t", " ");
+            text = SecurityElement.Escape(text);
             string res = String.Format(formater, splitted[0], splitted[1], text);
             Debug.Log(res);
 
@@ -66,8 +68,8 @@ namespace SYDENOR
             {
             }
 
-            // On a connection error the previous token, possibly empty, is kept.
-            if (www.result != UnityWebRequest.Result.ConnectionError)
+            // On any failed request the previous token, possibly empty, is kept.
+            if (www.result == UnityWebRequest.Result.Success)
             {
                 _bearer = www.downloadHandler.text;
             }
@@ -80,7 +82,7 @@ namespace SYDENOR
             www.downloadHandler = new DownloadHandlerBuffer();
             www.uploadHandler = new UploadHandlerRaw(bytes);
 
-            www.SetRequestHeader("Authorization", _bearer);
+            www.SetRequestHeader("Authorization", "Bearer " + _bearer);
             www.SetRequestHeader("Content-Type", "application/ssml+xml");
             www.SetRequestHeader("X-Microsoft-OutputFormat", "audio-24khz-48kbitrate-mono-mp3");
 
@@ -107,7 +109,7 @@ namespace SYDENOR
             {
             }
 
-            if (www.result == UnityWebRequest.Result.ConnectionError)
+            if (www.result != UnityWebRequest.Result.Success)
             {
                 // A 429 response triggers one token refresh and a single retry; any other error
                 // returns ERROR.
@@ -120,7 +122,7 @@ namespace SYDENOR
                     while (!www.isDone)
                     {
                     }
-                    if (www.result == UnityWebRequest.Result.ConnectionError)
+                    if (www.result != UnityWebRequest.Result.Success)
                     {
                         return ERROR;
                     }
@@ -131,8 +133,8 @@ namespace SYDENOR
                 }
             }
 
-            // Any result other than a connection error is written to the file as received,
-            // including an HTTP error body.
+            // Only a successful response reaches here; its body is written to the file
+            // as received.
             File.WriteAllBytes(audioFile, www.downloadHandler.data);
 
             return null;
