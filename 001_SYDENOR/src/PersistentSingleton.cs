@@ -19,8 +19,9 @@ namespace SYDENOR
         {
             get
             {
-                // Once any instance of this T has been destroyed, the accessor returns null during
-                // play instead of spawning a new object while the scene tears down.
+                // Once any instance of this T has been destroyed, other than by DestroyIfExists, the
+                // accessor returns null during play instead of spawning a new object while the scene
+                // tears down.
                 if (_applicationIsQuitting && Application.isPlaying)
                 {
                     return null;
@@ -81,13 +82,14 @@ namespace SYDENOR
             {
                 DestroyImmediate(_instance.gameObject);
                 _instance = null;
+                _applicationIsQuitting = false;
             }
         }
 
         protected virtual void OnDestroy()
         {
-            // Any destroy, not only a quit, sets the flag, so after DestroyIfExists the Instance
-            // accessor returns null for the rest of play mode.
+            // Any destroy, not only a quit, sets the flag; DestroyIfExists clears it again so the
+            // Instance accessor can recreate the singleton afterwards.
             _applicationIsQuitting = true;
             _instance = null;
         }
