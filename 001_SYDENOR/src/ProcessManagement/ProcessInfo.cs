@@ -121,7 +121,7 @@ namespace SYDENOR.ProcessManagement
                 _progressIntervals.RemoveLast();
             }
 
-            if (!Canceled && !string.IsNullOrEmpty(Error))
+            if (!Canceled && string.IsNullOrEmpty(Error))
             {
                 Progress = 1f;
             }
