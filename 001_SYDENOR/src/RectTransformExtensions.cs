@@ -72,9 +72,9 @@ namespace SYDENOR
 			var height = rectTransform.rect.height * ( screenRelative ? rectTransform.lossyScale.y : 1f );
 
 			// x is shifted left by pivot times width from the pivot position, while y is shifted
-			// up by pivot times height, so the rect's y is measured from the top edge.
+			// down by pivot times height, so the rect's y is measured from the bottom edge.
 			var x = rectTransform.position.x - rectTransform.pivot.x *  width;
-			var y = rectTransform.position.y + rectTransform.pivot.y * height;
+			var y = rectTransform.position.y - rectTransform.pivot.y * height;
 
 			return new Rect( x, y, width, height );
 		}
