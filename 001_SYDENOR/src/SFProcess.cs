@@ -1,5 +1,6 @@
 using SYDENOR.MainThreadDispatch;
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
@@ -13,6 +14,7 @@ namespace SYDENOR
     public class SFProcess : IDisposable
     {
         private bool _isDisposed = false;
+        private readonly List<Thread> _listeners = new List<Thread>();
         public Process Process {
             get;
             private set;
@@ -61,6 +63,9 @@ namespace SYDENOR
                 ListenStream(Process.StandardError, true);
                 ListenStream(Process.StandardOutput, false);
                 Process.WaitForExit();
+                foreach (Thread listener in _listeners) {
+                    listener.Join();
+                }
 
                 ExitCode = Process.ExitCode;
                 HasExited = true;
@@ -80,13 +85,16 @@ namespace SYDENOR
 
 
         private void ListenStream(StreamReader streamReader, bool isError) {
-            new Thread(() => {
+            Thread thread = new Thread(() => {
                 try {
-                    // Reading stops once the process exits; exceptions, such as those from
+                    // Reading stops at the end of the stream; exceptions, such as those from
                     // disposal, end the thread quietly.
-                    while (Process.HasExited == false) {
+                    while (true) {
                         string output = streamReader.ReadLine();
-                        if (output != null) {
+                        if (output == null) {
+                            break;
+                        }
+                        {
                             MainThreadDispatcher.ExecuteInMainThread(() => {
                                 if (isError) {
                                     OnError(this, output);
@@ -101,7 +109,9 @@ namespace SYDENOR
                 catch (Exception) {
 
                 }
-            }).Start();
+            });
+            _listeners.Add(thread);
+            thread.Start();
         }
 
 
