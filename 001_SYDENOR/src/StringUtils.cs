@@ -350,9 +350,8 @@ namespace SYDENOR
 
         public static string FindNearest(string str, IEnumerable<string> otherStrings, bool ignoreCase, out int neareastDistance)
         {
-            // The query is always lowercased, but candidates only when ignoreCase, so
-            // case-sensitive calls compare against a lowercased query.
-            var smallest = str.ToLower();
+            // The query and candidates are lowercased only when ignoreCase.
+            var smallest = ignoreCase ? str.ToLower() : str;
             string nearest = null;
             
             neareastDistance = int.MaxValue;
@@ -466,11 +465,11 @@ namespace SYDENOR
         {
             if (!string.IsNullOrEmpty(value))
             {
-                // A comma becomes a dot, but TryParse uses the current culture, so in
-                // comma-decimal cultures "1.5" may not parse as 1.5.
+                // A comma becomes a dot, and TryParse uses the invariant culture, so "1,5" and
+                // "1.5" both parse as 1.5.
                 value = value.Replace(",", ".");
 
-                if (float.TryParse(value, out var result))
+                if (float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out var result))
                 {
                     return result;
                 }
