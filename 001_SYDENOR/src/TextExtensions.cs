@@ -97,8 +97,8 @@ namespace SYDENOR
 				return;
 			}
 
-			text.fontMaterial.SetFloat( "_OutlineUVSpeedX", distance.x );
-			text.fontMaterial.SetFloat( "_OutlineUVSpeedY", distance.y );
+			text.fontMaterial.SetFloat( "_UnderlayOffsetX", distance.x );
+			text.fontMaterial.SetFloat( "_UnderlayOffsetY", distance.y );
 		}
 		#endregion
 	}
