@@ -220,14 +220,14 @@ namespace SYDENOR
 		#region Static Interface
 
 		/// <summary>
-		/// Finished is set false with no callback. The delay and reversing state are not reset
-		/// here.
+		/// Finished is set false with no callback. The delay is not reset here.
 		/// </summary>
 		public Tweener Play()
 		{
 			this._alpha = 0;
 			this._time = 0;
 			this.Finished = false;
+			this._reversing = false;
 			return this;
 		}
 
@@ -591,18 +591,18 @@ namespace SYDENOR
 
 		/// <summary>
 		/// Unlike the Pivot and AnchoredPosition methods, this does not check for a RectTransform.
-		/// It reads the scale from _rect but writes it through _transform.
+		/// It reads and writes the scale through _transform.
 		/// </summary>
 		public Tweener ScaleX(float scale, bool bounce = false)
 		{
-			var vec = this._rect.localScale;
+			var vec = this._transform.localScale;
 			vec.x = scale;
 			return this.Scale(vec, bounce);
 		}
 
 		public Tweener ScaleY(float scale, bool bounce = false)
 		{
-			var vec = this._rect.localScale;
+			var vec = this._transform.localScale;
 			vec.y = scale;
 			return this.Scale(vec, bounce);
 		}
