@@ -60,10 +60,14 @@ namespace SYDENOR {
 		}
 
 		public static UIAlphaOnHover ShowOnHover(GameObject objectToHover, CanvasGroup objectToShowOnHover) {
+			bool hadGroup = objectToHover.GetComponent<CanvasGroup>() != null;
 		    var result = objectToHover.GetOrAddComponent<UIAlphaOnHover>();
-			// Set after Awake, so _startValue still holds the alpha of the group found or created
-			// on objectToHover.
+			if (!hadGroup && result._target != null && result._target.gameObject == objectToHover && result._target != objectToShowOnHover) {
+				Destroy(result._target);
+			}
+			// Set after Awake, so _startValue is taken again from the new target.
 			result._target = objectToShowOnHover;
+			result._startValue = objectToShowOnHover.alpha;
 			return result;
 		}
 	}
