@@ -145,6 +145,7 @@ namespace SYDENOR {
 
 		IEnumerator Close_coroutine() {
 		    var t = GetComponent<CanvasGroup>();
+            _lerp = t.alpha;
             t.blocksRaycasts = false;
             while (_lerp > 0) {
 				_lerp -= Time.fixedDeltaTime / AnimDuration;
