@@ -51,9 +51,9 @@ namespace SYDENOR {
 
 		public void Blink() {
 			_time = 0f;
-			// Each blink spans 2 units of _time, so this limit allows π times the requested count.
-			// With 3 blinks at speed 1, _time stops at about 18.85.
-			_maxTime = numberBlinkBeforeInactive * Mathf.PI * 2f / (float)speed;
+			// Each blink spans 2 units of _time, so this limit allows the requested count.
+			// With 3 blinks at any speed, _time stops at about 6.
+			_maxTime = numberBlinkBeforeInactive * 2f;
 		}
 	}
 }
