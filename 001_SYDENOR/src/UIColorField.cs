@@ -169,25 +169,30 @@ namespace SYDENOR
             {
                 // The text is clamped and written back before it is read below, so the colour
                 // never takes a component above 255. For example "300" becomes "255".
-                _rField.text = Mathf.Clamp(int.Parse(_rField.text), 0, 255).ToString(COLOR_FORMAT);
+                _rField.text = Mathf.Clamp(ParseComponent(_rField.text, ColorValue.r), 0, 255).ToString(COLOR_FORMAT);
             }
 
             if (_gField)
             {
-                _gField.text = Mathf.Clamp(int.Parse(_gField.text), 0, 255).ToString(COLOR_FORMAT);
+                _gField.text = Mathf.Clamp(ParseComponent(_gField.text, ColorValue.g), 0, 255).ToString(COLOR_FORMAT);
             }
 
             if (_bField)
             {
-                _bField.text = Mathf.Clamp(int.Parse(_bField.text), 0, 255).ToString(COLOR_FORMAT);
+                _bField.text = Mathf.Clamp(ParseComponent(_bField.text, ColorValue.b), 0, 255).ToString(COLOR_FORMAT);
             }
 
             ColorValue = new Color(_rField ? int.Parse(_rField.text) / 255.0f : ColorValue.r,
                 _gField ? int.Parse(_gField.text) / 255.0f : ColorValue.g,
                 _bField ? int.Parse(_bField.text) / 255.0f : ColorValue.b,
-                _useAlpha ? (_aField ? int.Parse(_aField.text) / 255.0f : ColorValue.a) : 255);
+                _useAlpha ? (_aField ? ParseComponent(_aField.text, ColorValue.a) / 255.0f : ColorValue.a) : 255);
             // Raised only on user edits, never from the Value setter.
             OnValueChanged.Invoke(Value);
+        }
+
+        private static int ParseComponent(string text, float current)
+        {
+            return int.TryParse(text, out var parsed) ? parsed : Mathf.RoundToInt(current * 255);
         }
 
         private void HandleOnHexaEndEdit(string s)
