@@ -79,7 +79,8 @@ namespace SYDENOR
 
 		private void OnColorSelect()
 		{
-			Color value = this._hoveredColor;
+			if (!IsHovered(out Color value))
+				return;
 			// A slider value of 0 is treated as unset, so the hovered colour keeps its own alpha.
 			if (this._alphaSlider && this._alphaSlider.value != 0)
 			{
@@ -93,7 +94,7 @@ namespace SYDENOR
 		private void Update()
 		{
 			// Runs every frame. The hovered colour is reset to clear when nothing opaque is under
-			// the control position, and the click handler uses that cleared value.
+			// the control position.
 			IsHovered(out this._hoveredColor);
 			if (this._displayPreviewOnMouse && this._preview)
 			{
