@@ -36,7 +36,7 @@ namespace SYDENOR
 
             // The chart is only generated when the graphic has no texture, unless forced. The
             // first source graphic must be a RawImage for the cast.
-            if (_sourceImages[0].targetGraphic.mainTexture == null || forceGenerateTexture)
+            if (((RawImage) _sourceImages[0].targetGraphic).texture == null || forceGenerateTexture)
                 ((RawImage) _sourceImages[0].targetGraphic).texture = GenerateTexture(_radius, _minradius);
         }
         
