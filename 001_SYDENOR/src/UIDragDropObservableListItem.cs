@@ -313,7 +313,7 @@ namespace SYDENOR
             }
             
             Vector2 curPos = CanvasCoords.ConvertPos(controlPos);
-            Vector3 worldCurPos = WorldCamera.ScreenToWorldPoint(controlPos);
+            Vector3 worldCurPos = _useScreenSpaceCamera ? WorldCamera.ScreenToWorldPoint(controlPos) : Vector3.zero;
 
             Vector3 newPos;
 
@@ -407,13 +407,13 @@ namespace SYDENOR
         // Put it public for programmatic releasing (used for input managing)
         public void StopDrag()
         {
-            if(!CanDragAndDrop())
-                return;
-
             if(!Dragging)
                 return;
 
             SetDragging(false);
+
+            if(!CanDragAndDrop())
+                return;
 
             // Ensure placeholder is at item's end
             int siblingIndex = _placeholder.GetSiblingIndex();
