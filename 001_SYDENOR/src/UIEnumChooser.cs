@@ -112,9 +112,12 @@ namespace SYDENOR
         private void Value_OnValueChanged(IObservableValue<int> sender, int oldValue, int newValue)
         {
             var name = _nameGetter(newValue);
+            if (name == null)
+            {
+                return;
+            }
             // The label is set through its localizer, using the enum name as the key.
             _currentValueLabel.GetComponent<Localization.UILocalizer>().Set(name, "APP");
-            // IndexOf gives -1 if the value has no name in the enum.
             _currentIndex = _names.IndexOf(name);
             
             OnIndexChanged();
