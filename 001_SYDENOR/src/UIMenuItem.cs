@@ -122,7 +122,10 @@ namespace SYDENOR
 				// Only children that are menu items get a parent link; the toggle is then scaled
 				// to 0.8.
 				component.Parent = this;
-				this._openToggle.transform.SetLocalScale(0.8f);
+				if (this._openToggle != null)
+				{
+					this._openToggle.transform.SetLocalScale(0.8f);
+				}
 			}
 		}
 
