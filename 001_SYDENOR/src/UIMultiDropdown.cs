@@ -77,6 +77,7 @@ namespace SYDENOR {
 				}
 				_widgets.Clear();
 			}
+			_options.Clear();
 			_selection.Clear();
 		}
 
