@@ -314,7 +314,7 @@ namespace SYDENOR
 
             if (AppInfos.useControllerInput)
             {
-                GameObject.Destroy(_popupContainer.gameObject);
+                GameObject.Destroy(PopupGameObject);
 
             }
             
