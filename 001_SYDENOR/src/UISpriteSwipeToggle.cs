@@ -18,6 +18,13 @@ namespace SYDENOR {
 				// Sets the initial sprite, because no state transition has run yet.
 				image.sprite = isOn ? _on : _off;
 			}
+
+			onValueChanged.AddListener(value => {
+				var img = targetGraphic as Image;
+				if (img != null) {
+					img.sprite = value ? _on : _off;
+				}
+			});
 		}
 
 		protected override void DoStateTransition(SelectionState state, bool instant) {
