@@ -82,7 +82,7 @@ namespace SYDENOR.UIStyle
             {
                 HighlightedColor = manager.GetColor(highlightedColorKey);
             }
-            else if (interactionColorKey != normalColorKey)
+            else if (interactionColorKey != null && interactionColorKey != normalColorKey)
             {
                 HighlightedColor = manager.GetColor(interactionColorKey).Derive(highlightFactor);
             }
@@ -95,7 +95,7 @@ namespace SYDENOR.UIStyle
             {
                 PressedColor = manager.GetColor(pressedColorKey);
             }
-            else if (interactionColorKey != normalColorKey)
+            else if (interactionColorKey != null && interactionColorKey != normalColorKey)
             {
                 PressedColor = manager.GetColor(interactionColorKey).Derive(pressedFactor);
             }
