@@ -47,8 +47,8 @@ namespace SYDENOR {
 
         public bool Interactable {
             set {
-                _hoursField.interactable = value;
-                _minutesField.interactable = value;
+                if (_hoursField) _hoursField.interactable = value;
+                if (_minutesField) _minutesField.interactable = value;
                 _secondsField.interactable = value;
             }
         }
@@ -60,8 +60,8 @@ namespace SYDENOR {
         }
 
         private void Start() {
-            _hoursField.onEndEdit.AddListener(HandleOnEndEdit);
-            _minutesField.onEndEdit.AddListener(HandleOnEndEdit);
+            if (_hoursField) _hoursField.onEndEdit.AddListener(HandleOnEndEdit);
+            if (_minutesField) _minutesField.onEndEdit.AddListener(HandleOnEndEdit);
             _secondsField.onEndEdit.AddListener(HandleOnEndEdit);
         }
 
