@@ -95,12 +95,12 @@ namespace SYDENOR
 
         private void OnDestroy()
         {
-            OnHover(false);
+            Hide();
         }
 
         private void OnDisable()
         {
-            OnHover(false);
+            Hide();
         }
 
         public void OnHover(bool value)
