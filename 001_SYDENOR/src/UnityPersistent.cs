@@ -9,14 +9,21 @@ namespace SYDENOR
         public event ScreenResolutionChangedEvent OnScreenResolutionChanged = () => { };
 
         /// <summary>
-        /// Initial size is read when the instance is created, so only later changes raise the
+        /// Initial size is read on the first frame, so only later changes raise the
         /// event.
         /// </summary>
-        private int _lastWidth = Screen.width;
-        private int _lastHeight = Screen.height;
+        private int _lastWidth;
+        private int _lastHeight;
+        private bool _sizeRead;
 
         void Update()
         {
+            if (!_sizeRead)
+            {
+                _lastWidth = Screen.width;
+                _lastHeight = Screen.height;
+                _sizeRead = true;
+            }
             if (_lastWidth != Screen.width || _lastHeight != Screen.height)
             {
                 _lastWidth = Screen.width;
