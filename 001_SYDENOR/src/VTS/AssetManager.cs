@@ -125,8 +125,8 @@ namespace SYDENOR.VTS
 		/// <param name="failure">Action if the project loading failed</param>
 		public IEnumerator LoadProject(string dir, Action<DataObject> success = null, Action failure = null)
 		{
-			// A failed unload invokes failure, yet loading still continues. Both failure and
-			// success can therefore fire for one call.
+			// A failed unload invokes failure and stops the loading.
+			bool unloadFailed = false;
 			try
 			{
 				UnloadProject();
@@ -136,7 +136,10 @@ namespace SYDENOR.VTS
 				Utils.LogError(e.Message);
 				Utils.LogError(e.StackTrace);
 				failure?.Invoke();
+				unloadFailed = true;
 			}
+			if (unloadFailed)
+				yield break;
 
 			// Managed heap size in millions of bytes, truncated: 153,600,000 bytes logs as "153
 			// Mo".
@@ -145,7 +148,10 @@ namespace SYDENOR.VTS
 			VTSEngine.Instance.Project = project;
 			// The project must be assigned to VTSEngine first, because ProjectPath reads its
 			// Directory.
-			yield return LoadDataContent(ProjectPath("ProjectOptions.data"), project, success, failure);
+			bool optionsLoaded = false;
+			yield return LoadDataContent(ProjectPath("ProjectOptions.data"), project, p => optionsLoaded = true, failure);
+			if (!optionsLoaded)
+				yield break;
 		
 			yield return null;
 
@@ -159,9 +165,8 @@ namespace SYDENOR.VTS
 			{
 				// xr must load it even if there is no file to initialize data
 				ProjectInfo info = new ProjectInfo();
-				// The same callbacks are passed again, so success can fire once for each file
-				// loaded.
-				yield return LoadDataContent(ProjectPath("ProjectInfo.data"), info, success, failure);
+				// Success is only invoked once, with the project, when the loading is over.
+				yield return LoadDataContent(ProjectPath("ProjectInfo.data"), info, null, failure);
 				VTSEngine.Instance.ProjectInfo = info;
 			}
 
@@ -462,8 +467,7 @@ namespace SYDENOR.VTS
 
 			yield return unityWebRequest.SendWebRequest();
 
-			// A request error and a null result both invoke failure. An exception thrown by getter
-			// invokes neither callback.
+			// A request error, a null result and an exception thrown by getter all invoke failure.
 			if (!string.IsNullOrEmpty(unityWebRequest.error))
 			{
 				Utils.LogWarning("WWWError: " + unityWebRequest.error + " : " +  container.path);
@@ -482,8 +486,10 @@ namespace SYDENOR.VTS
 						failure?.Invoke();
 					}
 				}
-				catch
+				catch (Exception e)
 				{
+					Utils.LogError(e.Message);
+					failure?.Invoke();
 				}
 			}
 
