@@ -67,6 +67,8 @@ namespace SYDENOR.VTS.Avatars
 
 		public bool IsLoading { get; private set; }
 
+		private int _loadVersion;
+
 		/// <summary>
 		/// The camera is stored before the coroutine starts because RefreshPositionToCamera reads
 		/// it synchronously inside the coroutine.
@@ -269,6 +271,7 @@ namespace SYDENOR.VTS.Avatars
 
 		public IEnumerator SetAvatar(AvatarGhostInfo ghostInfo)
 		{
+			int version = ++_loadVersion;
 			IsLoading = true;
 
 
@@ -306,6 +309,12 @@ namespace SYDENOR.VTS.Avatars
 				avatarGameObject.transform.SetParent(transform);
 
 				yield return Avatar.Load(GhostInfo.Character, GhostInfo.ContextCharacter, Slot);
+
+				// A newer load has started meanwhile and owns the avatar and loading state.
+				if (version != _loadVersion)
+				{
+					yield break;
+				}
 
 				Avatar.Init(_camera, SlotID);
 
