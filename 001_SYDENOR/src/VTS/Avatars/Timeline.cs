@@ -36,10 +36,10 @@ namespace SYDENOR.VTS.Avatars
         /// </summary>
         public void Check()
         {
-            if (_timeline.Count == 0)
+            if (_timeline.Count == 0 && _currentCommand == null)
                 return;
 
-            T newCommand = GetHighestCommand();
+            T newCommand = _timeline.Count == 0 ? null : GetHighestCommand();
 
             // No change when the same command still wins, so OnCommandChange is not raised again.
             if (ReferenceEquals(_currentCommand, newCommand))
