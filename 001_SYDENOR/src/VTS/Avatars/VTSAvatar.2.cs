@@ -118,6 +118,7 @@ namespace SYDENOR.VTS.Avatars
         private Coroutine _talkCoroutine;
         private AnimationData.EAction _currentAction;
         private bool _stopTalk;
+        private int _talkId;
         private bool _waitingTalkEnd;
         private CharacterLookTimeline _lookTimeline = new CharacterLookTimeline();
         private EmotionTimeline _emotionTimeline = new EmotionTimeline();
@@ -180,9 +181,9 @@ namespace SYDENOR.VTS.Avatars
             if (prefab == null)
                 Utils.LogError(_currentLoadedAvatar.name + " - Failed to load gameObject from bundle...");
 
-            // Same for text assets: First() throws on a bundle with no TextAsset, so the fallback
-            // branch is reached only if First() returns null.
-            var blendshapesJson = _currentLoadedAvatar.LoadAllAssets<TextAsset>().First();
+            // Same for text assets: FirstOrDefault() returns null on a bundle with no TextAsset,
+            // which sends it to the fallback branch.
+            var blendshapesJson = _currentLoadedAvatar.LoadAllAssets<TextAsset>().FirstOrDefault();
             var vtsData = PersistentSingleton<VTSEngine>.Instance.ApplicationData;
             BlendshapesData blendshapesData;
             if (blendshapesJson != null)
@@ -693,6 +694,7 @@ namespace SYDENOR.VTS.Avatars
 
         private IEnumerator Coroutine_Talk(float estimatedDuration, string soundPath, Action executeOnLoad, TalkEndDelay endDelay)
         {
+            var talkId = ++_talkId;
             yield return null;
             // Waits at most three frames for the previous CheckEndTalking to finish, then carries
             // on anyway.
@@ -721,7 +723,7 @@ namespace SYDENOR.VTS.Avatars
             
             // Checked after every await, since StopAvatarTalk only sets a flag and this coroutine
             // must exit by itself.
-            if (_stopTalk) yield break;
+            if (_stopTalk || talkId != _talkId) yield break;
 
             #endregion
 
@@ -738,7 +740,7 @@ namespace SYDENOR.VTS.Avatars
                 {
                     yield return null;
 
-                    if (_stopTalk) yield break;
+                    if (_stopTalk || talkId != _talkId) yield break;
                 }
 
                 var length = _audioSource.clip.length;
@@ -747,7 +749,7 @@ namespace SYDENOR.VTS.Avatars
                 AssetManager.TextContainer textContainer = new AssetManager.TextContainer();
                 yield return StartCoroutine(LipsyncManager.Instance.GetLipsync(soundPath, textContainer));
 
-                if (_stopTalk) yield break;
+                if (_stopTalk || talkId != _talkId) yield break;
 
                 // Uses stored lip sync data when there is any, and falls back to a generated mouth
                 // track of the same length.
@@ -803,6 +805,10 @@ namespace SYDENOR.VTS.Avatars
                 // time or stop flag. Time also keeps counting with deltaTime.
                 while (_paused || AudioSettings.dspTime < endTime && !_stopTalk && (_audioSource.clip == null || _audioSource.isPlaying))
                 {
+                    if (_paused)
+                        endTime += AudioSettings.dspTime - dspTime;
+                    dspTime = AudioSettings.dspTime;
+
                     // условие проверки звука звука
                     if (timePlayedAudio > duration - 2)// temporary talk
                         _currentAction = AnimationData.EAction.Idle;
