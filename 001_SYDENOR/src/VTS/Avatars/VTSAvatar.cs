@@ -38,6 +38,7 @@ namespace SYDENOR.VTS.Avatars
 				// captured.
 				if (parent.localPosition != Vector3.zero)
 				{
+					avatarRef.SetParent(parent.parent);
 					Destroy(parent.gameObject);
 				}
 			}
