@@ -134,7 +134,7 @@ namespace SYDENOR.VTS.Avatars
         private IEnumerator WalkTo_coroutine(Vector3 targetPosition, Vector3 targetRotation, bool setEndRotation = true)
         {
             if (_needEndMovement)
-                EndMovement_coroutine();
+                yield return EndMovement_coroutine();
 
             _target.SetWalkingState(true);
 
@@ -210,9 +210,9 @@ namespace SYDENOR.VTS.Avatars
             // turns rotate for the clip's length.
             if (Mathf.Abs(angle) > 10.0f)
             {
-                // A negative signed angle around up is a clockwise turn seen from above, which
+                // A positive signed angle around up is a clockwise turn seen from above, which
                 // plays the right-turn clip.
-                AnimationClip anim = angle < 0 ? _anims.TurnRight : _anims.TurnLeft;
+                AnimationClip anim = angle > 0 ? _anims.TurnRight : _anims.TurnLeft;
                 animationTime = anim.length;
                 _target.PlayAnimation(anim, loop: false);
                 yield return new WaitForSeconds(0.3f);
