@@ -189,16 +189,23 @@ namespace SYDENOR.VTS.Catalog
         {
             T asset = new T();
 
-            var file = dir + asset.GetSubFolder() + "/" + asset.GetMultiFile();
+            var file = Path.Combine(dir, asset.GetSubFolder(), asset.GetMultiFile());
             file = file.ForceSlashes();
 
             yield return null;
 
             string stringFileData = null;
 
-            stringFileData = File.ReadAllText(file);
+            try
+            {
+                stringFileData = File.ReadAllText(file);
 
-            stringFileData = VTSUtils.EnsureDataIsDecrypted(stringFileData);
+                stringFileData = VTSUtils.EnsureDataIsDecrypted(stringFileData);
+            }
+            catch (Exception)
+            {
+                stringFileData = null;
+            }
 
             var i = 0;
 
@@ -212,7 +219,7 @@ namespace SYDENOR.VTS.Catalog
                         T subAsset = new T();
                         subAsset.Create(Path.Combine(dir, subAsset.GetSubFolder()), asset_dict.GetString("Filename"), asset_dict);
                         i++;
-                        Assets.Add(subAsset.ID.Value, subAsset);
+                        Assets[subAsset.ID.Value] = subAsset;
                     }
                 }
                 else
@@ -396,7 +403,7 @@ namespace SYDENOR.VTS.Catalog
                 }
                 if (Assets.ContainsKey(id))
                 {
-                    RemoveInfo(id);
+                    RemoveAsset(id);
                 }
             }
         }
@@ -633,7 +640,7 @@ namespace SYDENOR.VTS.Catalog
                     yield return LoadPreview(asset);
                 }
 
-                info.IsComplete = asset.AllFilesExists();
+                info.IsComplete = asset != null && asset.AllFilesExists();
             }
 
             info.Version = info.OnlineVersion;
