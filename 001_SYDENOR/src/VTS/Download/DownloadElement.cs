@@ -64,6 +64,7 @@ namespace SYDENOR.VTS.Download
                     webRequest.UseSFToken();
                 }
                 webRequest.Run();
+                var lastProgress = webRequest.Progress();
                 while (!webRequest.HasFinalized)
                 {
                     if (Canceled)
@@ -74,10 +75,15 @@ namespace SYDENOR.VTS.Download
                         break;
                     }
                 
-                    SetNormalizedProgress(webRequest.Progress());
-                    // The timeout is reset every frame while polling, so it stops a stalled
-                    // request only while this loop is not running.
-                    webRequest.ResetTimeOut();
+                    var progress = webRequest.Progress();
+                    SetNormalizedProgress(progress);
+                    // The timeout is reset only when progress advances, so a stalled request
+                    // still times out while polling.
+                    if (progress != lastProgress)
+                    {
+                        lastProgress = progress;
+                        webRequest.ResetTimeOut();
+                    }
                     yield return new WaitForEndOfFrame();
                 }
             
