@@ -305,6 +305,9 @@ namespace SYDENOR.VTS
 
 			results.Sort((a, b) => -depths[a].CompareTo(depths[b]));
 
+			if (results.Count == 0)
+				return EMouseState.NULL;
+
 			//test input
 			var field = results[0].GetComponent<TMP_InputField>();
 			if (field != null && field.interactable)
