@@ -33,9 +33,14 @@ namespace SYDENOR.VTS.Graphs
 
         public override int GetHashCode()
         {
-            // This hash is by reference and does not match Equals, so equal IDs may hash
-            // differently.
-            return base.GetHashCode();
+            // This hash is computed from the block path, so equal IDs hash alike.
+            unchecked
+            {
+                int hash = 17;
+                foreach (int id in list)
+                    hash = hash * 31 + id;
+                return hash;
+            }
         }
 
         public override string ToString()
