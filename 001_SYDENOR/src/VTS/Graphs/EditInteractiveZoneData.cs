@@ -293,9 +293,10 @@ namespace SYDENOR.VTS.Graphs
                 return 1.0f;
 
             Vector2 screenSize = InteractiveZoneGlobalData.ScreenReferenceSize;
+            Rect rect = Rect;
             return Mathf.Max(
-                    XSizeExpression.IsNullOrEmpty ? XSizeData.Value / screenSize.x : 1.0f,
-                    YSizeExpression.IsNullOrEmpty ? YSizeData.Value / screenSize.y : 1.0f);
+                    XSizeExpression.IsNullOrEmpty ? rect.width / screenSize.x : 1.0f,
+                    YSizeExpression.IsNullOrEmpty ? rect.height / screenSize.y : 1.0f);
         }
 
         /// <summary>
