@@ -56,6 +56,10 @@ namespace SYDENOR.VTS.Graphs
             base.OnGetRefs(refs);
 
             refs.AddText(Title);
+            if (AllowExit.Value)
+            {
+                refs.AddText(ExitButtonText);
+            }
 
             foreach (var value in Values)
             {
