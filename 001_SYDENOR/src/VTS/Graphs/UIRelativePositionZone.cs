@@ -100,15 +100,15 @@ namespace SYDENOR.VTS.Graphs
 
         /// <summary>
         /// Each frame reads the input fields when present, else the stored zone values; a field
-        /// whose text is not a number makes float.Parse throw.
+        /// whose text is not a number falls back to the stored zone value.
         /// </summary>
         public void Update()
         {
-            var x = _xField ? float.Parse(_xField.text) : _sourceData.XPos.Value;
-            var y = _yField ? float.Parse(_yField.text) : _sourceData.YPos.Value;
-            var width = _wField ? float.Parse(_wField.text) : _sourceData.Width.Value;
-            var height = _hField ? float.Parse(_hField.text) : _sourceData.Height.Value;
-            float rot = _rotField ? float.Parse(_rotField.text) : _sourceData.Rotation.Value;
+            var x = _xField && float.TryParse(_xField.text, out var px) ? px : _sourceData.XPos.Value;
+            var y = _yField && float.TryParse(_yField.text, out var py) ? py : _sourceData.YPos.Value;
+            var width = _wField && float.TryParse(_wField.text, out var pw) ? pw : _sourceData.Width.Value;
+            var height = _hField && float.TryParse(_hField.text, out var ph) ? ph : _sourceData.Height.Value;
+            float rot = _rotField && float.TryParse(_rotField.text, out var pr) ? pr : _sourceData.Rotation.Value;
 
             // Y is negated because Apply measures downward from the top anchor.
             Apply(new Rect(x, -y, width, height));
