@@ -46,6 +46,7 @@ namespace SYDENOR.VTS.Graphs
             // URL, keys, values and raw body are not localized but may embed variables, so both
             // are recorded.
             refs.AddNotLocalizedText(URL);
+            refs.SearchVariableRefsInText(URL);
 
             GetPairListRefs(refs, GetData);
             GetPairListRefs(refs, PostData);
