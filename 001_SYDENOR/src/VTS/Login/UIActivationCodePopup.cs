@@ -76,6 +76,8 @@ namespace SYDENOR.VTS.Login
 		private string _password;
 		private EActivationMode _activationMode;
 		private TokenWebRequest _tokenWebRequest;
+		private bool _reconnectSucceeded;
+		private bool _requestSucceeded;
 
 		public static UIActivationCodePopup Create(Action actionToDo, EActivationMode activationMode = EActivationMode.SendActivation, string password = null, Action cancel = null)
 		{
@@ -252,6 +254,16 @@ namespace SYDENOR.VTS.Login
 		{
 			SetConnecting(true);
 
+			// The code or password was already accepted: sending it again fails, so a retry only
+			// reconnects.
+			if (_requestSucceeded)
+			{
+				yield return Connexion_Coroutine();
+				if (_reconnectSucceeded)
+					Close();
+				yield break;
+			}
+
 			VTSWebRequest request;
 			switch (_activationMode)
 			{
@@ -301,6 +313,7 @@ namespace SYDENOR.VTS.Login
 			yield return request.Run();
 			if (!request.HasError)
 			{
+				_requestSucceeded = true;
 				tempPassword = _newPassword.text;
 				_validateButton.SetInteractable(true);
 				// Reconnecting signs in again with the new password so the saved account data
@@ -309,8 +322,9 @@ namespace SYDENOR.VTS.Login
 					yield return Connexion_Coroutine();
 				else
 					_actionToDo?.Invoke();
-				// Close is called even when reconnecting fails, right after the error is shown.
-				Close();
+				// When reconnecting fails the popup stays open with the error shown.
+				if (!_needReconnect || _reconnectSucceeded)
+					Close();
 			}
 			else
 			{
@@ -322,6 +336,7 @@ namespace SYDENOR.VTS.Login
 		protected IEnumerator Connexion_Coroutine()
 		{
 			SetConnecting(true);
+			_reconnectSucceeded = false;
 			_tokenWebRequest = PersistentSingleton<TokenWebRequest>.Instance; 
 			// An empty new password means the mode never asked for one, so the password passed to
 			// Create is used.
@@ -332,6 +347,7 @@ namespace SYDENOR.VTS.Login
 			if (!refreshTokenRequest.HasError && _tokenWebRequest.ExtractToken(refreshTokenRequest.ResultDeserializedData))
 			{
 				_accountManager.SaveAccountData();
+				_reconnectSucceeded = true;
 				_actionToDo?.Invoke();
 			}
 			else
