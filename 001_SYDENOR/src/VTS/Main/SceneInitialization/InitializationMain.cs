@@ -15,8 +15,8 @@ using UnityEngine;
 namespace SYDENOR.VTS.Main.SceneInitialization
 {
     /// <summary>
-    /// Startup entry for the player scene: clears temporary catalog files, claims the
-    /// single-instance slot, then runs the async setup that configures services and opens the
+    /// Startup entry for the player scene: claims the single-instance slot, clears temporary
+    /// catalog files when master, then runs the async setup that configures services and opens the
     /// player.
     /// </summary>
     public class InitializationMain : MonoBehaviour
@@ -40,12 +40,17 @@ namespace SYDENOR.VTS.Main.SceneInitialization
                 return;
             }
 
-            // Files left from a previous run are deleted and subdirectories are left alone; the
-            // folder is created when missing so later writes can assume it exists.
+            // Runs before the coroutine, so APP_IS_MASTER and the running flag are already set
+            // when the engine initialises.
+            SingleInstanceCheck();
+
+            // Files left from a previous run are deleted by the master instance only and
+            // subdirectories are left alone; the folder is created when missing so later writes
+            // can assume it exists.
             string tempCatalogDirectory = Path.Combine(Application.persistentDataPath, "TempCatalog/");
             if (Directory.Exists(tempCatalogDirectory))
             {
-                var temporaryFiles = Directory.GetFiles(tempCatalogDirectory);
+                var temporaryFiles = VTSEngine.APP_IS_MASTER ? Directory.GetFiles(tempCatalogDirectory) : new string[0];
                 foreach (string file in temporaryFiles)
                 {
                     File.Delete(file);
@@ -57,10 +62,6 @@ namespace SYDENOR.VTS.Main.SceneInitialization
             }
 
             UIUtils.CheckScreenResolution(true);
-
-            // Runs before the coroutine, so APP_IS_MASTER and the running flag are already set
-            // when the engine initialises.
-            SingleInstanceCheck();
 
             StartCoroutine(InitializationCoroutine());
         }
