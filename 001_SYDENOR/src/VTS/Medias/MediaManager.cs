@@ -23,7 +23,7 @@ namespace SYDENOR.VTS.Medias
         public const string MEDIA_NAME_PREFIX = "m";
         public static HashSet<string> ImageExtensions { get; } = new HashSet<string>() { ".jpg", ".jpeg", ".png", ".gif" };
         public static HashSet<string> SoundExtensions { get; } = new HashSet<string>() { ".wav", ".ogg", ".mp3", ".m4a", ".wma" };
-        public static HashSet<string> MovieExtensions { get; } = new HashSet<string>() { ".ogv", ".mp4", ".mkv", ".mov", ".flv", ".wmw", ".avi", ".3gp", ".m4v" };
+        public static HashSet<string> MovieExtensions { get; } = new HashSet<string>() { ".ogv", ".mp4", ".mkv", ".mov", ".flv", ".wmv", ".avi", ".3gp", ".m4v" };
         public static HashSet<string> PdfExtensions { get; } = new HashSet<string>() { ".pdf" };
 
         private Dictionary<string, ProjectMediasInfo> _allProjectsMedias = new Dictionary<string, ProjectMediasInfo>(); //list of data per project
@@ -326,7 +326,14 @@ namespace SYDENOR.VTS.Medias
                             // The full texture is kept as well, which saves a later LoadMedia call
                             // for this image.
                             media.preview = Utils.ResizeTexture(container.content as Texture2D, 256, 170);
-                            File.WriteAllBytes(previewPath, media.preview.EncodeToJPG());
+                            try
+                            {
+                                File.WriteAllBytes(previewPath, media.preview.EncodeToJPG());
+                            }
+                            catch (Exception e)
+                            {
+                                Debug.LogWarning(e.Message);
+                            }
                         }
                     }
                     break;
