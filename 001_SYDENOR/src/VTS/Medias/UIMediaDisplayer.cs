@@ -30,6 +30,7 @@ namespace SYDENOR.VTS.Medias
         MediaManager _mediaManager;
 
         Coroutine _loadCoroutine;
+        int _loadId;
         bool _aspectFit;
         float _maxRatio;
         EMediaType _currentType;
@@ -87,6 +88,7 @@ namespace SYDENOR.VTS.Medias
                 RawImage = GetComponent<RawImage>();
             }
             _aspectFit = aspectFit;
+            _loadId++;
             // A new load cancels the previous one; the stopped coroutine never reaches its own
             // cleanup, so its pending video player is disposed here.
             if (_loadCoroutine != null)
@@ -106,6 +108,7 @@ namespace SYDENOR.VTS.Medias
             {
                 _currentType = EMediaType.None;
                 RawImage.texture = EngineAssets.TransparentSprite.texture;
+                Clear(true);
                 if (_uiVideoPlayer != null)
                 {
                     _uiVideoPlayer.Dispose();
@@ -117,8 +120,8 @@ namespace SYDENOR.VTS.Medias
             {
                 // Runs on the engine's runner rather than this component, so the load keeps going
                 // if this GameObject is deactivated; StopCoroutine here can only stop it if the
-                // two are the same runner.
-                _loadCoroutine = VTSEngine.LaunchCoroutine(Load_coroutine(media, executeOnLoad, sound, loop, volume));
+                // two are the same runner, so RunWhileCurrent ends it once a newer Load starts.
+                _loadCoroutine = VTSEngine.LaunchCoroutine(RunWhileCurrent(Load_coroutine(media, executeOnLoad, sound, loop, volume), _loadId));
             }
             else
             {
@@ -127,6 +130,14 @@ namespace SYDENOR.VTS.Medias
             }
 
             return _loadCoroutine;
+        }
+
+        IEnumerator RunWhileCurrent(IEnumerator routine, int loadId)
+        {
+            while (loadId == _loadId && routine.MoveNext())
+            {
+                yield return routine.Current;
+            }
         }
 
         /// <summary>
