@@ -72,6 +72,11 @@ namespace SYDENOR.VTS.Medias
             }
 
             MediaPath = mediaPath;
+            StopLoad();
+            if (_animatedGifPlayer != null)
+            {
+                _animatedGifPlayer.enabled = false;
+            }
             if (!string.IsNullOrEmpty(MediaPath))
             {
                 var media = _mediaManager.GetMediaByPath(MediaPath);
@@ -106,6 +111,7 @@ namespace SYDENOR.VTS.Medias
             }
 
             MediaPath = media.Path.Value;
+            StopLoad();
 
             // Any earlier GIF is stopped so it does not overwrite the new texture.
             if (_animatedGifPlayer != null)
