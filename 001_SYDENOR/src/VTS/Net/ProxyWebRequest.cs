@@ -44,6 +44,7 @@ namespace SYDENOR.VTS.Net
                 
 		        Stream dataStream = _request.EndGetRequestStream(result);
 		        dataStream.Write(data, 0, data.Length);
+		        dataStream.Close();
 	        }
 	        catch (WebException e)
 	        {
@@ -92,6 +93,10 @@ namespace SYDENOR.VTS.Net
 						}
 					}
 				}
+				else
+				{
+					SetError(e.Message);
+				}
 			}
 		}
 
@@ -107,7 +112,9 @@ namespace SYDENOR.VTS.Net
 				if (read > 0)
 				{
 					reqState.totalByteRead += read;
-					reqState.requestData.Append(Encoding.ASCII.GetString(reqState.bufferRead, 0 ,read));
+					char[] chars = new char[reqState.decoder.GetCharCount(reqState.bufferRead, 0, read)];
+					reqState.decoder.GetChars(reqState.bufferRead, 0, read, chars, 0);
+					reqState.requestData.Append(chars);
 					
 					if (reqState.bufferFull.Length < reqState.totalByteRead)
 					{
@@ -141,6 +148,10 @@ namespace SYDENOR.VTS.Net
 							SetError(exceptionContent);
 						}
 					}
+				}
+				else
+				{
+					SetError(e.Message);
 				}
 			}
 		}
@@ -292,6 +303,7 @@ namespace SYDENOR.VTS.Net
             public HttpWebResponse response;
             public Stream streamResponse;
             public int totalByteRead;
+            public Decoder decoder = Encoding.UTF8.GetDecoder();
 
             public RequestState()
             {
