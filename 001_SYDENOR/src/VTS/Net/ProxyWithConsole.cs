@@ -120,10 +120,10 @@ namespace SYDENOR.VTS.Net
                 SetError(" Couldn't save file : " + Path.Combine(_dataContainer, dataName));
 	            return;
             }
-            // The argument string starts with a space before the file path; the path is not
-            // quoted, so a data folder containing spaces splits into several arguments.
-            string debugstring = " ";
-            debugstring += Path.Combine(_dataContainer, dataName);
+            // The argument string starts with a space before the file path; the path is quoted,
+            // so a data folder containing spaces stays a single argument.
+            string debugstring = " \"";
+            debugstring += Path.Combine(_dataContainer, dataName) + "\"";
             VTSEngine.LaunchCoroutine(LaunchTheProcess(debugstring));
         }
 
