@@ -90,12 +90,12 @@ namespace SYDENOR.VTS.Net
                 }
             }
 
-            // Dictionary.Add throws on a duplicate key, so this block fails if the proxy branch
-            // above already added LOGIN and PWD.
+            // The web request's proxy login and password replace any LOGIN and PWD already added
+            // by the proxy branch above.
             if (!string.IsNullOrEmpty(VTSWebRequest.ProxyLogin) && !string.IsNullOrEmpty(VTSWebRequest.ProxyPassword))
             {
-                temp.Add(LOGIN, VTSWebRequest.ProxyLogin);
-                temp.Add(PWD, VTSWebRequest.ProxyPassword);
+                temp[LOGIN] = VTSWebRequest.ProxyLogin;
+                temp[PWD] = VTSWebRequest.ProxyPassword;
             }
 
             if (!string.IsNullOrEmpty(_method))
@@ -136,12 +136,12 @@ namespace SYDENOR.VTS.Net
                 _downloadPath = (string)infos[DOWNLOAD];
             }
 
-            // Every post value is cast to string, so a value saved through the int overload of
-            // AddPostData makes this cast fail, and keys already in _postData make Add throw.
+            // Every post value keeps its deserialized type, and keys already in _postData make Add
+            // throw.
             var postData = (Dictionary<string, object>)Json.Deserialize((string)infos[POST]);
             foreach (var data in postData)
             {
-                _postData.Add(data.Key, (string)data.Value);
+                _postData.Add(data.Key, data.Value);
             }
         }
     }
