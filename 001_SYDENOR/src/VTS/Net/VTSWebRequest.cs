@@ -560,7 +560,7 @@ namespace SYDENOR.VTS.Net
             if (_httpCode == REQUEST_SUCCEED_CODE)
             {
                 if (AutoParseResultAsDictionary) { ParseResult(); }
-                SuccessCallback?.Invoke("", ResultDeserializedData);
+                if (_httpCode == REQUEST_SUCCEED_CODE) { SuccessCallback?.Invoke("", ResultDeserializedData); }
             }
 
             EndFinalize();
@@ -1044,7 +1044,7 @@ namespace SYDENOR.VTS.Net
         public override float Progress()
         {
             if (_sizeDownload == 0) { return 0; }
-            return bytesReceived / CONVERT_NUMBER_DOWNLOADSIZE / _sizeDownload;
+            return bytesReceived / (float)CONVERT_NUMBER_DOWNLOADSIZE / _sizeDownload;
         }
 
         protected override bool IsDone()
