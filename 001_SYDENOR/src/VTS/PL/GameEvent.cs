@@ -22,10 +22,9 @@ namespace SYDENOR.VTS.PL
         public GameEvent(string type, params object[] data)
         {
             // The time is cumulative: the previous total plus seconds since scenario start,
-            // truncated, and stored back as the new previous time.
+            // truncated.
             int num = (int)(PersistentSingleton<VTSPlayer>.Instance.PreviousTime + Time.time - Singleton<ScenarioMain>.Instance.StartTime);
             AddData(type, num);
-            PersistentSingleton<VTSPlayer>.Instance.PreviousTime = num;
             AddData(data);
         }
 
@@ -35,9 +34,8 @@ namespace SYDENOR.VTS.PL
         public GameEvent(PlayerBlock playerBlock, string blockType, params object[] data)
             : this("b2")
         {
-            int num = (int)(PersistentSingleton<VTSPlayer>.Instance.PreviousTime + Time.time - playerBlock.StartTime);
+            int num = (int)(Time.time - playerBlock.StartTime);
             AddData(num);
-            PersistentSingleton<VTSPlayer>.Instance.PreviousTime = num;
             AddData(blockType, new BlockID(playerBlock.Block));
             AddData(data);
         }
