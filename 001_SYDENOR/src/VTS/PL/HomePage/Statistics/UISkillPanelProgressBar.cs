@@ -22,13 +22,13 @@ namespace SYDENOR.VTS.PL.HomePage.Statistics
         }
 
         /// <summary>
-        /// Fill fraction is (clamped score - min) / max; with min 0, max 20 and score 15 the bar is
-        /// 0.75 wide. A max of 0 divides by zero.
+        /// Fill fraction is (clamped score - min) / (max - min); with min 0, max 20 and score 15 the bar is
+        /// 0.75 wide. A max equal to min divides by zero.
         /// </summary>
         protected override void DisplayScoreMode(int skillscore, int min, int max)
         {
-            _progress.anchorMax = new Vector2((float)(Mathf.Clamp(skillscore, min, max) - min) / max, 1f);
-            _bestProgress.anchorMax = new Vector2((float)(Mathf.Clamp(_bestScoreValue, min, max) - min) / max, 1f);
+            _progress.anchorMax = new Vector2((float)(Mathf.Clamp(skillscore, min, max) - min) / (max - min), 1f);
+            _bestProgress.anchorMax = new Vector2((float)(Mathf.Clamp(_bestScoreValue, min, max) - min) / (max - min), 1f);
         }
     }
 }
