@@ -41,13 +41,13 @@ namespace SYDENOR.VTS.PL.HomePage.Statistics
             // With min 0, max 100 and five stars each star covers 20 points.
             var intervalLength = (float)(max - min) / (float)_stars.Length;
             // A best score of 50 gives ceil(50 / 20) = 3 stars.
-            var bestStarIndex = Mathf.CeilToInt(Mathf.Clamp(_bestScoreValue, min, max) / intervalLength);
+            var bestStarIndex = Mathf.CeilToInt((Mathf.Clamp(_bestScoreValue, min, max) - min) / intervalLength);
 
             for (int i = 0; i < _stars.Length; i++)
             {
                 // Star 0 is filled whenever the score reaches 0, so a clamped score always shows
                 // at least one filled star.
-                if (i * (intervalLength) <= skillscore)
+                if (i * (intervalLength) <= skillscore - min)
                     changeImage(_stars[i], _filledStar);
                 else if (i <= bestStarIndex - 1)
                     changeImage(_stars[i], _bestStar);
