@@ -59,7 +59,8 @@ namespace SYDENOR.VTS.PL.Medias
         /// </summary>
         private void OnMediaLoaded()
         {
-            _mediaDisplayer.ProgressionPanel.Pause();
+            if (_mediaDisplayer.ProgressionPanel != null)
+                _mediaDisplayer.ProgressionPanel.Pause();
         }
 
         private void ShowFullscreenMedia()
