@@ -70,7 +70,7 @@ namespace SYDENOR.VTS.PL.Menu
 		{
 			if(_menu != null)
 			{
-				Destroy(_menu);
+				Destroy(_menu.gameObject);
 			}
 
 			_menu = Prefabs.Instantiate<UIPlayerMainMenu>();
