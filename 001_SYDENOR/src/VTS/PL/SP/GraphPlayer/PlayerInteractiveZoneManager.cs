@@ -86,6 +86,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
 					zone.ApplyVisibility(false, false, true);
 					_allZones.Remove(zone.EditZone.ZoneID.Value);
 				}
+				_hiddenZones.Clear();
 			}
 			else if (m.PreviousNotClickable.Value)
 			{
@@ -420,6 +421,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
 			}
 
 			_allZones.Clear();
+			_hiddenZones.Clear();
 			OnZonesChange();
 		}
 
