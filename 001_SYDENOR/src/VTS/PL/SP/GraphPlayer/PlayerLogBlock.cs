@@ -44,8 +44,13 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
 
         public override void OnGlobalScenarioStart()
         {
-            // Every scenario start adds a fresh PlayerLogData component, which resets the start
-            // date and the log list.
+            // Every scenario start replaces the PlayerLogData component with a fresh one, which
+            // resets the start date and the log list.
+            PlayerLogData previous = _sim.GetComponent<PlayerLogData>();
+            if (previous != null)
+            {
+                UnityEngine.Object.DestroyImmediate(previous);
+            }
             _sim.gameObject.AddComponent<PlayerLogData>().Init();
         }
 
