@@ -125,7 +125,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
 
         public override void Exit()
         {
-            if(_waitCoroutine != null)
+            if(_waitCoroutine != null && WaitForEnd)
             {
                 _sim.StopCoroutine(_waitCoroutine);
             }
