@@ -77,15 +77,20 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
 
         private void VideoEnd()
         {
-            if (!AppInfos.OpenXR)
+            if (!Model.Project.VRCompatible)
             {
                 EnableSceneryCamera(true);
             }
 
-            TriggerOutput(0);
+            if (_uiVideoPlayer != null)
+            {
+                _uiVideoPlayer.Dispose();
+                Object.Destroy(_uiVideoPlayer.gameObject);
+            }
             _uiVideoPlayer = null;
             // Don't need to stop the video on time out anymore
             _sim.OnOutOfTime -= StopVideo;
+            TriggerOutput(0);
         }
 
         // ---------------------------------------------------
