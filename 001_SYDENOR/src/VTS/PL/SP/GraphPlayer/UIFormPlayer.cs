@@ -163,7 +163,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
         {
             // Enter pressed outside a focused field acts like the next button, but only while it
             // is interactable.
-            if (ShortcutManager.UnfocusedEnter)
+            if (ShortcutManager.UnfocusedEnter && _nextButton.interactable)
             {
                 MoveToNext();
             }
@@ -192,6 +192,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
             // Input is blocked during the fade-out and fade-in so a page cannot be changed twice
             // mid-animation.
             gameObject.SetBlocksRaycasts(false);
+            _nextButton.interactable = false;
             Tweener.Begin(gameObject, PAGINATION_ANIM_DURATION, true).Hidden().SetCallback(() => ShowEntry(index));
         }
 
@@ -252,6 +253,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
         /// </summary>
         private void Validate()
         {
+            _nextButton.interactable = false;
             List<object> jsonResults = new List<object>();
             foreach (UIFormValuePlayer uiFormValue in _uiValues)
             {
