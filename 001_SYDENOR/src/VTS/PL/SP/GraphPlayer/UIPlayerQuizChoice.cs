@@ -226,8 +226,9 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
 			if (canZoom)
 			{
 				SetEnlargeButtonIcon(media.Type);
-				// A listener is added on every item change, so one button can pile up several
-				// enlarge handlers.
+				// Handlers from earlier item changes are cleared, so the button only enlarges the
+				// current media.
+				_enlargeButton?.onClick.RemoveAllListeners();
 				_enlargeButton?.AddListener(() => { Enlarge(media); });
 			}
 		}
