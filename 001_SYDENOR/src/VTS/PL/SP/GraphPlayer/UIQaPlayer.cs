@@ -484,7 +484,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
                 _locked = false;
                 _maxSelectionReached = false;
                 _selectedChoices.Clear();
-                _validateButton.interactable = true;
+                _validateButton.interactable = false;
                 foreach (UIQaReplyPlayer reply in _displayedReplies)
                 {
                     reply.Toggle.Reactivate();
