@@ -122,7 +122,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
 
 		private void GeneratePostGameInfos()
 		{
-			string answer = Model.ExpectedAnswer.GetText().Value;
+			string answer = GetValue(Model.ExpectedAnswer.GetText(), Model.ExpectedAnswerExpression);
 
 			// The answer is correct when the edit distance is at most ErrorsLimit. For example,
 			// with a limit of 1, "colour" against "color" has a distance of 1 and passes. With a
