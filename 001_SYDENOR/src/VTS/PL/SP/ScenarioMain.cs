@@ -2061,7 +2061,8 @@ namespace SYDENOR.VTS.PL.SP
 		{
 			foreach (KeyValuePair<int, Transform> poicont in StanceSceneryPOI)
 			{
-				Destroy(poicont.Value);
+				if (poicont.Value != null)
+					Destroy(poicont.Value.gameObject);
 			}
 			StanceSceneryPOI.Clear();
 		}
