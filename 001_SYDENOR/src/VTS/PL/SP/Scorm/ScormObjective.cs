@@ -63,11 +63,14 @@ namespace SYDENOR.VTS.PL.SP.Scorm
 
 			if (ScormWrapper.IsScorm2004)
 			{
-				// Score is expressed as a 0 to 100 share of the min to max range; raw 15 with min
-				// 10 and max 30 gives 25. Equal min and max divide by zero.
+				// Score is expressed as a 0 to 1 share of the min to max range; raw 15 with min
+				// 10 and max 30 gives 0.25. Equal min and max send no scaled score.
 				float scoreRange = ScoreMax - ScoreMin;
-				ScoreScaled = Mathf.Clamp((ScoreRaw - ScoreMin) / scoreRange * 100f, 0f, 100f);
-				ScormExternalCall("ObjectiveScoreScaled", ScoreScaled.ToString(), "ObjectiveCallback");
+				if (scoreRange != 0f)
+				{
+					ScoreScaled = Mathf.Clamp((ScoreRaw - ScoreMin) / scoreRange, 0f, 1f);
+					ScormExternalCall("ObjectiveScoreScaled", ScoreScaled.ToString(), "ObjectiveCallback");
+				}
 
 				if (!string.IsNullOrEmpty(Description))
 				{
