@@ -100,12 +100,8 @@ namespace SYDENOR.VTS.PL.SP.Scorm
             WebGLCallsWrapper.DoScormGetStringCall(CurrentKeysScorm["SuspendData"], CallbackObjectName,
                 "GetSuspendDataCallback");
 
-            // This runs right after the suspend data get is requested, so SuspendData must already
-            // exist from an earlier session; the attempt count bumped here is the one that gets
-            // written back at once.
-            SuspendData.AttemptCount.Value++;
-            WebGLCallsWrapper.DoScormSetValueCall(CurrentKeysScorm["SuspendData"], GetSerializedSuspendData(),
-                CallbackObjectName, "SuspendDataCallback");
+            // The attempt count is bumped and written back once the suspend data reply has arrived
+            // in GetSuspendDataCallback.
         }
 
         //Debug Console
@@ -349,6 +345,8 @@ namespace SYDENOR.VTS.PL.SP.Scorm
             if (string.IsNullOrEmpty(ret) || ret == "false")
             {
                 SuspendData.Create(null);
+                SuspendData.AttemptCount.Value++;
+                SetSuspendData();
                 return;
             }
 
@@ -363,6 +361,9 @@ namespace SYDENOR.VTS.PL.SP.Scorm
                 // previous progress is lost rather than the session failing.
                 SuspendData = DataObject.Create<ScormSuspendData>();
             }
+
+            SuspendData.AttemptCount.Value++;
+            SetSuspendData();
         }
 
         //Callback for setValue suspend data
