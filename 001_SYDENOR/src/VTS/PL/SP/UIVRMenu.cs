@@ -65,7 +65,8 @@ namespace SYDENOR.VTS.PL.SP
 
         public void SwitchState()
         {
-            DisplayMenu(!_openMenuToggle.isOn);
+            _openMenuToggle.SetIsOnWithoutNotify(!_openMenuToggle.isOn);
+            DisplayMenu(_openMenuToggle.isOn);
         }
 
         /// <summary>
