@@ -48,12 +48,12 @@ namespace SYDENOR.VTS.PL
                     count++;
             }
 
-            // Plural form and bar use activeBadgesIDs.Count, but the label shows count, the IDs
+            // Plural form uses activeBadgesIDs.Count, but the label and bar use count, the IDs
             // that match listed badges. E.g. 3 active IDs but only 2 in this list gives "2 / 5"
-            // with a bar at 0.6. An empty badges list divides by zero.
+            // with a bar at 0.4. An empty badges list gives an empty bar.
             string locKey = Loc.GetPluralKey("Badges_EarnedCount", activeBadgesIDs.Count);
             _progressLabel.text = Loc.Format(locKey, count, badges.Count);
-            _progressBar.anchorMax = new Vector2((float)activeBadgesIDs.Count / (float)badges.Count, 1);
+            _progressBar.anchorMax = new Vector2(badges.Count > 0 ? (float)count / (float)badges.Count : 0f, 1);
             // Resets the offset so the bar width comes only from the anchor ratio.
             _progressBar.offsetMax = Vector2.zero;
 
