@@ -166,7 +166,7 @@ namespace SYDENOR.VTS.PL {
                 ProjectInfo pi = VTSEngine.Instance.ProjectInfo;
                 // If the failed project is the one just downloaded, asking to redownload it again
                 // is skipped.
-                if (_vtsPlayerMulti.PIC_ToDelete != null && _vtsPlayerMulti.LastPicDownloadedPlayerProjectID == ((ProjectInfoController)pi.ProjectInfoController).PlayerProjectID) {
+                if (_vtsPlayerMulti != null && _vtsPlayerMulti.PIC_ToDelete != null && _vtsPlayerMulti.LastPicDownloadedPlayerProjectID == ((ProjectInfoController)pi.ProjectInfoController).PlayerProjectID) {
                     _vtsPlayer.DisplayError("PersistentSceneryLoadFail_Message");
                 }
                 else {
@@ -192,7 +192,7 @@ namespace SYDENOR.VTS.PL {
 
             // Kept to detect whether a new texture was actually assigned.
             Texture oldTex = _background.texture;
-            if (MediaManager.IsGif(_project.MenuBackground.Value)) {
+            if (backgroundMedia != null && MediaManager.IsGif(_project.MenuBackground.Value)) {
                 if (_animatedGifPlayer == null) {
                     _animatedGifPlayer = _background.gameObject.GetOrAddComponent<AnimatedGifPlayer>();
                 }
@@ -215,8 +215,8 @@ namespace SYDENOR.VTS.PL {
             MediaElement soundMedia = MediaManager.Instance.GetMediaByPath(_project.MenuSound.Value);
             if (soundMedia != null) {
                 yield return MediaManager.Instance.LoadMedia(soundMedia);
-                // Waits until the clip has a length or has finished loading before playing it.
-                while (soundMedia.clip.length <= 0 && soundMedia.clip.loadState != AudioDataLoadState.Loaded) {
+                // Waits until the clip has a length or has finished or failed loading before playing it.
+                while (soundMedia.clip.length <= 0 && soundMedia.clip.loadState != AudioDataLoadState.Loaded && soundMedia.clip.loadState != AudioDataLoadState.Failed) {
                     yield return null;
                 }
                 _menuMusicPlayer.clip = soundMedia.clip;

@@ -18,7 +18,8 @@ namespace UnityEngine
     public enum AudioDataLoadState
     {
         Unloaded,
-        Loaded
+        Loaded,
+        Failed
     }
 
     /// <summary>

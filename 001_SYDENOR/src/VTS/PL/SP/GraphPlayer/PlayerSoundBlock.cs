@@ -222,8 +222,8 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
 
         IEnumerator PlaySoundWhenLoaded()
         {
-            // Waits while the clip has no length and is not yet loaded.
-            while (_audioSource.clip.length <= 0 && _audioSource.clip.loadState != AudioDataLoadState.Loaded)
+            // Waits while the clip has no length and has not yet loaded or failed to load.
+            while (_audioSource.clip.length <= 0 && _audioSource.clip.loadState != AudioDataLoadState.Loaded && _audioSource.clip.loadState != AudioDataLoadState.Failed)
                 yield return null;
             _audioSource.Play();
 
