@@ -196,6 +196,10 @@ namespace SYDENOR.VTS.PL
                 };
             }
             
+            // Saved games are read here so ShouldAutoLaunch can see finished games.
+            if (!VTSEngine.IsPerformOnlineMode && !UseScorm)
+                SavedGames = GameData.RetrieveSavedGame(project.UniqueID.Value, ref _savePath, UseScorm);
+
             Scenario firstScenario = null;
 
             // For VR projects, or when the project launches automatically, play goes straight to
