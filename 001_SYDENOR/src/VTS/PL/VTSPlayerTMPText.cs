@@ -78,6 +78,10 @@ namespace SYDENOR.VTS.PL
 		{
 			this._underlay = value;
 			this.UpdateFont();
+			if(!value)
+			{
+				this._text.SetShadow(false);
+			}
 		}
 	}
 }
