@@ -64,7 +64,7 @@ namespace SYDENOR.VTS.PLM.Menu
         {
             if (_menu != null)
             {
-                Destroy(_menu);
+                Destroy(_menu.gameObject);
             }
             _menu = Prefabs.Instantiate<UIPlayerMultiMenu>();
             _menu.Init();
