@@ -42,9 +42,9 @@ namespace SYDENOR.VTS.PLM
 
             if (_query.TryGetValue(SESSION_ARG, out object sessionValue) && _query.TryGetValue(ORGID_ARG, out object orgValue))
             {
-                // Short-circuit: when filtersession is present, ppi is not looked up, so
-                // PlayerProjectInfo stays null even if ppi was sent.
-                if(_query.TryGetValue(FILTERSESSIONID_ARG, out object isSessionFilter) || _query.TryGetValue(PPI_ARG, out foundValue))
+                // Both keys are looked up, so ppi is read even when filtersession is
+                // present.
+                if(_query.TryGetValue(FILTERSESSIONID_ARG, out object isSessionFilter) | _query.TryGetValue(PPI_ARG, out foundValue))
                 {
                     OrgID = orgValue.ToInt();
                     consoleItem.Add(ELogType.Info, "OrgId", OrgID.ToString());
