@@ -113,6 +113,8 @@ namespace SYDENOR.VTS.PLM.PageHome
 
         private void Start() {
             _projectDirectory = Path.Combine(VTSPaths.VtsDirectory, "PlayerProjects/");
+            _ios = Application.platform == RuntimePlatform.IPhonePlayer;
+            _android = Application.platform == RuntimePlatform.Android;
 
             _vtsPlayer = PersistentSingleton<VTSPlayer>.Instance;
 
@@ -534,7 +536,7 @@ namespace SYDENOR.VTS.PLM.PageHome
                     _vtsPlayer.ProjectGameState = DataObject.Create<GameState>(performProject.SavedGame);
                 }
                 if (performProject.SavedVariables != null && performProject.SavedVariables.Count > 0) {
-                    performProject.SavedVariables = new DictionaryData();
+                    _vtsPlayer.ProjectSavedVars = performProject.SavedVariables;
                 }
             }
 
@@ -822,7 +824,7 @@ namespace SYDENOR.VTS.PLM.PageHome
             }
 
             if (importedInfo.InfoController == null) {
-                importedInfo.InfoController = concernedProjectControllers.First();
+                importedInfo.InfoController = concernedProjectControllers.FirstOrDefault();
             }
 
             if (importedInfo.InfoController != null && importedInfo.AskReplace) {
