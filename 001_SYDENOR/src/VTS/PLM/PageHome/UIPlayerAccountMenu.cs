@@ -71,8 +71,8 @@ namespace SYDENOR.VTS.PLM.PageHome
 
             _changePasswordButton.AddListener(OpenChangePassword);
 
-            // Hidden when the option is off or when CanChangePassword is true, as the code states.
-            if (!VTSPlayer.Instance.AdditionalConfig.ChangePasswordIsEnabled.Value || _accountManager.CanChangePassword)
+            // Hidden when the option is off or when CanChangePassword is false, as the code states.
+            if (!VTSPlayer.Instance.AdditionalConfig.ChangePasswordIsEnabled.Value || !_accountManager.CanChangePassword)
             {
                 _changePasswordButton.gameObject.SetActive(false);
             }
