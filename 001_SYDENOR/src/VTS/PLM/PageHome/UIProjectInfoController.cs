@@ -562,11 +562,11 @@ namespace SYDENOR.VTS.PLM.PageHome
             if (_leaderboardButton != null)
                 _leaderboardButton.gameObject.SetActive(Target.HasPerformData && Target.HasLeaderboard && !Target.PerformLocked && State == EProjectState.Playable);
 
-            // With the suppression option off, only local projects can be deleted; with it on, the
+            // With the suppression option on, only local projects can be deleted; with it off, the
             // button stays hidden.
             bool isLocalProject = !Target.IsWebData;
             bool canDisplayDeleteButton = false;
-            if (!VTSPlayer.Instance.AdditionalConfig.ProjectSuppressionOption.Value)
+            if (VTSPlayer.Instance.AdditionalConfig.ProjectSuppressionOption.Value)
             {
                 canDisplayDeleteButton = isLocalProject;
             }
