@@ -59,7 +59,7 @@ namespace SYDENOR.VTS.PLM
                     break;
                 default:
                     LogErrorConsoleAndDebug(uriCommand, "Command not recognized");
-                    break;
+                    return;
             }
             if(_currentCommand != null)
                 StartCoroutine(ParseAfterInit(_currentCommand, uriCommand, priority));
