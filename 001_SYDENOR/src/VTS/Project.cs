@@ -852,9 +852,14 @@ namespace SYDENOR.VTS
             // Expired and deprecated voices are never candidates.
             voices.RemoveAll(V => V.IsExpired || V.IsDeprecated);
 
+            if(voices.Count == 0)
+            {
+                return;
+            }
+
             Voice voice = null;
             // When every remaining voice is a studio voice, the first one is taken, not a random
-            // one. TrueForAll also returns true for an empty list.
+            // one.
             if(voices.TrueForAll(v => v.IsStudio))
             {
                 // Only studios voices
@@ -922,9 +927,10 @@ namespace SYDENOR.VTS
             for (int i = 0; i < characters.Count; ++i)
             {
                 Character character = characters[i];
-                // Indexes ContextCharacters directly with the current context ID, unlike
-                // GetContextCharacter, which creates missing entries.
-                if (character.ContextCharacters[ContextID.Value].HasSyntheticVoice())
+                // Looks up ContextCharacters directly with the current context ID and skips
+                // missing entries, unlike GetContextCharacter, which creates them.
+                ContextCharacter contextCharacter;
+                if (character.ContextCharacters.TryGetValue(ContextID.Value, out contextCharacter) && contextCharacter.HasSyntheticVoice())
                 {
                     list.Add(GetCharacterName(character));
                 }
