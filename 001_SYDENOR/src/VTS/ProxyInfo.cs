@@ -106,8 +106,8 @@ namespace SYDENOR.VTS
 			}
 			else if (choice == EProxyMode.Default)
 			{
-				// This cast throws if the system proxy is not a WebProxy.
-				VTSWebRequest.Proxy = (WebProxy)WebRequest.GetSystemWebProxy();
+				// Falls back to no proxy if the system proxy is not a WebProxy.
+				VTSWebRequest.Proxy = WebRequest.GetSystemWebProxy() as WebProxy;
 			}
 			else
 			{
