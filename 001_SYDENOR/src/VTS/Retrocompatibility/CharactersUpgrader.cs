@@ -390,7 +390,7 @@ namespace SYDENOR.VTS.Retrocompatibility
         private StringData GetOldVoiceID(string avatarID, string oldLanguageID)
         {
             DictionaryData charVoices;
-            if (UsedVoices.TryGetDictionary(avatarID, out charVoices))
+            if (UsedVoices != null && UsedVoices.TryGetDictionary(avatarID, out charVoices))
             {
                 return charVoices.TryGet<StringData>(oldLanguageID);
             }
