@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -46,6 +47,7 @@ namespace SYDENOR.VTS.Retrocompatibility
 		/// polling for completion.
 		/// </summary>
 		public static object _lockObject = new System.Object();
+		private int _runningThreads;
 
 		public const string UsedVoicesKey = "UsedVoices";
 
@@ -255,6 +257,8 @@ namespace SYDENOR.VTS.Retrocompatibility
 				// is set, before any WAV file exists. Callers must poll IsThreadWorking to know
 				// when the conversion has finished.
 				System.Threading.Thread thread = new System.Threading.Thread(() => {
+					try
+					{
 					string[] fileEntries = Directory.GetFiles(SoundDirectory,"*.mp3",SearchOption.AllDirectories);
 
 					for (int i = 0; i < fileEntries.Length; i++) {
@@ -268,9 +272,15 @@ namespace SYDENOR.VTS.Retrocompatibility
 						info.SetProgress((float)(i+1f)/(float)fileEntries.Length);
 					}
 					
+					}
+					catch (Exception e)
+					{
+						Utils.LogError("Cannot convert sounds:" + e.Message);
+					}
 					lock(_lockObject)
 					{
-						IsThreadWorking = false;
+						_runningThreads--;
+						IsThreadWorking = _runningThreads > 0;
 					}
 
 					info.SetFinished();
@@ -278,6 +288,7 @@ namespace SYDENOR.VTS.Retrocompatibility
 
 				lock(_lockObject)
 				{
+					_runningThreads++;
 					IsThreadWorking = true;
 				}
 
@@ -463,13 +474,15 @@ namespace SYDENOR.VTS.Retrocompatibility
 						PersistentSingleton<MediaManager>.Instance.Write();
 						lock (_lockObject)
 						{
-							IsThreadWorking = false;
+							_runningThreads--;
+							IsThreadWorking = _runningThreads > 0;
 						}
 						info.SetFinished();
 					});
 
 					lock (_lockObject)
 					{
+						_runningThreads++;
 						IsThreadWorking = true;
 					}
 
@@ -683,7 +696,7 @@ namespace SYDENOR.VTS.Retrocompatibility
 						{
 							string xSizeExpr = zone.XSizeExpression.Value;
 							if (string.IsNullOrEmpty(xSizeExpr))
-								xSizeExpr = zone.XSizeData.Value.ToString();
+								xSizeExpr = zone.XSizeData.Value.ToString(CultureInfo.InvariantCulture);
 
 							float x = zone.Position.x;
 							// Only screen-relative zones with an expression are re-anchored. A
@@ -703,7 +716,7 @@ namespace SYDENOR.VTS.Retrocompatibility
 
 							// The expression is wrapped so that it evaluates to the same pixel
 							// mapping as the numeric position above, measured from the anchor's x.
-							zone.XPosExpression.Value = "((" + zone.XPosExpression.Value + ") - " + zone.AnchorMin.x + ") * (1 - ("+xSizeExpr+")) * " + sizeRef.x;
+							zone.XPosExpression.Value = "((" + zone.XPosExpression.Value + ") - " + zone.AnchorMin.x.ToString(CultureInfo.InvariantCulture) + ") * (1 - ("+xSizeExpr+")) * " + sizeRef.x.ToString(CultureInfo.InvariantCulture);
 							
 							hasInteractiveZoneExpression = true;
 						}
@@ -712,9 +725,9 @@ namespace SYDENOR.VTS.Retrocompatibility
 						{
 							string ySizeExpr = zone.YSizeExpression.Value;
 							if (string.IsNullOrEmpty(ySizeExpr))
-								ySizeExpr = zone.YSizeData.Value.ToString();
+								ySizeExpr = zone.YSizeData.Value.ToString(CultureInfo.InvariantCulture);
 							
-							zone.YPosExpression.Value = "-((" + zone.YPosExpression.Value + ") - 0.5) * (1 - (" + ySizeExpr + ")) * " + sizeRef.y;
+							zone.YPosExpression.Value = "-((" + zone.YPosExpression.Value + ") - 0.5) * (1 - (" + ySizeExpr + ")) * " + sizeRef.y.ToString(CultureInfo.InvariantCulture);
 
 							hasInteractiveZoneExpression = true;
 						}
