@@ -210,6 +210,8 @@ namespace SYDENOR.VTS.SceneMedia
             {
                 case EBackgroundColor.Black: { col = Color.black; } break;
                 case EBackgroundColor.White: { col = Color.white; } break;
+                // NoChange keeps the current background color and stored value.
+                case EBackgroundColor.NoChange: return;
                 case EBackgroundColor.Alpha:
                 default: { col = Color.clear; } break;
             }
