@@ -129,11 +129,12 @@ namespace SYDENOR.VTS.SceneMedia
 		}
 
 		/// <summary>
-		/// Requires Init to have set the camera.
+		/// Does nothing until Init has set the camera.
 		/// </summary>
 		private void RefreshPositionToCamera()
 		{
-
+			if (_camera == null)
+				return;
 			RefreshPosition(_camera.GetTransform());
 		}
 
