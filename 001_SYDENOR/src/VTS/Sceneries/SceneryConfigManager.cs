@@ -26,9 +26,11 @@ namespace SYDENOR.VTS.Sceneries
 
 			// The probe is cleared then refilled from the ambient color and the light, and
 			// DynamicGI recomputes the environment so lighting matches the new light.
-			RenderSettings.ambientProbe.Clear();
-			RenderSettings.ambientProbe.AddAmbientLight(RenderSettings.ambientLight);
-			RenderSettings.ambientProbe.AddDirectionalLight(_dirLight.transform.eulerAngles, _dirLight.color, _dirLight.intensity);
+			var probe = RenderSettings.ambientProbe;
+			probe.Clear();
+			probe.AddAmbientLight(RenderSettings.ambientLight);
+			probe.AddDirectionalLight(_dirLight.transform.eulerAngles, _dirLight.color, _dirLight.intensity);
+			RenderSettings.ambientProbe = probe;
 			DynamicGI.UpdateEnvironment();
 		}
 
@@ -80,9 +82,11 @@ namespace SYDENOR.VTS.Sceneries
 			_dirLight.transform.eulerAngles = new Vector3(53f, 55f, 73f);
 			_dirLight.shadowStrength = 1f;
 
-			RenderSettings.ambientProbe.Clear();
-			RenderSettings.ambientProbe.AddAmbientLight(RenderSettings.ambientLight);
-			RenderSettings.ambientProbe.AddDirectionalLight(_dirLight.transform.eulerAngles, _dirLight.color, _dirLight.intensity);
+			var probe = RenderSettings.ambientProbe;
+			probe.Clear();
+			probe.AddAmbientLight(RenderSettings.ambientLight);
+			probe.AddDirectionalLight(_dirLight.transform.eulerAngles, _dirLight.color, _dirLight.intensity);
+			RenderSettings.ambientProbe = probe;
 			DynamicGI.UpdateEnvironment();
 		}
 	}
