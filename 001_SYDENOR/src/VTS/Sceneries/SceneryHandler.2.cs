@@ -85,8 +85,8 @@ namespace SYDENOR.VTS.Sceneries
         /// </summary>
         public IEnumerator LoadScenery(ISceneryConfig scenery, Camera camera, bool activeOnInstantiate)
         {
-	        // A fresh lock object per call marks this load; DisposeAllContents removes only the
-	        // latest one, held in _currentLock.
+	        // A fresh lock object per call marks this load; DisposeAllContents removes all of
+	        // them. The latest one is held in _currentLock.
 	        var lockObject = new object();
 	        _currentLock = lockObject;
 	        _loadLocks.Add(lockObject);
@@ -342,7 +342,7 @@ namespace SYDENOR.VTS.Sceneries
         {
 	        // Cancels any LoadScenery still running so it will not instantiate after this
 	        // teardown.
-	        _loadLocks.Remove(_currentLock);
+	        _loadLocks.Clear();
 	        _currentLock = null;
 
 			// Iterates over a copy, as stopping a tweener may change _activeTweener.
