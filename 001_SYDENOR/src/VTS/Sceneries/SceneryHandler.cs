@@ -140,7 +140,7 @@ namespace SYDENOR.VTS.Sceneries
 					heshset.Add(elem.Value);
 				DestroyObjects(heshset, immediate, disposeNow);
 				// NOTE: CharactersAvatarUsed Is needed here to destroy avatar to remove animator (can do memory crashed)
-				DestroyObjects(CharactersAvatarUsed.Values.Select(x => x).ToList(), immediate, disposeNow, onComplete: onComplete);
+				DestroyObjects(CharactersAvatarUsed.Values.Select(x => x).ToList(), immediate, disposeNow);
 			}
 			AvatarsUsed.Clear();
 			CharactersAvatarUsed.Clear();
@@ -194,6 +194,9 @@ namespace SYDENOR.VTS.Sceneries
 			Camera = null;
 			CameraController = null;
 			CharacterPositions = null;
+
+			if (onComplete != null)
+				onComplete();
 		}
 
 		private void DestroyObjects(IEnumerable<UnityEngine.Object> objects, bool immediate, bool disposeNow, bool clearCache = false, Action onComplete = null)
