@@ -15,6 +15,9 @@ namespace SYDENOR.VTS
 		public SharedProjectPersistentData(Project project) : base("ProjectsPersistentData", GetFileName(project))
 		{
 			_project = project;
+			// Create ran from the base constructor before the project was known; rebuild the
+			// variables now that it is set.
+			Create(false);
 
 			// The IO target must be set before reading, since the file name depends on the account
 			// and the project.
