@@ -208,6 +208,7 @@ namespace SYDENOR.VTS
                 yield break;
 
             var trace = TraceDataList.LoadFromFile(filepath);
+            long uploadedLength = new FileInfo(filepath).Length;
             string serializedString = trace.Serialize();
             if (string.IsNullOrEmpty(serializedString))
                 yield break;
@@ -226,15 +227,33 @@ namespace SYDENOR.VTS
             // The file is deleted on success or on code 4001; other errors keep it for a later
             // retry.
             if (!request.HasError)
-                File.Delete(filepath);
+                DeleteUploaded(filepath, uploadedLength);
 
             else if (request.HttpCode == 4001)
             {
-                File.Delete(filepath);
+                DeleteUploaded(filepath, uploadedLength);
                 Utils.Log("User/Machine/License not found. File is deleted.");
             }
             else
                 Utils.LogError(request.HttpCode + ": " + request.Result);
+        }
+
+        /// <summary>
+        /// Removes the uploaded part of a file, keeping any events appended after it was read.
+        /// </summary>
+        private static void DeleteUploaded(string filepath, long uploadedLength)
+        {
+            if (!File.Exists(filepath))
+                return;
+            byte[] all = File.ReadAllBytes(filepath);
+            if (all.Length <= uploadedLength)
+            {
+                File.Delete(filepath);
+                return;
+            }
+            byte[] rest = new byte[all.Length - uploadedLength];
+            Array.Copy(all, uploadedLength, rest, 0, rest.Length);
+            File.WriteAllBytes(filepath, rest);
         }
 
         /// <summary>
