@@ -400,6 +400,8 @@ namespace SYDENOR.VTS {
 
         void VideoPlayer_prepareCompleted(VideoPlayer source) {
             // Replaces the placeholder texture with one matching the decoded video size.
+            if (VideoPlayer.targetTexture != null)
+                VideoPlayer.targetTexture.Release();
             VideoPlayer.targetTexture = new RenderTexture((int)VideoPlayer.texture.width, (int)VideoPlayer.texture.height, 0);
             VideoIsReady = true;
             _videoImage.texture =  source.targetTexture;
@@ -710,6 +712,8 @@ namespace SYDENOR.VTS {
         public void Dispose() {
             if (VideoPlayer != null)
                 VideoPlayer.Stop();
+            if (VideoPlayer != null && VideoPlayer.targetTexture != null)
+                VideoPlayer.targetTexture.Release();
 
             // Unsubscribes from the persistent object, which outlives this player.
             UnityPersistent.Instance.OnScreenResolutionChanged -= ResizeProgressPanel;
