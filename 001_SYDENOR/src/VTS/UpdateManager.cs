@@ -120,7 +120,7 @@ namespace SYDENOR.VTS
                                     else
                                         next?.Invoke();
                                 }
-                                else if (!displayPopup)
+                                else
                                     next?.Invoke();
                                 // Cleared so the final invoke below does not run it a second time;
                                 // the popup or the branch above owns it.
@@ -146,7 +146,7 @@ namespace SYDENOR.VTS
             if (force)
             {
                 if (!string.IsNullOrEmpty(errorLabel) || !UpdateAvailable)
-                    UIDialog.Show(UpdateAvailable ? "Update_Popup_ErrorUpdate" : "Update_Popup_NoUpdate");
+                    UIDialog.Show(!string.IsNullOrEmpty(errorLabel) ? "Update_Popup_ErrorUpdate" : "Update_Popup_NoUpdate");
             }
             UpdateChecked = true;
             CheckingUpdate = false;
