@@ -334,7 +334,7 @@ namespace SYDENOR.VTS
                 var selectable03Style = new Style("content", "main");
                 SetStyle("selectable03", new Style(selectable03Style));
                 SetStyle("selectable03_content", new Style(whiteContentStyle));
-                SetStyle("selectable02_content_hover", contentStyle);
+                SetStyle("selectable03_content_hover", contentStyle);
 
                 selectable03Style.disabledColorKey = "white";
                 SetStyle("selectable03_nodisabled", new Style(selectable03Style));
@@ -532,7 +532,7 @@ namespace SYDENOR.VTS
             SetStyle("ai_content", new Style("ai_content"));
             SetStyle("selectable_ai", new Style("transparent", "ai"));
             SetStyle("selectable_ai_content", new Style("white", "white", "white", "transparent_white"));
-            SetStyle("selectable_main_toggle_on", ai);
+            SetStyle("selectable_ai_toggle_on", ai);
             SetStyle("gray_ai", new Style("gray", "ai"));
             SetStyle("white_ai", new Style("white", "ai"));
 
