@@ -154,7 +154,7 @@ namespace SYDENOR.VTS
             });
 
             if (processInfo.HasError)
-                UIDialog.Show(processInfo.Error).SetErrorIcon();
+                UIDialog.ShowNotLoc(processInfo.Error).SetErrorIcon();
         }
 
         public static bool ExecuteFileOrFolderCommand(System.Action actionToExecute)
