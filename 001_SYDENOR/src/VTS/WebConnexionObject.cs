@@ -100,11 +100,12 @@ namespace SYDENOR.VTS
             if (!string.IsNullOrEmpty(key))
             {
                 _label.Localize(key);
-                // Always true, because the suffix makes the string non-empty. Each call also adds
-                // one more listener to the details button.
+                // Always true, because the suffix makes the string non-empty. Each call replaces
+                // the listener of the details button.
                 if (!string.IsNullOrEmpty(key + "_details"))
                 {
                     _details.interactable = true;
+                    _details.onClick.RemoveAllListeners();
                     _details.AddListener(() =>
                     {
                         ShowDetails(key + "_details");
