@@ -45,6 +45,29 @@ namespace SYDENOR.Tests
         }
 
         [Fact]
+        public void Localizer_WithReplacementOfAnotherType_StillFollowsAppLanguage()
+        {
+            LocalizationManager manager = LocalizationManager.Instance;
+            manager.AddLocalization(LocalizationManager.APP, CreateData());
+            var label = new UnityEngine.GameObject("Label").AddComponent<TMPro.TextMeshProUGUI>();
+            try
+            {
+                var localizer = label.gameObject.AddComponent<UILocalizer>();
+                localizer.Set("Hello");
+                localizer.SetReplacementTextGetter(() => "?", "PROJECT");
+                Assert.Equal("Bonjour", label.text);
+
+                manager.SetLanguage(LocalizationManager.APP, "EN");
+                Assert.Equal("Hello", label.text);
+            }
+            finally
+            {
+                UnityEngine.Object.DestroyImmediate(label.gameObject);
+                manager.RemoveLocalization(LocalizationManager.APP);
+            }
+        }
+
+        [Fact]
         public void MissingTexts_GiveEmpty_MissingLanguageChainThrows()
         {
             LocalizationData data = CreateData();
