@@ -40,7 +40,7 @@ namespace SYDENOR
             _width  = (int) rect.GetRect().width;
             _height = (int) rect.GetRect().height;
 
-            if (_sourceImages[0].targetGraphic.mainTexture == null || forceGenerateTexture)
+            if (((RawImage) _sourceImages[0].targetGraphic).texture == null || forceGenerateTexture)
                 ((RawImage) _sourceImages[0].targetGraphic).texture = GenerateTexture(_width, _height);
         }
 
