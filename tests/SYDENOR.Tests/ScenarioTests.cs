@@ -177,6 +177,32 @@ namespace SYDENOR.Tests
         }
 
         [Fact]
+        public void AutoLaunchFirstTime_AfterAFinishedGame_OpensTheHomePageInstead()
+        {
+            var scenario = _harness.NewScenario(out var project);
+            project.AutoLaunchFirstTime.Value = true;
+            var graph = scenario.Graph;
+            var start = graph.AddBlock<ScenarioStartBlock>(Vector2.zero);
+            var scene = _harness.AddScene(graph);
+            var end = graph.AddBlock<ScenarioEndBlock>(Vector2.zero);
+            graph.AddLink(start, scene);
+            graph.AddLink(scene, end);
+            _harness.Write(project);
+
+            // First start: the scenario launches by itself and its finished game is saved.
+            _harness.Play();
+            Assert.True(_harness.Ended);
+            Assert.True(VTSPlayer.Instance.LastGameSaved);
+
+            // Second start of the player, its saved games not read yet (as VTSPlayer.Init leaves them):
+            // a finished game exists on disk, so the home page opens instead.
+            VTSPlayer.Instance.SavedGames = new System.Collections.Generic.List<GameData>();
+            _harness.Launch();
+            Assert.False(_harness.RunUntil(() => _harness.Main != null, 600));
+            Assert.Equal("ProjectMenuScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
         public void OldProject_IsUpgradedOnLoadThenPlays()
         {
             var scenario = _harness.NewScenario(out var project);
