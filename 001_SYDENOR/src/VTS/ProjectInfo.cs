@@ -323,8 +323,8 @@ namespace SYDENOR.VTS
 			usedAssets.AddRange(project.GetUsedAvatars());
 
 			var usedSceneries = project.GetUsedCSceneries();
-			// Removes only one null entry, so scenery slots without a catalog scenery are not all
-			// filtered out by this call.
+			// The set holds at most one null, so this one call filters out every scenery slot
+			// without a catalog scenery.
 			usedSceneries.Remove(null);
 			usedAssets.AddRange(usedSceneries);
 
