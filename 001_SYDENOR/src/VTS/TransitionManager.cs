@@ -16,7 +16,7 @@ namespace SYDENOR.VTS
         public string _levelToLoad;
         public Color _color;
         public bool _keepFilled;
-        public float _fadeDuration = 0.35f;
+        public float _fadeDuration = TransitionManager.DEFAULT_FADE_DURATION;
         public bool _textualizedTransition;
         public Action _callback;
     }

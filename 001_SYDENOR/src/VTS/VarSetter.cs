@@ -51,12 +51,12 @@ namespace SYDENOR.VTS
             {
                 if (variableNameIsNotEmpty)
                 {
-                    displayString = VariableName.Value + " ◀ " + UNKNOWN_VALUE;
+                    displayString = VariableName.Value + ASSIGN_STRING + UNKNOWN_VALUE;
                 }
                 else
                 {
                     expressionOffset = UNKNOWN_VALUE.Length + ASSIGN_STRING.Length;
-                    displayString = UNKNOWN_VALUE + " ◀ " + Expression.Value;
+                    displayString = UNKNOWN_VALUE + ASSIGN_STRING + Expression.Value;
                 }
             }
         }

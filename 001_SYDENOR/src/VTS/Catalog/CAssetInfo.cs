@@ -25,8 +25,7 @@ namespace SYDENOR.VTS.Catalog
 		}
 
 		/// <summary>
-		/// Local assets below this version are flagged as needing an update; the constructor
-		/// repeats the same literal.
+		/// Local assets below this version are flagged as needing an update.
 		/// </summary>
 		public const string MIN_CATALOG_ITEM_VERSION = "2.0.0";
 
@@ -158,7 +157,7 @@ namespace SYDENOR.VTS.Catalog
 			}
 			this.IsDownloaded = true;
 			this.IsComplete = source.AllFilesExists();
-			this.NeedUpdate = (Utils.CompareVersion(this.Version, "2.0.0") < 0);
+			this.NeedUpdate = (Utils.CompareVersion(this.Version, MIN_CATALOG_ITEM_VERSION) < 0);
 			this.TriggerStateChanged();
 		}
 

@@ -92,7 +92,7 @@ namespace SYDENOR.VTS.Login
 					{
 						// Only codes 4017 and 4018 show an error, but every error that is not
 						// taken over still resets the account.
-						if (request.HttpCode == 4017 || request.HttpCode == 4018)
+						if (request.HttpCode == 4017 || request.HttpCode == VTSWebRequest.TOKEN_IS_INVALID)
 						{
 							ShowError(true, request.ErrorLabel);
 						}

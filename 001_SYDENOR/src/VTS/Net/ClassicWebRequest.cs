@@ -120,7 +120,7 @@ namespace SYDENOR.VTS.Net
 
 	    protected override int GetHttpCodeFromMessage(string param = null)
 	    {
-		    int httpCode = 200;
+		    int httpCode = REQUEST_SUCCEED_CODE;
 		    if (!string.IsNullOrEmpty(param))
 		    {
 			    if (param.Equals("Cannot resolve destination host")||param.Contains("Unable to resolve host"))
@@ -128,7 +128,7 @@ namespace SYDENOR.VTS.Net
 				    return TIMEOUT;
 			    }
 		    }
-		    if (_unityWebRequest.responseCode != 200)
+		    if (_unityWebRequest.responseCode != REQUEST_SUCCEED_CODE)
 		    {
 			    int res = GetErrorCodeFromResult();
 			    if (res != 0) return res;

@@ -258,7 +258,7 @@ namespace SYDENOR.VTS.Net
 
         protected override int GetHttpCodeFromMessage(string param = null)
         {
-	        int httpCode = 200;
+	        int httpCode = REQUEST_SUCCEED_CODE;
 	        
 	        if (!string.IsNullOrEmpty(param))
 	        {

@@ -320,7 +320,7 @@ namespace SYDENOR.VTS.Net
         {
 	        // The default is success: 200 is returned unless an error code or a known
 	        // host-resolution message is found.
-	        var codevalue = 200;
+	        var codevalue = REQUEST_SUCCEED_CODE;
 	        if (_response.Count > 0)
 	        {
 		        // The first response line takes precedence over the message passed in.

@@ -413,7 +413,7 @@ namespace SYDENOR.VTS.Net
 
         public bool RequestIsTimeOut()
         {
-            return HttpCode == TIMEOUT || HttpCode == NOINTERNET_CODE || HttpCode == 0;
+            return HttpCode == TIMEOUT || HttpCode == NOINTERNET_CODE || HttpCode == NOINTERNET_CODE_BIS;
         }
 
         /// <summary>
@@ -475,7 +475,7 @@ namespace SYDENOR.VTS.Net
                     Utils.LogWarning("Trying to reconnect to internet");
                     yield return WaitResult();
                     int httpCode = GetHttpCodeFromMessage();
-                    InternetIsOk = httpCode == TIMEOUT || httpCode == NOINTERNET_CODE || httpCode == 0;
+                    InternetIsOk = httpCode == TIMEOUT || httpCode == NOINTERNET_CODE || httpCode == NOINTERNET_CODE_BIS;
                     Utils.LogError("No internet connection detected");
 
                     ResetTimeOut();
@@ -604,7 +604,7 @@ namespace SYDENOR.VTS.Net
             }
 
             _httpCode = GetHttpCodeFromMessage(param);
-            if (_httpCode == 0) _httpCode = NOINTERNET_CODE;
+            if (_httpCode == NOINTERNET_CODE_BIS) _httpCode = NOINTERNET_CODE;
         }
         private void ParseResult()
         {

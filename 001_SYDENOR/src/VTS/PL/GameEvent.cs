@@ -48,7 +48,7 @@ namespace SYDENOR.VTS.PL
                 if (list != null)
                 {
                     // Integer lists are joined by commas so they stay a single ';' field.
-                    _data.Add(list.ToStringList(','));
+                    _data.Add(list.ToStringList(COMMA));
                 }
                 else
                 {

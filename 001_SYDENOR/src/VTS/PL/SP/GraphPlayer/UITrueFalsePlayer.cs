@@ -313,7 +313,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
 			// With nothing to say, the result stays visible for 0.6 s before closing.
 			if (comment.IsEmptyForAllLanguages() && (!Model.ShowAnswers || sameScore))
 			{
-				Tweener.Begin(_propPanel, (0.3f * 2))
+				Tweener.Begin(_propPanel, (ANIM_DURATION * 2))
 					   .SetCallback(() => { CloseWithAnim(); });
 				return;
 			}
