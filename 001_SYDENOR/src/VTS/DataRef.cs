@@ -72,8 +72,7 @@ namespace SYDENOR.VTS
         public DataRef(Scenario scenario, Block block, AbstractData data)
         {
             Project = scenario.Project;
-            // The scenario id is cast to int because the stored ID type is not an int.
-            ScenarioID = (int)scenario.ID.Value;
+            ScenarioID = scenario.ID.Value;
 
             // With a null block the location stays at its default.
             if(block != null)

@@ -1433,7 +1433,7 @@ namespace SYDENOR.VTS
         /// </summary>
         public ISceneryConfig GetScenery(string sceneryID, bool useDefault = true)
         {
-            ISceneryConfig scenery = CatalogManager.GetScenery(sceneryID) as ISceneryConfig;
+            ISceneryConfig scenery = CatalogManager.GetScenery(sceneryID);
 
             if(scenery == null)
             {

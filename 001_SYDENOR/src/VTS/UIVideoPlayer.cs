@@ -402,7 +402,7 @@ namespace SYDENOR.VTS {
             // Replaces the placeholder texture with one matching the decoded video size.
             if (VideoPlayer.targetTexture != null)
                 VideoPlayer.targetTexture.Release();
-            VideoPlayer.targetTexture = new RenderTexture((int)VideoPlayer.texture.width, (int)VideoPlayer.texture.height, 0);
+            VideoPlayer.targetTexture = new RenderTexture(VideoPlayer.texture.width, VideoPlayer.texture.height, 0);
             VideoIsReady = true;
             _videoImage.texture =  source.targetTexture;
            

@@ -57,7 +57,7 @@ namespace SYDENOR.VTS.Avatars
 		/// <summary>
 		/// Returns -1 while no slot is bound.
 		/// </summary>
-		public int TargetLookAtSlotID => Slot == null ? -1 : (int)Slot.DefaultLookTargetSlot.Value;
+		public int TargetLookAtSlotID => Slot == null ? -1 : Slot.DefaultLookTargetSlot.Value;
 		private float _lastAnimTime;
 
 		public VTSAvatar Avatar { get; private set; }
@@ -318,7 +318,7 @@ namespace SYDENOR.VTS.Avatars
 
 				Avatar.Init(_camera, SlotID);
 
-				Avatar.InitLookAt((int)Slot.DefaultLookTargetSlot.Value);
+				Avatar.InitLookAt(Slot.DefaultLookTargetSlot.Value);
 
 				if (previousLayer >= 0)
 				{

@@ -83,7 +83,7 @@ namespace SYDENOR.VTS.Graphs
 		public void SetContainer<B>(B blockContainer) where B : Block, IGroupBlock
 		{
 			Parent = blockContainer.Owner;
-			BlockContainer = blockContainer as Block;
+			BlockContainer = blockContainer;
 		}
 
 		public List<Link> GetAllLinks(int blockId)

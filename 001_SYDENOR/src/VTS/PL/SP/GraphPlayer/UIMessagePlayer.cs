@@ -94,7 +94,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
 			// Set message text min height
 			canvasHeight = Mathf.Min(canvasHeight * 0.6f, canvasHeight - 190f);
 			float messageHeight = Mathf.Clamp(labelRect.rect.height, minTextHeight, canvasHeight);
-			((Component)_messageScroll).GetComponent<LayoutElement>().minHeight = messageHeight;
+			_messageScroll.GetComponent<LayoutElement>().minHeight = messageHeight;
 
 			_messageScroll.verticalNormalizedPosition = 1f;
 
