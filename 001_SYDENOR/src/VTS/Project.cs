@@ -1972,8 +1972,7 @@ namespace SYDENOR.VTS
             float userVolume = VTSPlayer.Instance.UserOptions.AmbientVolume.Value;
             // The menu sound is scaled by the user's ambient volume only. No global project volume
             // applies here.
-            float result = MenuSoundVolume.Value * userVolume;
-            return result;
+            return MenuSoundVolume.Value * userVolume;
 		}
         #endregion
     }

@@ -460,8 +460,7 @@ namespace SYDENOR.VTS
                 string languageKey = characterInCurrentContext.Language.Value;
                 string path = Path.Combine(Project.RootSoundDirectory, languageKey);
                 string fileName = spokenText.Reference + SoundTargetExtension;
-                string fullpath = Path.Combine(path, fileName);
-                return fullpath;
+                return Path.Combine(path, fileName);
             }
             return null;
         }

@@ -1015,8 +1015,7 @@ namespace SYDENOR.VTS.PL.SP
 			Character character = Project.GetCharacter(characterID);
 			ContextCharacter vcharacter = Project.GetCharacterForCurrentContext(characterID);
 			var spokenText = VoiceManager.GetSpokenText(character, Project.ContextID.Value, vcharacter, speech);
-			string pathWav = FileUtils.SlashCombine(Project.RootSoundDirectory, vcharacter.Language.Value, spokenText.Reference + VTSEngine.SoundTargetExtension);
-			return pathWav;
+			return FileUtils.SlashCombine(Project.RootSoundDirectory, vcharacter.Language.Value, spokenText.Reference + VTSEngine.SoundTargetExtension);
 		}
 
 		public IEnumerator PlayVoice(TextModel text, string characterID)
