@@ -67,7 +67,7 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
 
             if (string.IsNullOrEmpty(Model.ValidateButtonText.GetText().Value))
             {
-				// VTS-1336 hack: replace the whole label, because only the placeholder set by the translation is applied
+				// Replace the whole label, because only the placeholder set by the translation is applied
 				_validateLabel.text = Loc.Get("Continue").ToUpper();
 			}
             else
