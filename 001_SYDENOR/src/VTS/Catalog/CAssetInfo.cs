@@ -197,11 +197,11 @@ namespace SYDENOR.VTS.Catalog
 			this.OnlineVersion = info.Version.Value;
 			// Compared with the installed version, so an item that was never installed stays at
 			// "0.0.0" and reads as outdated against any higher online version.
-			bool flag = Utils.CompareVersion(this.Version, this.OnlineVersion) < 0;
+			bool needUpdate = Utils.CompareVersion(this.Version, this.OnlineVersion) < 0;
 			// Listeners are notified only when the update flag actually flips.
-			bool flag2 = flag != this.NeedUpdate;
-			this.NeedUpdate = flag;
-			if (flag2)
+			bool needUpdateChanged = needUpdate != this.NeedUpdate;
+			this.NeedUpdate = needUpdate;
+			if (needUpdateChanged)
 			{
 				this.TriggerStateChanged();
 			}
@@ -231,23 +231,23 @@ namespace SYDENOR.VTS.Catalog
 				if (typeof(T) == typeof(CAvatar))
 				{
 					this.Type = CAssetInfo.EType.Avatar;
-					string value = info.Category.Value;
-					if (value != null)
+					string category = info.Category.Value;
+					if (category != null)
 					{
-						if (value == "char3gen")
+						if (category == "char3gen")
 						{
 							this.BaseModel = EBaseModel.V2018;
 						}
-						else if (value == "char2gen")
+						else if (category == "char2gen")
 						{
 							this.BaseModel = EBaseModel.V2016;
 						}
 					}
 					// Type 1 is Man and 2 is Woman; any other value keeps the current gender.
-					int value2 = info.Type.Value;
-					if (value2 != 1)
+					int avatarType = info.Type.Value;
+					if (avatarType != 1)
 					{
-						if (value2 == 2)
+						if (avatarType == 2)
 						{
 							this.Gender = EGender.Woman;
 						}
@@ -260,12 +260,12 @@ namespace SYDENOR.VTS.Catalog
 				else if (typeof(T) == typeof(CScenery))
 				{
 					this.Type = CAssetInfo.EType.Scenery;
-					string value3 = info.Category.Value;
-					if (value3 == "scen360")
+					string category = info.Category.Value;
+					if (category == "scen360")
 					{
 						this.SceneryType = ESceneryType.Scenery360;
 					}
-					else if (value3 == "scenVR")
+					else if (category == "scenVR")
 					{
 						this.SceneryType = ESceneryType.Scenery360VR;
 					}
@@ -297,25 +297,25 @@ namespace SYDENOR.VTS.Catalog
 			this.variationName = "";
 			if (this.name.StartsWith("["))
 			{
-				int num = this.name.IndexOf(']');
+				int closingBracketIndex = this.name.IndexOf(']');
 				// A leading "[" with no "]" gives an index of -1 and makes Substring throw.
-				this.variationName = this.name.Substring(1, num - 1);
-				this.name = this.name.Substring(num + 1);
+				this.variationName = this.name.Substring(1, closingBracketIndex - 1);
+				this.name = this.name.Substring(closingBracketIndex + 1);
 			}
 			// The "RELEASED" tag is dropped, so released items show no variant.
 			if (this.variationName == "RELEASED")
 			{
 				this.variationName = "";
 			}
-			int num2 = this.name.LastIndexOf('_');
-			if (num2 != -1)
+			int underscoreIndex = this.name.LastIndexOf('_');
+			if (underscoreIndex != -1)
 			{
 				if (!string.IsNullOrEmpty(this.variationName))
 				{
 					this.variationName += " ";
 				}
-				this.variationName += this.name.Substring(num2 + 1);
-				this.name = this.name.Substring(0, num2);
+				this.variationName += this.name.Substring(underscoreIndex + 1);
+				this.name = this.name.Substring(0, underscoreIndex);
 			}
 			else
 			{
@@ -337,20 +337,20 @@ namespace SYDENOR.VTS.Catalog
 		/// </summary>
 		private void SetDisplayedTextsAvatars()
 		{
-			int num = this.name.LastIndexOf(" - ");
-			if (num != -1)
+			int separatorIndex = this.name.LastIndexOf(" - ");
+			if (separatorIndex != -1)
 			{
 				if (!string.IsNullOrEmpty(this.variationName))
 				{
 					this.variationName += " ";
 				}
-				this.variationName += this.name.Substring(num + 3);
-				this.name = this.name.Substring(0, num);
+				this.variationName += this.name.Substring(separatorIndex + 3);
+				this.name = this.name.Substring(0, separatorIndex);
 			}
-			num = this.name.IndexOf(" - ");
-			if (num != -1)
+			separatorIndex = this.name.IndexOf(" - ");
+			if (separatorIndex != -1)
 			{
-				this.name = this.name.Substring(0, num);
+				this.name = this.name.Substring(0, separatorIndex);
 			}
 		}
 
@@ -360,15 +360,15 @@ namespace SYDENOR.VTS.Catalog
 		/// </summary>
 		private void SetDisplayedTextsSceneries()
 		{
-			int num = this.name.LastIndexOf(" - ");
-			if (num != -1)
+			int separatorIndex = this.name.LastIndexOf(" - ");
+			if (separatorIndex != -1)
 			{
 				if (!string.IsNullOrEmpty(this.variationName))
 				{
 					this.variationName += " ";
 				}
-				this.variationName += this.name.Substring(0, num);
-				this.name = this.name.Substring(num + 3);
+				this.variationName += this.name.Substring(0, separatorIndex);
+				this.name = this.name.Substring(separatorIndex + 3);
 			}
 		}
 

@@ -117,10 +117,10 @@ namespace SYDENOR.VTS.Catalog
 			}
 			int major;
 			int minor;
-			int num;
-			if (int.TryParse(version.Substring(0, 2), out major) && int.TryParse(version.Substring(2, 3), out minor) && int.TryParse(version.Substring(5, 4), out num))
+			int patch;
+			if (int.TryParse(version.Substring(0, 2), out major) && int.TryParse(version.Substring(2, 3), out minor) && int.TryParse(version.Substring(5, 4), out patch))
 			{
-				return major.ToString() + "." + minor.ToString() + "." + num.ToString();
+				return major.ToString() + "." + minor.ToString() + "." + patch.ToString();
 			}
 			return null;
 		}
