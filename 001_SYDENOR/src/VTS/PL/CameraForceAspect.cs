@@ -37,38 +37,38 @@ namespace SYDENOR.VTS.PL
                 _target = GetComponent<Camera>();
             }
 
-            bool value = false;
-            float num = (float)Screen.width / (float)Screen.height;
+            bool forceMobileRatio = false;
+            float screenAspect = (float)Screen.width / (float)Screen.height;
             if (VTSPlayer.Exists)
             {
-                value = VTSPlayer.Instance.Project.ForceMobileRatio.Value;
+                forceMobileRatio = VTSPlayer.Instance.Project.ForceMobileRatio.Value;
             }
 
             // On mobile, a screen narrower than the target aspect takes the full screen at its own
             // ratio instead of bars, unless the project forces the mobile ratio.
-            if (AppInfos.PlayerMobile && num <= _target.aspect && !value)
+            if (AppInfos.PlayerMobile && screenAspect <= _target.aspect && !forceMobileRatio)
             {
-                _target.aspect = num;
+                _target.aspect = screenAspect;
                 _target.rect = new Rect(0f, 0f, 1f, 1f);
                 return;
             }
 
             // Ratio of screen aspect to target aspect; e.g. 2.0 screen over 16/9 target gives
             // 1.125, so width is 1/1.125 ≈ 0.889 and 0.056 is left as a bar on each side.
-            float num2 = num / _target.aspect;
-            float num3 = 1f;
-            float num4 = 1f;
-            if (num2 > 1f)
+            float relativeAspect = screenAspect / _target.aspect;
+            float viewportWidth = 1f;
+            float viewportHeight = 1f;
+            if (relativeAspect > 1f)
             {
-                num3 = 1f / num2;
+                viewportWidth = 1f / relativeAspect;
             }
             else
             {
-                num4 = num2;
+                viewportHeight = relativeAspect;
             }
 
             // The viewport is centred by splitting the unused space equally on both sides.
-            _target.rect = new Rect((1f - num3) / 2f, (1f - num4) / 2f, num3, num4);
+            _target.rect = new Rect((1f - viewportWidth) / 2f, (1f - viewportHeight) / 2f, viewportWidth, viewportHeight);
         }
     }
 }

@@ -29,13 +29,13 @@ namespace SYDENOR.VTS.PL
         public void ForceAspect()
         {
             // Default preview ratio when the device is Computer or no player exists.
-            float num = 16f / 9f;
-            bool value = false;
-            EPreviewDevice value2 = EPreviewDevice.Computer;
+            float aspect = 16f / 9f;
+            bool forceMobileRatio = false;
+            EPreviewDevice previewDevice = EPreviewDevice.Computer;
             if (VTSPlayer.Exists)
             {
-                value2 = VTSPlayer.Instance.Project.PreviewDevice.Value;
-                value = VTSPlayer.Instance.Project.ForceMobileRatio.Value;
+                previewDevice = VTSPlayer.Instance.Project.PreviewDevice.Value;
+                forceMobileRatio = VTSPlayer.Instance.Project.ForceMobileRatio.Value;
             }
 
             if (_target == null)
@@ -43,31 +43,31 @@ namespace SYDENOR.VTS.PL
                 _target = GetComponent<Camera>();
             }
 
-            Vector2 vector = new Vector2(Screen.width, Screen.height);
-            if (value2 != EPreviewDevice.Computer)
+            Vector2 previewSize = new Vector2(Screen.width, Screen.height);
+            if (previewDevice != EPreviewDevice.Computer)
             {
-                vector = CameraUtils.GetPreviewSize(value2);
+                previewSize = CameraUtils.GetPreviewSize(previewDevice);
                 // With ForceMobileRatio on, an iPad preview keeps its width and takes its height
                 // from 16:9 instead of the device ratio.
-                if (value && value2 == EPreviewDevice.IPad)
+                if (forceMobileRatio && previewDevice == EPreviewDevice.IPad)
                 {
-                    vector.y = vector.x / num;
+                    previewSize.y = previewSize.x / aspect;
                 }
                 else
                 {
-                    num = CameraUtils.GetDeviceAspectRatio(value2);
+                    aspect = CameraUtils.GetDeviceAspectRatio(previewDevice);
                 }
             }
-            else if (vector.x / vector.y > num)
+            else if (previewSize.x / previewSize.y > aspect)
             {
-                vector.x = vector.y * num;
+                previewSize.x = previewSize.y * aspect;
             }
             else
             {
-                vector.y = vector.x / num;
+                previewSize.y = previewSize.x / aspect;
             }
 
-            SetAspect(num, vector);
+            SetAspect(aspect, previewSize);
         }
 
         private void SetAspect(float screenRatio, Vector2 size)
