@@ -227,8 +227,8 @@ namespace SYDENOR.VTS.Login
                     break;
             }
             request.AddPostData("civility", civility);
-            string sma = PersistentSingleton<LocalizationManager>.Instance.GetLanguage("APP");
-            request.AddPostData("locale", sma.ToLower());
+            string appLanguage = PersistentSingleton<LocalizationManager>.Instance.GetLanguage("APP");
+            request.AddPostData("locale", appLanguage.ToLower());
             request.AddPostData("creation_source", "vts_editor");
             request.AddPostData("password", _newPassword.text, true);
 

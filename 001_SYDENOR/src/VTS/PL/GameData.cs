@@ -238,9 +238,9 @@ namespace SYDENOR.VTS.PL
                 {
                     // A score entry without a "Score" value counts as 0.
                     scoreData.TryGetInt("Score", out IntData data);
-                    int num = ((data != null) ? data.Value : 0);
-                    string @string = scoreData.GetString("ID");
-                    AddSkillScore(@string, num);
+                    int score = ((data != null) ? data.Value : 0);
+                    string skillId = scoreData.GetString("ID");
+                    AddSkillScore(skillId, score);
                 }
             }
         }
@@ -507,10 +507,10 @@ namespace SYDENOR.VTS.PL
             }
             else
             {
-                string text2 = vTSPlayer.PersistentDataPath_PendingUpload + "gd_" + GameID.Value + ".data";
+                string pendingUploadPath = vTSPlayer.PersistentDataPath_PendingUpload + "gd_" + GameID.Value + ".data";
                 System.IO.Directory.CreateDirectory(vTSPlayer.PersistentDataPath_PendingUpload);
-                System.IO.File.WriteAllText(text2, data);
-                vTSPlayer.UploadGameData(text2, text);
+                System.IO.File.WriteAllText(pendingUploadPath, data);
+                vTSPlayer.UploadGameData(pendingUploadPath, text);
             }
 
             if (HasFinished.Value)

@@ -23,8 +23,8 @@ namespace SYDENOR.VTS.PL
         {
             // The time is cumulative: the previous total plus seconds since scenario start,
             // truncated.
-            int num = (int)(PersistentSingleton<VTSPlayer>.Instance.PreviousTime + Time.time - Singleton<ScenarioMain>.Instance.StartTime);
-            AddData(type, num);
+            int totalSeconds = (int)(PersistentSingleton<VTSPlayer>.Instance.PreviousTime + Time.time - Singleton<ScenarioMain>.Instance.StartTime);
+            AddData(type, totalSeconds);
             AddData(data);
         }
 
@@ -34,8 +34,8 @@ namespace SYDENOR.VTS.PL
         public GameEvent(PlayerBlock playerBlock, string blockType, params object[] data)
             : this("b2")
         {
-            int num = (int)(Time.time - playerBlock.StartTime);
-            AddData(num);
+            int blockSeconds = (int)(Time.time - playerBlock.StartTime);
+            AddData(blockSeconds);
             AddData(blockType, new BlockID(playerBlock.Block));
             AddData(data);
         }

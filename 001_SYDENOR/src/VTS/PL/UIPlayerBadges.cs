@@ -27,13 +27,13 @@ namespace SYDENOR.VTS.PL
         public void InitForWebGL(ListData activeBadges)
         {
             // The set drops duplicate badge IDs so a badge stored twice is still shown once.
-            HashSet<string> hashSet = new HashSet<string>();
+            HashSet<string> activeBadgeIds = new HashSet<string>();
             foreach (StringData activeBadge in activeBadges)
             {
-                hashSet.Add(activeBadge.Value);
+                activeBadgeIds.Add(activeBadge.Value);
             }
 
-            InitForCurrentProject(hashSet);
+            InitForCurrentProject(activeBadgeIds);
         }
 
         private void InitForCurrentProject(HashSet<string> ActiveBadges, string sessionName = null)
@@ -53,14 +53,14 @@ namespace SYDENOR.VTS.PL
         {
             // In the editor the session lookup is an empty dictionary, so only the
             // unlocked-experience branch or nothing can add panels.
-            Dictionary<int, SessionController> dictionary = (VTSInfos.Editor ? new Dictionary<int, SessionController>() : PlayerProjectManager.Instance.SessionControllerList);
+            Dictionary<int, SessionController> sessionControllers = (VTSInfos.Editor ? new Dictionary<int, SessionController>() : PlayerProjectManager.Instance.SessionControllerList);
             // A locked experience is only shown through its own session; if that session is local,
             // nothing is added and the method still returns without the fallback loop.
-            if (experience != null && experience.PerformLocked && dictionary.TryGetValue(experience.PerformProject.SessionId.Value, out var value))
+            if (experience != null && experience.PerformLocked && sessionControllers.TryGetValue(experience.PerformProject.SessionId.Value, out var experienceSession))
             {
-                if (!value.IsLocalSession)
+                if (!experienceSession.IsLocalSession)
                 {
-                    AddExperienceBadges(experience, value.Name);
+                    AddExperienceBadges(experience, experienceSession.Name);
                 }
 
                 return;
@@ -76,13 +76,13 @@ namespace SYDENOR.VTS.PL
             // With no experience, or a locked one whose session is not found, every session is
             // scanned and each unlocked, non-web project that defines at least one badge gets a
             // panel.
-            foreach (SessionController value2 in dictionary.Values)
+            foreach (SessionController session in sessionControllers.Values)
             {
-                foreach (ProjectInfoController projectInfoController in value2.ProjectInfoControllerList)
+                foreach (ProjectInfoController projectInfoController in session.ProjectInfoControllerList)
                 {
                     if (!projectInfoController.IsWebData && !projectInfoController.PerformLocked && projectInfoController.ProjectInfo.BadgesData.Count > 0)
                     {
-                        AddExperienceBadges(projectInfoController, value2.Name);
+                        AddExperienceBadges(projectInfoController, session.Name);
                     }
                 }
             }
@@ -90,30 +90,30 @@ namespace SYDENOR.VTS.PL
 
         private void AddExperienceBadges(ProjectInfoController pic, string sessionName)
         {
-            HashSet<string> hashSet = new HashSet<string>();
+            HashSet<string> activeBadgeIds = new HashSet<string>();
             foreach (StringData activeBadge in pic.PersistentData.ActiveBadges)
             {
-                hashSet.Add(activeBadge.Value);
+                activeBadgeIds.Add(activeBadge.Value);
             }
 
             // Badges are rebuilt from the stored project info instead of a loaded Project, since
             // this path works from ProjectInfoController data.
-            List<Badge> list = new List<Badge>();
+            List<Badge> badges = new List<Badge>();
             foreach (DictionaryData badgesDatum in pic.ProjectInfo.BadgesData)
             {
-                list.Add(DataObject.Create<Badge>(badgesDatum));
+                badges.Add(DataObject.Create<Badge>(badgesDatum));
             }
 
-            CreateExperienceBadges().Init(list, sessionName, pic.Name, hashSet, pic.ProjectInfo.ContextID.Value, pic);
+            CreateExperienceBadges().Init(badges, sessionName, pic.Name, activeBadgeIds, pic.ProjectInfo.ContextID.Value, pic);
         }
 
         private UIExperienceBadges CreateExperienceBadges()
         {
             // Each call adds a new child; nothing here clears earlier panels, so calling Init
             // twice lists experiences twice.
-            UIExperienceBadges uIExperienceBadges = Prefabs.Instantiate<UIExperienceBadges>();
-            _experienceList.AddChildNormalized(uIExperienceBadges);
-            return uIExperienceBadges;
+            UIExperienceBadges experienceBadges = Prefabs.Instantiate<UIExperienceBadges>();
+            _experienceList.AddChildNormalized(experienceBadges);
+            return experienceBadges;
         }
 
         public void Init()

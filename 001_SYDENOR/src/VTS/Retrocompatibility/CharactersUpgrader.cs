@@ -72,9 +72,9 @@ namespace SYDENOR.VTS.Retrocompatibility
 
 // AvatarID et TargetID des sayBlock
 
-                foreach (var blocks1 in scene.Graph.GetBlocksRecursively<SayBlock>())
+                foreach (var sayBlock in scene.Graph.GetBlocksRecursively<SayBlock>())
                 {
-	                foreach (var saysBlockReply in blocks1.Replies)
+	                foreach (var saysBlockReply in sayBlock.Replies)
 	                {
 		                saysBlockReply.SpeakerID.Value = GetCharacterID(saysBlockReply, "AvatarID", charactersList, "_Player_");
 		                saysBlockReply.TargetID.Value = GetCharacterID(saysBlockReply, "TargetID", charactersList, "_Player_");

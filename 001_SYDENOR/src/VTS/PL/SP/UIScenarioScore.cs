@@ -21,20 +21,20 @@ namespace SYDENOR.VTS.PL.SP
             // Does it show the score in-game ?
             if (scenario.UseScore.Value && scenario.ShowScore.Value && project.Skills.Count > 0)
             {
-                var ust = Prefabs.Instantiate<UIScenarioScore>();
+                var scoreDisplay = Prefabs.Instantiate<UIScenarioScore>();
                 ScenarioMain sim = ScenarioMain.Instance;
 
                 if (sim.VR)
                 {
-                    sim.VRMenu.ScoreContainer.AddChildNormalized(ust, true);
-                    ust.transform.localEulerAngles = Vector3.zero;
-                    ust.transform.FitParentRect();
+                    sim.VRMenu.ScoreContainer.AddChildNormalized(scoreDisplay, true);
+                    scoreDisplay.transform.localEulerAngles = Vector3.zero;
+                    scoreDisplay.transform.FitParentRect();
                 }
                 else
-                    sim.TopRightLayout.transform.AddChildNormalized(ust, true);
+                    sim.TopRightLayout.transform.AddChildNormalized(scoreDisplay, true);
 
-                ust.UpdateDisplay();
-                return ust;
+                scoreDisplay.UpdateDisplay();
+                return scoreDisplay;
             }
 
             return null;

@@ -93,14 +93,14 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
                 ListData interactions = new ListData();
                 foreach (string usedSkillID in currentGame.UsedSkills)
                 {
-                    int scoreBefore2;
+                    int skillScoreBefore;
                     // A skill with no recorded score before counts from 0.
-                    _sim.SkillsVarScores.TryGetValue(usedSkillID, out scoreBefore2);
+                    _sim.SkillsVarScores.TryGetValue(usedSkillID, out skillScoreBefore);
                     int skillScoreAfter = currentGame.GetSkillScore(usedSkillID);
 
                     DictionaryData interaction = new DictionaryData();
                     interaction["ID"] = new StringData(usedSkillID);
-                    interaction["Score"] = new IntData(skillScoreAfter - scoreBefore2);
+                    interaction["Score"] = new IntData(skillScoreAfter - skillScoreBefore);
                     interactions.Add(interaction);
                 }
                 currentGame.AddScormInteraction(this, interactions, scoreGain.ToString(), scoreGain.ToString(), "SCORE", EInteractionType.numeric);
