@@ -132,9 +132,9 @@ namespace SYDENOR.VTS.Avatars
             return name;
         }
 
-        public void AddOffset(string expressionName, float weight, float chaangeDuration = DEFAULT_EXPRESSION_CHANGE_DURATION)
+        public void AddOffset(string expressionName, float weight, float changeDuration = DEFAULT_EXPRESSION_CHANGE_DURATION)
         {
-            AddOffset(BlendShapesData.GetExpression(expressionName), weight, chaangeDuration);
+            AddOffset(BlendShapesData.GetExpression(expressionName), weight, changeDuration);
         }
 
         public void AddOffset(BlendshapesExpression expression, float weight, float changeDuration = DEFAULT_EXPRESSION_CHANGE_DURATION)
