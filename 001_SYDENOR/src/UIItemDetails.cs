@@ -92,7 +92,7 @@ namespace SYDENOR
 			this._internalPopup.transform.SetLocalX(0f);
 			// Each half of the slide takes 0.25 s, so a full step lasts 0.5 s.
 			float num = 0.25f;
-			float num2 = (float)((indexDelta <= 0) ? (-40) : 40);
+			float num2 = (float)((indexDelta <= 0) ? (-ANIM_DISTANCE) : ANIM_DISTANCE);
 			// A wrap-around step slides the opposite way, so going past the last item moves as if
 			// going backwards.
 			if (Mathf.Abs(indexDelta) == this._itemsList.Count)
