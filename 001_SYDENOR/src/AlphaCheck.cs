@@ -32,7 +32,7 @@ namespace SYDENOR
 
 			// This uses InputManager.ControlPos, not sp, so the check follows the control position
 			// rather than the event's screen point.
-			Vector2 pos = eventCamera != null ? (Vector2)eventCamera.ScreenToWorldPoint(InputManager.ControlPos) : (Vector2)InputManager.ControlPos;
+			Vector2 pos = eventCamera != null ? (Vector2)eventCamera.ScreenToWorldPoint(InputManager.ControlPos) : InputManager.ControlPos;
 
 			pos -= rect.center;
 

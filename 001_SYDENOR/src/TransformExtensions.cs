@@ -285,7 +285,7 @@ namespace SYDENOR
 		public static int ActiveChildCount(this Transform transform)
 		{
 			var count = 0;
-			foreach (Transform transchild in (Transform) transform)
+			foreach (Transform transchild in transform)
 			{
 				if (transchild.gameObject.activeSelf) count++;
 			}

@@ -82,7 +82,7 @@ namespace SYDENOR
 
             // The local StringData is created once and bound to the given data. The fields are
             // then filled from its current value.
-            ValueDataBind<string> bind = new ValueDataBind<string>((ValueData<string>)dateToBindParam, _dateToBind);
+            ValueDataBind<string> bind = new ValueDataBind<string>(dateToBindParam, _dateToBind);
             AddBind(bind);
 
             _dateToBind.OnValueChanged += SetNewDate;
