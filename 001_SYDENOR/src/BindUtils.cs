@@ -24,8 +24,7 @@ namespace SYDENOR
         {
             converterBind.SetConverters(data =>
             {
-                var dataObject = DataObject.Create<T>(data);
-                return dataObject;
+                return DataObject.Create<T>(data);
             }, context =>
             {
                 return context.Data;

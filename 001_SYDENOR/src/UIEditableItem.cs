@@ -124,9 +124,7 @@ namespace SYDENOR
             // When not screen-relative, the width is taken as a 16:9 width derived from the parent
             // height. For a height of 900 this gives 1600.
             var parentSize = new Vector2((screenRelative ? parentRect.rect.width : parentRect.rect.height / 9F * 16F) - itemSize.x, parentRect.rect.height - itemSize.y);
-            var position = new Vector2((relativePos.x - _rectTransform.pivot.x) * parentSize.x, (1 - relativePos.y - _rectTransform.pivot.y) * parentSize.y);
-
-            return position;
+            return new Vector2((relativePos.x - _rectTransform.pivot.x) * parentSize.x, (1 - relativePos.y - _rectTransform.pivot.y) * parentSize.y);
         }
 
         protected Vector2 GetRelativeSize()

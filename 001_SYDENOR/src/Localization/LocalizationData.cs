@@ -334,12 +334,10 @@ namespace SYDENOR.Localization
 		/// </summary>
 		public static DictionaryData CreateData(string languageKey)
 		{
-			DictionaryData data = new DictionaryData
+			return new DictionaryData
 			{
 				{"Language", languageKey}
 			};
-
-			return data;
 		}
 
 		public bool TryGetLanguage(string languageKey, out DictionaryData texts)
