@@ -88,9 +88,9 @@ namespace SYDENOR
         /// </summary>
         public override void Read(object obj)
         {
-            List<object> obj2 = obj as List<object>;
-            if(obj2 != null)
-                foreach(object item in obj2)
+            List<object> items = obj as List<object>;
+            if(items != null)
+                foreach(object item in items)
                     Add(DataFactory.CreateFromObject(item));
         }
 

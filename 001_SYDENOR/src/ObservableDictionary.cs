@@ -73,10 +73,10 @@ namespace SYDENOR
             // Looked up first so the removed value can be passed to listeners.
             if(_dictionary.TryGetValue(key, out v))
             {
-                bool rV = _dictionary.Remove(key);
-                if(rV)
+                bool removed = _dictionary.Remove(key);
+                if(removed)
                     OnKeyValueRemoved(this, key, v);
-                return rV;
+                return removed;
             }
             return false;
         }
@@ -105,10 +105,10 @@ namespace SYDENOR
         {
             // Keys and values are snapshotted in matching order, so listeners can pair them by
             // index.
-            var t1 = new List<K>(_dictionary.Keys);
-            var t2 = new List<T>(_dictionary.Values);
+            var keys = new List<K>(_dictionary.Keys);
+            var values = new List<T>(_dictionary.Values);
             _dictionary.Clear();
-            OnClear(this, t1, t2);
+            OnClear(this, keys, values);
         }
 
         /// <summary>

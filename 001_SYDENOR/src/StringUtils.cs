@@ -95,10 +95,10 @@ namespace SYDENOR
             // Floor of log base 1024 picks the unit: 1536 bytes gives place 1 and 1.5 in that
             // unit.
             int place = System.Convert.ToInt32(System.Math.Floor(System.Math.Log(bytes, 1024)));
-            double num = System.Math.Round(bytes / System.Math.Pow(1024, place), 1);
+            double sizeInUnit = System.Math.Round(bytes / System.Math.Pow(1024, place), 1);
             // The sign is reapplied, so -2048 gives "-2" with suffix[1]; the number uses the
             // current culture's decimal mark.
-            return (System.Math.Sign(byteCount) * num).ToString() + ' ' + suffix[place];
+            return (System.Math.Sign(byteCount) * sizeInUnit).ToString() + ' ' + suffix[place];
         }
         
         public static string SeparateThousands(int input, string separator = " ")

@@ -91,22 +91,22 @@ namespace SYDENOR
 			this._internalPopup.blocksRaycasts = false;
 			this._internalPopup.transform.SetLocalX(0f);
 			// Each half of the slide takes 0.25 s, so a full step lasts 0.5 s.
-			float num = 0.25f;
-			float num2 = (float)((indexDelta <= 0) ? (-ANIM_DISTANCE) : ANIM_DISTANCE);
+			float halfDuration = 0.25f;
+			float offsetX = (float)((indexDelta <= 0) ? (-ANIM_DISTANCE) : ANIM_DISTANCE);
 			// A wrap-around step slides the opposite way, so going past the last item moves as if
 			// going backwards.
 			if (Mathf.Abs(indexDelta) == this._itemsList.Count)
 			{
-				num2 *= -1f;
+				offsetX *= -1f;
 			}
 			int newIndex = this._index + indexDelta;
-			Tweener.Begin(this._internalPopup.gameObject, num, false).Hidden().PositionX(-num2, false).SetCallback(delegate
+			Tweener.Begin(this._internalPopup.gameObject, halfDuration, false).Hidden().PositionX(-offsetX, false).SetCallback(delegate
 			{
 				// The item is swapped while hidden, then the popup re-enters from the opposite
 				// side.
 				this.SetItem(newIndex);
-				this._internalPopup.transform.SetLocalX(num2);
-				Tweener.Begin(this._internalPopup.gameObject, num, false).Visible().PositionX(0f, false).SetCallback(delegate
+				this._internalPopup.transform.SetLocalX(offsetX);
+				Tweener.Begin(this._internalPopup.gameObject, halfDuration, false).Visible().PositionX(0f, false).SetCallback(delegate
 				{
 					this._internalPopup.blocksRaycasts = true;
 				});

@@ -29,23 +29,23 @@ namespace SYDENOR
 
 		private void Update()
 		{
-			float num;
+			float controllingSize;
 			switch (this._mode)
 			{
 			case AspectRatioFitter.AspectMode.WidthControlsHeight:
 			{
-				num = this._rectTransform.rect.width;
+				controllingSize = this._rectTransform.rect.width;
 				// With width 200 and ratio 2, the preferred height becomes 100; a ratio of zero
 				// divides by zero.
-				float preferredHeight = num / this._ratio;
+				float preferredHeight = controllingSize / this._ratio;
 				this._target.preferredHeight = preferredHeight;
 				break;
 			}
 			case AspectRatioFitter.AspectMode.HeightControlsWidth:
 			{
-				num = this._rectTransform.rect.height;
+				controllingSize = this._rectTransform.rect.height;
 				// With height 100 and ratio 2, the preferred width becomes 200.
-				float preferredWidth = num * this._ratio;
+				float preferredWidth = controllingSize * this._ratio;
 				this._target.preferredWidth = preferredWidth;
 				break;
 			}

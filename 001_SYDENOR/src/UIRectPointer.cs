@@ -47,45 +47,45 @@ namespace SYDENOR
 				return;
 			}
 			Rect bounds = this._target.GetBounds();
-			Vector2 vector = new Vector3(bounds.center.x, bounds.yMax);
+			Vector2 position = new Vector3(bounds.center.x, bounds.yMax);
 			// The offset is applied before clamping, so it can never push the pointer out of the
 			// limits.
-			vector += this._posOffset;
+			position += this._posOffset;
 			// The position is set first so the bounds below are measured where the pointer would
 			// sit.
-			base.transform.position = vector;
-			Rect rect2;
+			base.transform.position = position;
+			Rect pointerRect;
 			if (this._useChildren)
 			{
-				rect2 = this._rectTransform.GetBoundsWithChildren();
+				pointerRect = this._rectTransform.GetBoundsWithChildren();
 			}
 			else
 			{
-				rect2 = this._rectTransform.GetBounds();
+				pointerRect = this._rectTransform.GetBounds();
 			}
-			Rect bounds2 = this._limits.GetBounds();
+			Rect limits = this._limits.GetBounds();
 			// Shrinks the limits by the padding: left 10 and right 20 on a width 300 give an area
 			// 270 wide starting 10 in.
-			bounds2 = new Rect(bounds2.x + (float)this._rectOffset.left, bounds2.y + (float)this._rectOffset.bottom, bounds2.width - (float)this._rectOffset.left - (float)this._rectOffset.right, bounds2.height - (float)this._rectOffset.top - (float)this._rectOffset.bottom);
+			limits = new Rect(limits.x + (float)this._rectOffset.left, limits.y + (float)this._rectOffset.bottom, limits.width - (float)this._rectOffset.left - (float)this._rectOffset.right, limits.height - (float)this._rectOffset.top - (float)this._rectOffset.bottom);
 			// Only one side is corrected per axis; a pointer wider than the limits stays aligned
 			// to the left or bottom edge.
-			if (rect2.xMin < bounds2.xMin)
+			if (pointerRect.xMin < limits.xMin)
 			{
-				vector.x += bounds2.xMin - rect2.xMin;
+				position.x += limits.xMin - pointerRect.xMin;
 			}
-			else if (rect2.xMax > bounds2.xMax)
+			else if (pointerRect.xMax > limits.xMax)
 			{
-				vector.x += bounds2.xMax - rect2.xMax;
+				position.x += limits.xMax - pointerRect.xMax;
 			}
-			if (rect2.yMin < bounds2.yMin)
+			if (pointerRect.yMin < limits.yMin)
 			{
-				vector.y += bounds2.yMin - rect2.yMin;
+				position.y += limits.yMin - pointerRect.yMin;
 			}
-			else if (rect2.yMax > bounds2.yMax)
+			else if (pointerRect.yMax > limits.yMax)
 			{
-				vector.y += bounds2.yMax - rect2.yMax;
+				position.y += limits.yMax - pointerRect.yMax;
 			}
-			base.transform.position = vector;
+			base.transform.position = position;
 		}
 
 		[SerializeField]

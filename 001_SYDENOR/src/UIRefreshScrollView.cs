@@ -93,17 +93,17 @@ namespace SYDENOR
 
 		private void OnScroll(Vector2 normalizedPosition)
 		{
-			// num is how far the content is pulled past the top; num2 how far past the bottom.
-			float num = -this.GetContentAnchoredPosition();
-			float num2 = this._positionStopDown.y - this.GetContentAnchoredPosition() - this._pullDistanceRequiredRefresh;
+			// pastTop is how far the content is pulled past the top; pastBottom how far past the bottom.
+			float pastTop = -this.GetContentAnchoredPosition();
+			float pastBottom = this._positionStopDown.y - this.GetContentAnchoredPosition() - this._pullDistanceRequiredRefresh;
 			// Within 1 unit of either end nothing happens, so normal scrolling leaves the
 			// indicators alone.
-			if (num < 1f && num2 > 1f)
+			if (pastTop < 1f && pastBottom > 1f)
 			{
 				return;
 			}
-			bool up = num > 1f;
-			this.OnPull((!up) ? num2 : num, up);
+			bool up = pastTop > 1f;
+			this.OnPull((!up) ? pastBottom : pastTop, up);
 		}
 
 		private void OnPull(float distance, bool up)
@@ -114,16 +114,16 @@ namespace SYDENOR
 			}
 			// The indicator starts filling at half the pull distance and is full at the whole:
 			// pull 80 shows nothing below 40 and half fill at 60.
-			float num = Math.Abs(distance) / this._pullDistanceRequiredRefresh;
-			if (num >= 0.5)
+			float pullRatio = Math.Abs(distance) / this._pullDistanceRequiredRefresh;
+			if (pullRatio >= 0.5)
 			{
 				if (up)
 				{
-					this._refreshImageUp.fillAmount = (num - 0.5f) * 2f;
+					this._refreshImageUp.fillAmount = (pullRatio - 0.5f) * 2f;
 				}
 				else
 				{
-					this._refreshImageDown.fillAmount = (num - 0.5f) * 2f;
+					this._refreshImageDown.fillAmount = (pullRatio - 0.5f) * 2f;
 				}
 			}
 			else
@@ -134,7 +134,7 @@ namespace SYDENOR
 			// Once pulled while dragging, nothing more happens until the drag ends.
 			if (!this._isPulled || !this._scrollView.Dragging)
 			{
-				if (num >= 1f)
+				if (pullRatio >= 1f)
 				{
 					if (this._scrollView.Dragging)
 					{

@@ -39,11 +39,11 @@ namespace SYDENOR
 			RectTransform rectTransform = base.transform as RectTransform;
 			// A parent 200 by 100 gives a ratio of 2, so anchors span 0.25 to 0.75 horizontally
 			// and minus 0.5 to 1.5 vertically at scale 1.
-			float num = this._reference.rect.size.x / this._reference.rect.size.y;
-			float num2 = num / 2f;
-			float num3 = 1f / num / 2f;
-			rectTransform.anchorMin = new Vector2(0.5f - num3 / rectTransform.localScale.x, 0.5f - num2 / rectTransform.localScale.x);
-			rectTransform.anchorMax = new Vector2(0.5f + num3 / rectTransform.localScale.y, 0.5f + num2 / rectTransform.localScale.y);
+			float ratio = this._reference.rect.size.x / this._reference.rect.size.y;
+			float halfAnchorHeight = ratio / 2f;
+			float halfAnchorWidth = 1f / ratio / 2f;
+			rectTransform.anchorMin = new Vector2(0.5f - halfAnchorWidth / rectTransform.localScale.x, 0.5f - halfAnchorHeight / rectTransform.localScale.x);
+			rectTransform.anchorMax = new Vector2(0.5f + halfAnchorWidth / rectTransform.localScale.y, 0.5f + halfAnchorHeight / rectTransform.localScale.y);
 			// Zero offsets make the rect follow its anchors exactly.
 			rectTransform.anchoredPosition = Vector3.zero;
 			rectTransform.offsetMin = Vector2.zero;

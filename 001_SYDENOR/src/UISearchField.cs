@@ -146,14 +146,14 @@ namespace SYDENOR
 				this.SetSearchCancellable(true);
 				// Matching uses lowercased text; items are expected to compare against lowercase.
 				text = text.ToLower();
-				List<ISearchableItem> list = this._allItems;
+				List<ISearchableItem> candidates = this._allItems;
 				// When the new text contains the previous one, only the previous matches are
 				// refined instead of scanning all items.
 				if (this._searchResult != null && this._searchText != null && text.Contains(this._searchText))
 				{
-					list = this._searchResult;
+					candidates = this._searchResult;
 				}
-				List<ISearchableItem> list2 = list.FindAll((ISearchableItem item) => item.Matches(text));
+				List<ISearchableItem> matches = candidates.FindAll((ISearchableItem item) => item.Matches(text));
 				if (this._searchResult != null)
 				{
 					// The old result list is cleared before being replaced, so callers must not
@@ -161,13 +161,13 @@ namespace SYDENOR
 					this._searchResult.Clear();
 				}
 				this._searchText = text;
-				this._searchResult = list2;
-				Action<List<ISearchableItem>> onSearch2 = this._onSearch;
-				if (onSearch2 == null)
+				this._searchResult = matches;
+				Action<List<ISearchableItem>> onSearch = this._onSearch;
+				if (onSearch == null)
 				{
 					return;
 				}
-				onSearch2(list2);
+				onSearch(matches);
 			}
 		}
 
