@@ -46,13 +46,13 @@ namespace SYDENOR
         /// </summary>
         public static Color Pastel(this Color color, float factor = 0.6f)
         {
-            float fSqr = 1.0f - factor;
-            float fLen = 0.5f * factor;
+            float colorWeight = 1.0f - factor;
+            float greyOffset = 0.5f * factor;
             return new Color
             {
-                r = color.r * fSqr + fLen,
-                g = color.g * fSqr + fLen,
-                b = color.b * fSqr + fLen, 
+                r = color.r * colorWeight + greyOffset,
+                g = color.g * colorWeight + greyOffset,
+                b = color.b * colorWeight + greyOffset, 
                 a = color.a
             };
         }

@@ -6,14 +6,14 @@ namespace SYDENOR {
 
         void Start() {
 #pragma warning disable 0618
-            var index1 = GetComponent<TMPro.TMP_Text>();
-            if (index1 != null) {
-                index1.text = TransformShortcutText(index1.text);
+            var label = GetComponent<TMPro.TMP_Text>();
+            if (label != null) {
+                label.text = TransformShortcutText(label.text);
 
             } else {
-                var index2 = GetComponent<TMPro.TMP_Text>();
-                if (index2 != null) {
-                    index2.text = TransformShortcutText(index2.text);
+                var fallbackLabel = GetComponent<TMPro.TMP_Text>();
+                if (fallbackLabel != null) {
+                    fallbackLabel.text = TransformShortcutText(fallbackLabel.text);
                 }
             }
 #pragma warning restore 0618
