@@ -56,7 +56,7 @@ namespace ConsoleFileBrowser
                 {
                     case "f":   //Open File
                         {
-                            mainWindow.Mode = us.Mode.OpenFile;
+                            mainWindow.Mode = DialogSettings.Mode.OpenFile;
                             mainWindow.OpenFD = new OpenFileDialog();
                             mainWindow.OpenFD.InitialDirectory = initialDirectory;
                             // Any third argument other than "0" turns on multiselect, for example
@@ -72,7 +72,7 @@ namespace ConsoleFileBrowser
 
                     case "d":   //Open Directory
                         {
-                            mainWindow.Mode = us.Mode.OpenDirectory;
+                            mainWindow.Mode = DialogSettings.Mode.OpenDirectory;
                             mainWindow.OpenDD = new System.Windows.Forms.FolderBrowserDialog();
                             mainWindow.OpenDD.SelectedPath = initialDirectory;
                             break;
@@ -80,7 +80,7 @@ namespace ConsoleFileBrowser
 
                     case "sa":  //Save As
                         {
-                            mainWindow.Mode = us.Mode.SaveAs;
+                            mainWindow.Mode = DialogSettings.Mode.SaveAs;
                             mainWindow.SaveAs = new SaveFileDialog();
                             mainWindow.SaveAs.InitialDirectory = initialDirectory;
                             mainWindow.SaveAs.FileName = args.Length > 2 ? args[2] : "test.exe";                //Arg 3: Filename suggestion

@@ -11,7 +11,7 @@ namespace FileBrowserExclusive.UI
     /// </summary>
     public partial class MainWindow : Window
     {
-        public us.Mode Mode { get; set; }
+        public DialogSettings.Mode Mode { get; set; }
         public OpenFileDialog OpenFD { get; set; }
         public System.Windows.Forms.FolderBrowserDialog OpenDD { get; set; }
         public SaveFileDialog SaveAs { get; set; }
@@ -32,7 +32,7 @@ namespace FileBrowserExclusive.UI
             {
                 switch (Mode)
                 {
-                    case us.Mode.OpenFile:
+                    case DialogSettings.Mode.OpenFile:
                         if (OpenFD != null && OpenFD.ShowDialog(this) == true)
                         {
                             FileName = OpenFD.FileName;
@@ -41,7 +41,7 @@ namespace FileBrowserExclusive.UI
                         }
                         break;
 
-                    case us.Mode.OpenDirectory:
+                    case DialogSettings.Mode.OpenDirectory:
                         if (OpenDD != null && OpenDD.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                         {
                             FileName = OpenDD.SelectedPath;
@@ -49,7 +49,7 @@ namespace FileBrowserExclusive.UI
                         }
                         break;
 
-                    case us.Mode.SaveAs:
+                    case DialogSettings.Mode.SaveAs:
                         if (SaveAs != null && SaveAs.ShowDialog(this) == true)
                         {
                             FileName = SaveAs.FileName;

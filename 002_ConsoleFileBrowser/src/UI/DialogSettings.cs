@@ -3,7 +3,7 @@ namespace FileBrowserExclusive.UI
     /// <summary>
     /// Settings shared by Program and MainWindow.
     /// </summary>
-    public static class us
+    public static class DialogSettings
     {
         /// <summary>
         /// Which dialog MainWindow shows once it is loaded.
