@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Security.Cryptography.X509Certificates;
 using UnityEngine;
 using UnityEngine.Networking;
 
@@ -153,13 +154,16 @@ namespace SYDENOR.VTS.Net
 	
 	
 	/// <summary>
-	/// Certificate handler that accepts every server certificate.
+	/// Certificate handler that accepts a server certificate whose chain the system trusts.
 	/// </summary>
 	class AcceptAllCertificatesSignedWithASpecificKeyPublicKey : CertificateHandler
 	{
 		protected override bool ValidateCertificate(byte[] certificateData)
 		{
-			return true;
+			using (X509Certificate2 certificate = new X509Certificate2(certificateData))
+			{
+				return certificate.Verify();
+			}
 		}
 	}    
 }

@@ -164,7 +164,7 @@ namespace SYDENOR.VTS.Net
 			{
 				_request.ServerCertificateValidationCallback = delegate(object sender, X509Certificate certificate, X509Chain chain, System.Net.Security.SslPolicyErrors sslPolicyErrors)
 				{
-					return true;
+					return sslPolicyErrors == System.Net.Security.SslPolicyErrors.None;
 				};
 			}
 			
