@@ -63,6 +63,7 @@ namespace SYDENOR.Tests
 
             Assert.Equal("alpha", CSharpZipLibHelper.ExtractZipTempFile(zip, "a.txt", "pw"));
             Assert.ThrowsAny<ZipException>(() => CSharpZipLibHelper.ExtractZipTempFile(zip, "a.txt"));
+            Assert.ThrowsAny<ZipException>(() => CSharpZipLibHelper.ExtractZipFile(zip, Path.Combine(_root, "no-password"), "wrong"));
         }
 
         [Fact]
@@ -92,8 +93,8 @@ namespace SYDENOR.Tests
             var missing = Path.Combine(_root, "missing.zip");
             var output = Path.Combine(_root, "never");
 
-            // Extraction only logs the error and leaves nothing behind.
-            CSharpZipLibHelper.ExtractZipFile(missing, output);
+            // Extraction hands the error on and leaves nothing behind.
+            Assert.Throws<FileNotFoundException>(() => CSharpZipLibHelper.ExtractZipFile(missing, output));
             Assert.False(Directory.Exists(output));
 
             Assert.Throws<FileNotFoundException>(() => CSharpZipLibHelper.ExtractZipTempFile(missing, null));

@@ -66,9 +66,10 @@ namespace SYDENOR.ZIP
             }
             catch (Exception e)
             {
-                // Errors are only logged, so callers cannot tell a partial extraction from a
+                // Logged, then handed on, so callers do not take a partial extraction for a
                 // complete one.
                 Utils.Log("C.1 : Error while dezip : " + e.Message);
+                throw;
             }
             finally
             {
@@ -101,7 +102,7 @@ namespace SYDENOR.ZIP
 
         /// <summary>
         /// Returns the text of the named entry, or of the first file when tempFile is null; returns
-        /// null if none matches or on cancel. Unlike ExtractZipFile, exceptions propagate to the
+        /// null if none matches or on cancel. As with ExtractZipFile, exceptions propagate to the
         /// caller.
         /// </summary>
         public static string ExtractZipTempFile(string filePath, string tempFile, string password = null, SYDENOR.ProcessManagement.ProcessInfo processInfo = null)
