@@ -128,6 +128,43 @@ namespace SYDENOR.Tests
             Assert.Equal(-2, _harness.Main.CurrentGame.GetSkillScore(skill.ID.Value));
         }
 
+        [Fact]
+        public void Menu_WithAChoiceFilteredOut_TakesTheOutputOfTheClickedChoice()
+        {
+            var scenario = _harness.NewScenario(out var project);
+            var graph = scenario.Graph;
+            var start = graph.AddBlock<ScenarioStartBlock>(Vector2.zero);
+            var scene = _harness.AddScene(graph);
+            var end = graph.AddBlock<ScenarioEndBlock>(Vector2.zero);
+            graph.AddLink(start, scene);
+            graph.AddLink(scene, end);
+            var sceneGraph = scene.Scene.Graph;
+            var menu = sceneGraph.AddBlock<MenuBlock>(Vector2.zero);
+            menu.Template.Value = "CenterList";
+            // Of its three choices, the first's condition is not met: the second is shown first.
+            menu.Choices[0].Condition.Value = "1 > 2";
+            sceneGraph.Links.Clear();
+            sceneGraph.AddLink(scene.Scene.StartBlock, menu);
+            for (var i = 0; i < 3; i++)
+            {
+                var branch = sceneGraph.AddBlock<SetVarBlock>(Vector2.zero);
+                Set(branch, "branch", i.ToString());
+                sceneGraph.AddLink(menu, menu.Outputs[i].ID.Value, branch, branch.FirstInputID);
+                sceneGraph.AddLink(branch, sceneGraph.GetRootBlock<SceneEndBlock>());
+            }
+            _harness.Write(project);
+
+            _harness.Launch();
+            Assert.True(_harness.RunUntil(() => UnityEngine.Object.FindObjectOfType<UIMenu>()?.Choices.Count > 0));
+            var shown = UnityEngine.Object.FindObjectOfType<UIMenu>().Choices;
+            Assert.Equal(2, shown.Count);
+            Click(shown[0], "_button");
+            Assert.True(_harness.RunUntil(() => _harness.Ended));
+
+            Assert.True(_harness.Main.VariablesManager.TryGetValue("branch", out object branchTaken));
+            Assert.Equal(1, Convert.ToInt32(branchTaken));
+        }
+
         [Theory]
         [InlineData(true, 1)]
         [InlineData(false, 2)]

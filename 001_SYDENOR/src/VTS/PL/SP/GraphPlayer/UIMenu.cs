@@ -133,14 +133,15 @@ namespace SYDENOR.VTS.PL.SP.GraphPlayer
                 _choicesContainer.AddChildNormalized(uIChoice);
                 uIChoice.GetComponent<RectTransform>().localRotation = Quaternion.identity;
 
-                // i indexes _choicesToDisplay, but the set holds indices into the block's full
-                // choice list, so the two match only when no choice is filtered out.
-                bool justViewed = _menuBlock.PreviousChoicesAvailable.Value || !_alreadySelectedChoices.Contains(i);
+                // i indexes _choicesToDisplay, but the set and the outputs use indices into the
+                // block's full choice list, which differ once a choice is filtered out.
+                int choiceIndex = _menuBlock.Choices.IndexOf(choice);
+                bool justViewed = _menuBlock.PreviousChoicesAvailable.Value || !_alreadySelectedChoices.Contains(choiceIndex);
                 // Copied so each callback keeps its own index rather than the loop variable.
                 int index = i;
                 uIChoice.Init(this, _menuBlock, _template, choice, index, justViewed, () =>
                 {
-                    OnChoiceSelected?.Invoke(index);
+                    OnChoiceSelected?.Invoke(choiceIndex);
                 });
                 Choices.Add(uIChoice);
             }
