@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using SYDENOR.VTS;
 using SYDENOR.VTS.Graphs;
@@ -211,6 +212,24 @@ namespace SYDENOR.Tests
             Assert.IsType<UnknownBlock>(loaded);
             Assert.Equal(12, Variable("t"));
             Assert.True(_harness.Main.CurrentGame.HasFinished.Value);
+        }
+
+        [Fact]
+        public void ExpectedAnswerExpressions_ReferenceTheVariablesTheyUse()
+        {
+            var start = NewGraph();
+            _graph.AddLink(start, _graph.AddBlock<ScenarioEndBlock>(Vector2.zero));
+            var digicode = _graph.AddBlock<DigicodeBlock>(Vector2.zero);
+            digicode.ExpectedAnswerExpression.Value = "code + offset";
+            var numeric = _graph.AddBlock<NumericFieldBlock>(Vector2.zero);
+            numeric.ExpectedAnswerExpression.Value = "round(total / 2)";
+            var text = _graph.AddBlock<TextFieldBlock>(Vector2.zero);
+            text.ExpectedAnswerExpression.Value = "name";
+
+            Play();
+            var variables = VTSEngine.Instance.Project.GetVariablesRefs().Variables.Keys;
+
+            Assert.Equal(new[] { "code", "name", "offset", "total" }, variables.OrderBy(name => name, StringComparer.Ordinal));
         }
 
         /// <summary>

@@ -35,11 +35,11 @@ public class DigicodeBlock : NumberAbstractBlock
     {
         base.OnGetRefs(refs);
 
-        // When an expression is set it replaces the literal answer, so only the variable reference
-        // is reported.
+        // When an expression is set it replaces the literal answer, so only the variables it uses
+        // are reported.
         if (ExpectedAnswerExpression.HasValue)
         {
-            refs.AddVariable_Get(ExpectedAnswerExpression, null);
+            refs.SearchVariableRefsInExpression(ExpectedAnswerExpression);
         }
         else
         {

@@ -34,7 +34,7 @@ public class NumericFieldBlock : NumberAbstractBlock
         // An expression, when present, takes over from the literal answer for references.
         if (ExpectedAnswerExpression.HasValue)
         {
-            refs.AddVariable_Get(ExpectedAnswerExpression, null);
+            refs.SearchVariableRefsInExpression(ExpectedAnswerExpression);
         }
         else
         {

@@ -75,7 +75,7 @@ namespace SYDENOR.VTS.Graphs
             // and the literal text is not registered.
             if (ExpectedAnswerExpression.HasValue)
             {
-                refs.AddVariable_Get(ExpectedAnswerExpression);
+                refs.SearchVariableRefsInExpression(ExpectedAnswerExpression);
             }
             else
             {
