@@ -165,6 +165,26 @@ namespace SYDENOR.Tests
             Assert.Equal(1, Convert.ToInt32(branchTaken));
         }
 
+        [Fact]
+        public void Badge_WonInAScormSession_IsHeldByTheGame()
+        {
+            var badge = DataObject.Create<Badge>();
+            badge.ID.Value = "badge-1";
+            // The learning platform's page starts the session, then answers with the learner and
+            // no saved data, through the callbacks it calls by name.
+            var scorm = VTS.PL.SP.Scorm.ScormWrapper.Instance;
+            scorm.Init("2004", "5.0.0");
+            foreach (var (callback, reply) in new[] { ("GetLoginCallback", "learner-1"), ("GetSuspendDataCallback", "") })
+            {
+                typeof(VTS.PL.SP.Scorm.ScormWrapper).GetMethod(callback, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(scorm, new object[] { reply });
+            }
+            var game = new GameData(null);
+            game.Create(null);
+
+            Assert.True(game.AddBadgeIfNew(badge.ID));
+            Assert.True(game.HasBadge(badge));
+        }
+
         [Theory]
         [InlineData(true, 1)]
         [InlineData(false, 2)]

@@ -393,7 +393,9 @@ namespace SYDENOR.VTS.PL
             {
                 return PlayerBadgeBlock.AlreadyWonInThisGame.Contains(badge.ID.Value);
             }
-            return ActiveBadges.ContainsOne((AbstractData b) => (b as StringData).Value == badge.ID.Value);
+            // With SCORM active, badges live in the SCORM data rather than ActiveBadges.
+            ListData badges = IsScormWrapperInitialized() ? ScormWrapper.Instance.SuspendData.ActiveBadges : ActiveBadges;
+            return badges.ContainsOne((AbstractData b) => (b as StringData).Value == badge.ID.Value);
         }
 
         public static bool IsScormWrapperInitialized()
