@@ -166,6 +166,20 @@ namespace SYDENOR.Tests
         }
 
         [Fact]
+        public void FrontMedia_SizedToAZone_FitsInsideIt()
+        {
+            // A front media's displayer showing an image four times wider than high.
+            var displayer = new GameObject("FrontMedia").AddComponent<RectTransform>().gameObject.AddComponent<RawImage>().gameObject.AddComponent<VTS.Medias.UIMediaDisplayer>();
+            var editable = displayer.gameObject.AddComponent<UIEditableMedia>();
+            typeof(VTS.Medias.UIMediaDisplayer).GetField("_currentType", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(displayer, VTS.Medias.EMediaType.Image);
+            displayer.SetImage(new Texture2D(400, 100));
+
+            editable.ApplySize(0.5f, new Rect(0, 0, 200, 200));
+
+            Assert.Equal(new Vector2(100, 25), displayer.GetComponent<RectTransform>().sizeDelta);
+        }
+
+        [Fact]
         public void Badge_WonInAScormSession_IsHeldByTheGame()
         {
             var badge = DataObject.Create<Badge>();

@@ -41,16 +41,16 @@ namespace SYDENOR.VTS
             float targetRatio = 1 / Target.GetRatio();
             float zoneRatio = zone.height / zone.width;
 
-            if (targetRatio > zoneRatio)
+            if (targetRatio < zoneRatio)
             {
-                // Media taller than the zone is limited by height, e.g. size 0.5, zone 200x100,
-                // ratio 1 gives 100x100.
+                // Media wider than the zone is limited by width, e.g. size 0.5, zone 100x200,
+                // ratio 1 gives 50x50.
                 float width = zone.size.x * size;
                 targetRect.sizeDelta = new Vector2(width, width * targetRatio);
             }
             else
             {
-                // Otherwise width limits, e.g. size 0.5, zone 100x200, ratio 1 gives 50x50.
+                // Otherwise height limits, e.g. size 0.5, zone 200x100, ratio 1 gives 50x50.
                 float height = zone.size.y * size;
                 targetRect.sizeDelta = new Vector2(height * (1 / targetRatio), height);
             }            
