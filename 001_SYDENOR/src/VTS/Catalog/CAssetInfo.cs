@@ -136,7 +136,6 @@ namespace SYDENOR.VTS.Catalog
 		/// </summary>
 		public CAssetInfo(CAsset source) : this(source.ID.Value)
 		{
-			this.RefreshName(source);
 			this.Version = source.ItemVersion.Value;
 			CAvatar cavatar = source as CAvatar;
 			if (cavatar != null)
@@ -155,6 +154,9 @@ namespace SYDENOR.VTS.Catalog
 					this.SceneryType = cscenery.Config.Type.Value;
 				}
 			}
+			// The name is split once the type is known, as avatars and sceneries split it their own
+			// way.
+			this.RefreshName(source);
 			this.IsDownloaded = true;
 			this.IsComplete = source.AllFilesExists();
 			this.NeedUpdate = (Utils.CompareVersion(this.Version, MIN_CATALOG_ITEM_VERSION) < 0);
