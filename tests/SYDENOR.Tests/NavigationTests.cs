@@ -4,6 +4,7 @@ using Xunit;
 
 namespace SYDENOR.Tests
 {
+    [Collection("Start")]
     public class NavigationTests
     {
         private class Page : NavigationContext
@@ -86,6 +87,23 @@ namespace SYDENOR.Tests
 
             Assert.Equal(1, events);
             Assert.Equal(1, manager.HistoryCount);
+        }
+
+        [Fact]
+        public void HistoryBar_OnAChildHiddenFromHistory_StillEnablesBack()
+        {
+            UnityEngine.FrameLoop.Reset();
+            var log = new List<string>();
+            var manager = new NavigationManager();
+            var bar = Prefabs.Instantiate<UINavigationHistory>();
+            bar.Init(manager);
+            var list = new Page("list", log) { DisplayInHistory = true };
+            var filter = new Page("filter", log, list);
+
+            manager.SetAndRegisterContext(list);
+            manager.SetAndRegisterContext(filter);
+
+            Assert.True(bar.transform.Find("_previousButton").GetComponent<UnityEngine.UI.Button>().interactable);
         }
 
         [Fact]

@@ -56,6 +56,17 @@ namespace SYDENOR.Navigation
 
         private void OnContextChanged(NavigationContext previousContext, NavigationContext newContext)
         {
+            if (this._previousButton != null)
+            {
+                // Back needs two entries because the last one is the current context.
+                this._previousButton.interactable = this._navigationManager.HistoryCount > 1;
+            }
+
+            if (this._nextButton != null)
+            {
+                this._nextButton.interactable = this._navigationManager.NextCount > 0;
+            }
+
             // A context hidden from history that stacks under a crumb already shown only refreshes
             // styling; the crumbs are not rebuilt.
             if (this._contexts.Count > 0 && !newContext.DisplayInHistory)
@@ -72,17 +83,6 @@ namespace SYDENOR.Navigation
                     this.UpdateHistoryItems(newContext);
                     return;
                 }
-            }
-
-            if (this._previousButton != null)
-            {
-                // Back needs two entries because the last one is the current context.
-                this._previousButton.interactable = this._navigationManager.HistoryCount > 1;
-            }
-
-            if (this._nextButton != null)
-            {
-                this._nextButton.interactable = this._navigationManager.NextCount > 0;
             }
 
             // Going back to a context already in the chain only restyles; crumbs after it are
