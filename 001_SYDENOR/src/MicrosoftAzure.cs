@@ -90,7 +90,7 @@ namespace SYDENOR
         }
 
         /// <summary>
-        /// A token is requested only when none is cached.
+        /// A token is requested when none is cached, and again once the service refuses it.
         /// </summary>
         public override string CreateAudioFile(string audioFile, string voiceRef, string text)
         {
@@ -111,9 +111,9 @@ namespace SYDENOR
 
             if (www.result != UnityWebRequest.Result.Success)
             {
-                // A 429 response triggers one token refresh and a single retry; any other error
-                // returns ERROR.
-                if (www.responseCode == 429)
+                // A 401 (the cached token has expired) or 429 response triggers one token refresh
+                // and a single retry; any other error returns ERROR.
+                if (www.responseCode == 401 || www.responseCode == 429)
                 {
                     GetToken();
 
