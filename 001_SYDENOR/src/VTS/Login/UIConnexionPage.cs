@@ -37,7 +37,7 @@ namespace SYDENOR.VTS.Login
         [SerializeField]
         protected Button _signUpButton;
 
-        private UIActivationCodePopup _popup;
+        protected UIActivationCodePopup _popup;
 
         [SerializeField]
         protected WebConnexionObject _webConnexionObject;

@@ -253,7 +253,7 @@ namespace SYDENOR.VTS.PLM.PageHome
                 // 4014 opens the activation code popup to set a password.
                 case 4014:
                     if (!AppInfos.OpenXR )
-                        UIActivationCodePopup.Create(ConnexionSucceed, EActivationMode.SetPassword);
+                        _popup = UIActivationCodePopup.Create(ConnexionSucceed, EActivationMode.SetPassword);
                     break;
                 default:
                     _webConnexionObject.ShowError(authenticationRequest.ErrorLabel);
@@ -341,7 +341,7 @@ namespace SYDENOR.VTS.PLM.PageHome
 
         protected override void ShowActivationCodePopup(System.Action action, EActivationMode eActivationMode)
         {
-            UIActivationCodePopup.Create(action, eActivationMode);
+            _popup = UIActivationCodePopup.Create(action, eActivationMode);
         }
 
         private IEnumerator SelectPasswordInputField()
