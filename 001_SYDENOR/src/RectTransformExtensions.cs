@@ -396,9 +396,8 @@ namespace SYDENOR
 		{
 			rect.anchorMin = Vector2.one / 2;
 			rect.anchorMax = Vector2.one / 2;
-			// The world position is set to zero rather than anchoredPosition, so the element is
-			// only centred when the canvas origin lies at its centre.
-			rect.position  = Vector3.zero;
+			// The position is taken from the centred anchor, whatever the canvas origin.
+			rect.anchoredPosition = Vector2.zero;
 		}
 
 		#endregion
