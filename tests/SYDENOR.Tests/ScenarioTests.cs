@@ -87,13 +87,7 @@ namespace SYDENOR.Tests
             project.Skills.Add(skill);
             ScoreData.CheckScenarioSkills(scenario);
 
-            var graph = scenario.Graph;
-            var start = graph.AddBlock<ScenarioStartBlock>(Vector2.zero);
-            var scene = _harness.AddScene(graph);
-            var end = graph.AddBlock<ScenarioEndBlock>(Vector2.zero);
-            graph.AddLink(start, scene);
-            graph.AddLink(scene, end);
-            var sceneGraph = scene.Scene.Graph;
+            var sceneGraph = NewSceneGraph(scenario, out var sceneStart);
             var message = sceneGraph.AddBlock<MessageBlock>(Vector2.zero);
             var mcq = sceneGraph.AddBlock<McqBlock>(Vector2.zero);
             mcq.Answers.Add(DataObject.Create<McqAnswer>());
@@ -101,15 +95,9 @@ namespace SYDENOR.Tests
             ((DictionaryData)mcq.Answers[0].Scores[0]).GetOrCreate("Score", 0).Value = 4;
             ((DictionaryData)mcq.Answers[1].Scores[0]).GetOrCreate("Score", 0).Value = -2;
             sceneGraph.Links.Clear();
-            sceneGraph.AddLink(scene.Scene.StartBlock, message);
+            sceneGraph.AddLink(sceneStart, message);
             sceneGraph.AddLink(message, mcq);
-            for (var i = 0; i < 2; i++)
-            {
-                var branch = sceneGraph.AddBlock<SetVarBlock>(Vector2.zero);
-                Set(branch, "branch", i.ToString());
-                sceneGraph.AddLink(mcq, mcq.Outputs[i].ID.Value, branch, branch.FirstInputID);
-                sceneGraph.AddLink(branch, sceneGraph.GetRootBlock<SceneEndBlock>());
-            }
+            AddBranches(sceneGraph, mcq);
             _harness.Write(project);
 
             // The user reads the message and continues, then checks an answer and validates.
@@ -132,26 +120,14 @@ namespace SYDENOR.Tests
         public void Menu_WithAChoiceFilteredOut_TakesTheOutputOfTheClickedChoice()
         {
             var scenario = _harness.NewScenario(out var project);
-            var graph = scenario.Graph;
-            var start = graph.AddBlock<ScenarioStartBlock>(Vector2.zero);
-            var scene = _harness.AddScene(graph);
-            var end = graph.AddBlock<ScenarioEndBlock>(Vector2.zero);
-            graph.AddLink(start, scene);
-            graph.AddLink(scene, end);
-            var sceneGraph = scene.Scene.Graph;
+            var sceneGraph = NewSceneGraph(scenario, out var sceneStart);
             var menu = sceneGraph.AddBlock<MenuBlock>(Vector2.zero);
             menu.Template.Value = "CenterList";
             // Of its three choices, the first's condition is not met: the second is shown first.
             menu.Choices[0].Condition.Value = "1 > 2";
             sceneGraph.Links.Clear();
-            sceneGraph.AddLink(scene.Scene.StartBlock, menu);
-            for (var i = 0; i < 3; i++)
-            {
-                var branch = sceneGraph.AddBlock<SetVarBlock>(Vector2.zero);
-                Set(branch, "branch", i.ToString());
-                sceneGraph.AddLink(menu, menu.Outputs[i].ID.Value, branch, branch.FirstInputID);
-                sceneGraph.AddLink(branch, sceneGraph.GetRootBlock<SceneEndBlock>());
-            }
+            sceneGraph.AddLink(sceneStart, menu);
+            AddBranches(sceneGraph, menu);
             _harness.Write(project);
 
             _harness.Launch();
@@ -435,6 +411,35 @@ namespace SYDENOR.Tests
         private static void Click(Component ui, string buttonField)
         {
             ui.transform.Find(buttonField).GetComponent<Button>().OnPointerClick(new PointerEventData(EventSystem.current));
+        }
+
+        /// <summary>
+        /// The scenario's graph made start, one scene, end; gives the scene's graph and its start block.
+        /// </summary>
+        private Graph NewSceneGraph(Scenario scenario, out Block sceneStart)
+        {
+            var graph = scenario.Graph;
+            var start = graph.AddBlock<ScenarioStartBlock>(Vector2.zero);
+            var scene = _harness.AddScene(graph);
+            var end = graph.AddBlock<ScenarioEndBlock>(Vector2.zero);
+            graph.AddLink(start, scene);
+            graph.AddLink(scene, end);
+            sceneStart = scene.Scene.StartBlock;
+            return scene.Scene.Graph;
+        }
+
+        /// <summary>
+        /// Output i of the block sets "branch" to i, then ends the scene.
+        /// </summary>
+        private static void AddBranches(Graph sceneGraph, Block block)
+        {
+            for (var i = 0; i < block.Outputs.Count; i++)
+            {
+                var branch = sceneGraph.AddBlock<SetVarBlock>(Vector2.zero);
+                Set(branch, "branch", i.ToString());
+                sceneGraph.AddLink(block, block.Outputs[i].ID.Value, branch, branch.FirstInputID);
+                sceneGraph.AddLink(branch, sceneGraph.GetRootBlock<SceneEndBlock>());
+            }
         }
 
         /// <summary>

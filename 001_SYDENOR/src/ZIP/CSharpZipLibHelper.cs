@@ -66,8 +66,7 @@ namespace SYDENOR.ZIP
             }
             catch (Exception e)
             {
-                // Logged, then handed on, so callers do not take a partial extraction for a
-                // complete one.
+                // Logged, then handed on, so a failed extraction is not reported as a success.
                 Utils.Log("C.1 : Error while dezip : " + e.Message);
                 throw;
             }
