@@ -228,12 +228,7 @@ namespace SYDENOR.Tests
         {
             var scenario = _harness.NewScenario(out var project);
             project.AutoLaunchFirstTime.Value = true;
-            var graph = scenario.Graph;
-            var start = graph.AddBlock<ScenarioStartBlock>(Vector2.zero);
-            var scene = _harness.AddScene(graph);
-            var end = graph.AddBlock<ScenarioEndBlock>(Vector2.zero);
-            graph.AddLink(start, scene);
-            graph.AddLink(scene, end);
+            NewSceneGraph(scenario, out _);
             _harness.Write(project);
 
             // First start: the scenario launches by itself and its finished game is saved.
